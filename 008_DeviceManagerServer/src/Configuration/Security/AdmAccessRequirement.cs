@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace DeviceManagerServer.Configuration.Security;
+
+/// <summary>
+/// Marker requirement with no data; either registered handler can satisfy it.
+/// </summary>
+public class AdmAccessRequirement : IAuthorizationRequirement;

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace DeviceManagerServer.Controllers.Dtos;
+
+/// <summary>
+/// A tag and the devices it is attached to; DeviceIds starts empty.
+/// </summary>
+public class DeviceTagDto
+{
+    public int Id { get; set; }
+
+    public string? Name { get; set; }
+
+    public List<int> DeviceIds { get; set; } = new List<int>();
+}

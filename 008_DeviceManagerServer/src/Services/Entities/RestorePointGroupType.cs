@@ -1,0 +1,7 @@
+namespace DeviceManagerServer.Services.Entities;
+
+public enum RestorePointGroupType
+{
+    Manual, 
+    Automatic
+}

@@ -1,0 +1,6 @@
+namespace DeviceManagerServer.Services.Logs;
+
+public interface IScopedLogCleanupJob
+{
+    Task CleanupLogDatabaseAsync(int defaultDaysToKeep);
+}

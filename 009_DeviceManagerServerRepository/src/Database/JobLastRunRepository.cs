@@ -1,0 +1,58 @@
+using DeviceManagerServer.Models.Context;
+using DeviceManagerServer.Models.Entities;
+using Microsoft.EntityFrameworkCore;
+
+namespace DeviceManagerServer.Repository.Database;
+
+public class JobLastRunRepository(AdmDbContext dbContext) : IJobLastRunRepository
+{
+    public async Task<IEnumerable<JobLastRun>> GetAsync()
+    {
+        return await dbContext.JobLastRuns.ToListAsync();
+    }
+
+    public async Task<JobLastRun?> FindAsync(string key)
+    {
+        return await dbContext.JobLastRuns.FirstOrDefaultAsync(x => x.Key == key);
+    }
+
+    /// <summary>
+    /// Returns null when the key already exists or when the save does not affect exactly one row.
+    /// </summary>
+    public async Task<JobLastRun?> AddAsync(JobLastRun item)
+    {
+        if (await ExistsAsync(item.Key))
+        {
+            return null;
+        }
+
+        dbContext.JobLastRuns.Add(item);
+        int x = await dbContext.SaveChangesAsync();
+        return x == 1 ? item : null;
+    }
+
+    public async Task<bool> UpdateAsync(JobLastRun item)
+    {
+        if (!await ExistsAsync(item.Key))
+        {
+            return false;
+        }
+
+        // Update marks the whole entity modified, so every column is overwritten from item.
+        dbContext.JobLastRuns.Update(item);
+        int x = await dbContext.SaveChangesAsync();
+        return x == 1;
+    }
+
+    public async Task<bool> DeleteAsync(string key)
+    {
+        // Deletes directly in the database; returns false when no row matched the key.
+        int x = await dbContext.JobLastRuns.Where(item => item.Key == key).ExecuteDeleteAsync();
+        return x > 0;
+    }
+
+    private async Task<bool> ExistsAsync(string key)
+    {
+        return await dbContext.JobLastRuns.FirstOrDefaultAsync(k => k.Key == key) is not null;
+    }
+}

@@ -1,0 +1,13 @@
+namespace Admin.Components.StatusReceiving
+{
+    /// <summary>
+    /// The upgrade states the admin tool shows. The server's BackupDatabase mode maps to BackingUp.
+    /// </summary>
+    public enum UpgradeMode
+    {
+        BackingUp,
+        Upgrading,
+        Done,
+        DatabaseInitializationFailed
+    }
+}

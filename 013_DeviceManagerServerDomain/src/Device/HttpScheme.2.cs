@@ -1,0 +1,9 @@
+namespace DeviceManagerServer.Domain.Device;
+/// <summary>
+/// Scheme used to reach a device over HTTP.
+/// </summary>
+public enum HttpScheme
+{
+    Http,
+    Https
+}

@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace DeviceManagerServer.Sqlite.Migrations
+{
+    public partial class Initial : Migration
+    {
+    }
+}

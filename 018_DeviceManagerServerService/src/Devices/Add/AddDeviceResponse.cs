@@ -1,0 +1,3 @@
+namespace DeviceManagerServer.Service.Devices.Add;
+
+public record AddDeviceResponse(int DeviceId, string Macaddress);

@@ -1,0 +1,12 @@
+using DeviceManagerServer.Domain.Job;
+using System;
+
+namespace DeviceManagerServer.Service.Job;
+
+/// <summary>
+/// Thrown when a result is read from a job that recorded an error.
+/// </summary>
+public class JobFaultException : Exception
+{
+    public JobError JobError { get; }
+}
