@@ -1,0 +1,16 @@
+// Stand-in for the maker's Axis.Core library: Parameter, written from its callers.
+using System;
+
+namespace Axis.Core.Contracts
+{
+    public static class Parameter
+    {
+        public static void RequiresNotNullOrWhiteSpace(string value, string parameterName = null)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                throw new ArgumentException("Value cannot be null or white space.", parameterName);
+            }
+        }
+    }
+}
