@@ -30,13 +30,27 @@ namespace Axis.DependencyInjection
 
         public IResolver Build()
         {
-            Assembly[] assemblies = assemblyNames.Select(Assembly.Load).ToArray();
+            Assembly[] assemblies = assemblyNames.Select(TryLoad).Where(a => a != null).ToArray();
             builder.RegisterAssemblyTypes(assemblies)
-                .Where(t => !t.IsDefined(typeof(CompilerGeneratedAttribute), false) && !IsExcluded(t))
+                .Where(t => !t.IsDefined(typeof(CompilerGeneratedAttribute), false) && !IsExcluded(t) && !IsSingleInstance(t))
                 .AsSelf()
                 .AsImplementedInterfaces();
+            builder.RegisterAssemblyTypes(assemblies)
+                .Where(t => !t.IsDefined(typeof(CompilerGeneratedAttribute), false) && !IsExcluded(t) && IsSingleInstance(t))
+                .AsSelf()
+                .AsImplementedInterfaces()
+                .SingleInstance();
             return new Resolver(builder.Build());
         }
+
+        /// <summary>A named assembly that is not present is skipped.</summary>
+        private static Assembly TryLoad(string name)
+        {
+            try { return Assembly.Load(name); }
+            catch (System.IO.FileNotFoundException) { return null; }
+        }
+
+        private static bool IsSingleInstance(Type type) => type.IsDefined(typeof(Axis.Core.DependencyInjection.SingleInstanceAttribute), false);
 
         private bool IsExcluded(Type type)
         {
