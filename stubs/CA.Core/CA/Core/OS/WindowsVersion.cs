@@ -1,0 +1,20 @@
+// Stand-in for the maker's CA.Core library: WindowsVersion, written from its callers, read from Environment.OSVersion.
+using System;
+
+namespace CA.Core.OS
+{
+    public static class WindowsVersion
+    {
+        public static bool IsXP => Is(5, 1);
+
+        public static bool IsServer2003 => Is(5, 2);
+
+        public static bool IsVista => Is(6, 0);
+
+        private static bool Is(int major, int minor)
+        {
+            var os = Environment.OSVersion;
+            return os.Platform == PlatformID.Win32NT && os.Version.Major == major && os.Version.Minor == minor;
+        }
+    }
+}
