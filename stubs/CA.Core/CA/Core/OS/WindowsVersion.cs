@@ -11,6 +11,9 @@ namespace CA.Core.OS
 
         public static bool IsVista => Is(6, 0);
 
+        /// <summary>Windows Vista and later have User Account Control.</summary>
+        public static bool IsUacOS => Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6;
+
         private static bool Is(int major, int minor)
         {
             var os = Environment.OSVersion;
