@@ -75,22 +75,22 @@ namespace DatabaseMaintainerConsole
         case MaintenanceResult.DatabaseNotFound:
           Log.Info("Database was not found.");
           return SuccessResult;
-        case MaintenanceResult.DatabaseAccessFailure:
+        case MaintenanceResult.DatabaseAccessFailed:
           Log.Info("Database access failed.");
           return FailedResult;
-        case MaintenanceResult.SetDatabaseAccessModeStepFailed:
+        case MaintenanceResult.SetDatabaseAccessModeFailed:
           Log.Error("Database maintenance step SetDatabaseAccessMode failed.");
           return FailedResult;
-        case MaintenanceResult.ValidationStepFailed:
+        case MaintenanceResult.ValidationFailed:
           Log.Error("Database maintenance step Validation failed.");
           return FailedResult;
-        case MaintenanceResult.CompressionStepFailed:
+        case MaintenanceResult.CompressionFailed:
           Log.Error("Database maintenance step Compression failed.");
           return FailedResult;
-        case MaintenanceResult.RebuildStepFailed:
+        case MaintenanceResult.RebuildFailed:
           Log.Error("Database maintenance step Rebuild failed.");
           return FailedResult;
-        case MaintenanceResult.BackupFolderCreationFailure:
+        case MaintenanceResult.BackupFolderCreationFailed:
           Log.Error("Database maintenance step BackupFolderCreation failed.");
           return FailedResult;
         case MaintenanceResult.Success:
@@ -127,7 +127,7 @@ namespace DatabaseMaintainerConsole
       catch (DatabaseConnectException dataAccessFailureException)
       {
         Log.Error("Could not connect to database {0}", dataAccessFailureException);
-        return MaintenanceResult.DatabaseAccessFailure;
+        return MaintenanceResult.DatabaseAccessFailed;
       }
     }
   }

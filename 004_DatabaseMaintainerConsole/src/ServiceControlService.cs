@@ -79,7 +79,7 @@ namespace DatabaseMaintainerConsole
         return false;
       }
 
-      return await TaskEx.Run(() =>
+      return await Task.Run(() =>
       {
         Log.Info("Starting the service.");
         // Start is called without checking the current status first.

@@ -82,7 +82,7 @@ namespace DatabaseMaintenance.Private
         private static void SetDatabaseAccessMode(string connectionString, bool accessModeReadOnly, IPartialResult<MaintenanceProgress> partialResult)
         {
             Log.Info("Setting Database mode to " + accessModeReadOnly);
-            MaintenanceProgressStep progressStep = accessModeReadOnly ? MaintenanceProgressStep.Locking : MaintenanceProgressStep.Unlocking;
+            MaintenanceProgressStep progressStep = accessModeReadOnly ? MaintenanceProgressStep.SettingReadOnly : MaintenanceProgressStep.SettingReadWrite;
             partialResult.Report(progressStep, ToFileName(connectionString));
 
             var fbConfiguration = new FbConfiguration(connectionString);
@@ -225,7 +225,7 @@ namespace DatabaseMaintenance.Private
             partialResult.Report(MaintenanceProgressStep.RemovingCompressedFile, Path.GetFileName(compressedDatabaseFilePath));
             // Retries up to 10 times one second apart; failing to delete throws an assertion
             // failure, not a CompressionException, so no restore from backup happens.
-            var deleted = await fileUtils.TryDeleteFileAsync(compressedDatabaseFilePath, maxRetries: 10, interval: TimeSpan.FromMilliseconds(1000));
+            var deleted = await fileUtils.TryDeleteFileAsync(compressedDatabaseFilePath, attempts: 10, delay: TimeSpan.FromMilliseconds(1000));
             Log.Info($"End {deleted}");
 
             if (!deleted)
@@ -267,7 +267,7 @@ namespace DatabaseMaintenance.Private
             // never removed without a copy available.
             if (File.Exists(databaseFilePath) && File.Exists(backupFilePath))
             {
-                var deleted = await fileUtils.TryDeleteFileAsync(databaseFilePath, maxRetries: 300, interval: oneSeconds);
+                var deleted = await fileUtils.TryDeleteFileAsync(databaseFilePath, attempts: 300, delay: oneSeconds);
 
                 if (!deleted)
                 {
@@ -277,7 +277,7 @@ namespace DatabaseMaintenance.Private
 
             // Tries for up to 300 seconds; a failure here throws before the backup copy, leaving
             // the database possibly deleted.
-            var deletedCompressedFile = await fileUtils.TryDeleteFileAsync(compressedFilePath, maxRetries: 300, interval: oneSeconds);
+            var deletedCompressedFile = await fileUtils.TryDeleteFileAsync(compressedFilePath, attempts: 300, delay: oneSeconds);
 
             if (!deletedCompressedFile)
             {

@@ -119,17 +119,17 @@ namespace DatabaseMaintenance.Private
 
         private static async Task ExecuteNonQueryAsync(FbCommand command)
         {
-            await Task<int>.Factory.FromAsync(command.BeginExecuteNonQuery, command.EndExecuteNonQuery, command);
+            await command.ExecuteNonQueryAsync();
         }
 
         private static async Task<FbDataReader> ExecuteReaderAsync(FbCommand command)
         {
-            return await Task<FbDataReader>.Factory.FromAsync(command.BeginExecuteReader, command.EndExecuteReader, command);
+            return await command.ExecuteReaderAsync();
         }
 
         private static async Task<T> ExecuteScalarAsync<T>(FbCommand command)
         {
-            return (T)await Task.Factory.FromAsync<object>(command.BeginExecuteScalar, command.EndExecuteScalar, command);
+            return (T)await command.ExecuteScalarAsync();
         }
 
         private static string ToStatement(FormattableString[] formattables)

@@ -75,7 +75,7 @@ namespace DatabaseMaintenance.Private
 					Log.Info("Connection opened");
 
 					var info = new FbDatabaseInfo(connection);
-					return new Version(info.OdsVersion, info.OdsMinorVersion);
+					return new Version(info.GetOdsVersion(), info.GetOdsMinorVersion());
 				}
 				catch (FbException ex)
 				{
@@ -182,7 +182,7 @@ namespace DatabaseMaintenance.Private
 
 			await databaseService.ExecuteNonQueryAsync(
 				connectionString: sourceConnectionString,
-				"UPDATE APPSETTINGS SET DBVALUE = '' WHERE DBKEY = 'ServerGUID'");
+				$"UPDATE APPSETTINGS SET DBVALUE = '' WHERE DBKEY = 'ServerGUID'");
 		}
 
 		/// <summary>
@@ -299,7 +299,7 @@ namespace DatabaseMaintenance.Private
 				// Reading the active transactions can throw a general exception when the
 				// transaction limit is exceeded. A text marker is logged instead so the rest of
 				// the statistics still appear.
-				transactionCount = fbdbInfo.ActiveTransactions.ToString(CultureInfo.InvariantCulture);
+				transactionCount = fbdbInfo.GetActiveTransactionsCount().ToString(CultureInfo.InvariantCulture);
 			}
 			catch (Exception generalException) when (generalException.IsNotFatal())
 			{
@@ -307,18 +307,18 @@ namespace DatabaseMaintenance.Private
 			}
 
 			Log.Info("Database content");
-			Log.Info("  ODS version: {0}.{1}", fbdbInfo.OdsVersion, fbdbInfo.OdsMinorVersion);
-			Log.Info("  Firebird Server version: {0}", fbdbInfo.ServerVersion);
-			Log.Info("  Sweep interval: {0}", fbdbInfo.SweepInterval);
-			Log.Info("  Page size: {0}", fbdbInfo.PageSize);
-			Log.Info("  Number of pages: {0}", fbdbInfo.DatabaseSizeInPages);
+			Log.Info("  ODS version: {0}.{1}", fbdbInfo.GetOdsVersion(), fbdbInfo.GetOdsMinorVersion());
+			Log.Info("  Firebird Server version: {0}", fbdbInfo.GetServerVersion());
+			Log.Info("  Sweep interval: {0}", fbdbInfo.GetSweepInterval());
+			Log.Info("  Page size: {0}", fbdbInfo.GetPageSize());
+			Log.Info("  Number of pages: {0}", fbdbInfo.GetDatabaseSizeInPages());
 			Log.Info("  Number of active transactions: {0}", transactionCount);
-			Log.Info("  Number of the next transaction: {0}", fbdbInfo.NextTransaction);
-			Log.Info("  Purge count: {0}", fbdbInfo.PurgeCount);
-			Log.Info("  Number of page reads: {0}", fbdbInfo.Reads);
-			Log.Info("  Number of page writes: {0}", fbdbInfo.Writes);
-			Log.Info("  Backout count: {0}", fbdbInfo.BackoutCount);
-			Log.Info("  Expunge count: {0}", fbdbInfo.ExpungeCount);
+			Log.Info("  Number of the next transaction: {0}", fbdbInfo.GetNextTransaction());
+			Log.Info("  Purge count: {0}", fbdbInfo.GetPurgeCount());
+			Log.Info("  Number of page reads: {0}", fbdbInfo.GetReads());
+			Log.Info("  Number of page writes: {0}", fbdbInfo.GetWrites());
+			Log.Info("  Backout count: {0}", fbdbInfo.GetBackoutCount());
+			Log.Info("  Expunge count: {0}", fbdbInfo.GetExpungeCount());
 		}
 
 		private static Caller GetCallerNameAndId(MaintenanceCaller callerOrigin)

@@ -25,6 +25,6 @@ namespace DatabaseMaintainerConsole.Private
     /// <summary>
     /// Shares its caller value with AxisDeviceManager.
     /// </summary>
-    public override MaintenanceCaller MaintenanceCaller => MaintenanceCaller.AxisDeviceManager;
+    public override MaintenanceCaller MaintenanceCaller => MaintenanceCaller.AdmSetup;
   }
 }

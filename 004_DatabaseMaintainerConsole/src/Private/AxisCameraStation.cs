@@ -26,6 +26,6 @@ namespace DatabaseMaintainerConsole.Private
 
     public override string DataDirectory => Path.Combine(AxisApplicationDataDirectory, "AXIS Camera Station");
 
-    public override MaintenanceCaller MaintenanceCaller => MaintenanceCaller.AxisCameraStation;
+    public override MaintenanceCaller MaintenanceCaller => MaintenanceCaller.StandaloneDatabaseMaintainer;
   }
 }

@@ -27,6 +27,6 @@ namespace DatabaseMaintainerConsole.Private
 
     public override string DataDirectory => Path.Combine(AxisApplicationDataDirectory, "AXIS Device Manager");
 
-    public override MaintenanceCaller MaintenanceCaller => MaintenanceCaller.AxisDeviceManager;
+    public override MaintenanceCaller MaintenanceCaller => MaintenanceCaller.AdmSetup;
   }
 }
