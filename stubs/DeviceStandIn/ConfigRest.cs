@@ -1,0 +1,203 @@
+// Stand-in for a network camera: /config/discover, /vapix/call and the /config/rest certificate and 802.1X calls.
+using System.Net;
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Http.Features;
+
+namespace DeviceStandIn;
+
+public static class ConfigRest
+{
+    private const string CertRoot = "/config/rest/cert/v1";
+    public const string EapTlsPath = "/config/rest/network-settings/v2/wired/auth/configs/eapTls";
+
+    public static Task DiscoverAsync(HttpContext ctx, DeviceState s)
+    {
+        var apis = new JsonObject();
+        foreach (var api in ApiCatalog.ConfigApis.Where(a => s.Firmware.AtLeast(a.MinimumFirmware)))
+        {
+            apis[api.Key] = new JsonObject
+            {
+                [api.VersionKey] = new JsonObject
+                {
+                    ["state"] = "released",
+                    ["version"] = api.Version,
+                    ["rest_api"] = $"/config/rest/{api.Key}/{api.VersionKey}",
+                    ["model"] = $"/config/discover/{api.Key}/{api.VersionKey}/model",
+                },
+            };
+        }
+        return apis.Count == 0 ? Http.NotFound(ctx) : Http.Json(ctx, new JsonObject { ["apis"] = apis });
+    }
+
+    public static async Task CallServiceAsync(HttpContext ctx, DeviceState s)
+    {
+        // Only a device with SIP has the call service.
+        if (!s.Options.Sip) { await Http.NotFound(ctx); return; }
+        var req = await Http.JsonAsync(ctx);
+        if (req is not JsonObject o || !o.ContainsKey("axcall:GetServiceCapabilities"))
+        {
+            await Http.Json(ctx, new JsonObject { ["error"] = new JsonObject { ["code"] = 400, ["message"] = "Unknown request" } }, 400);
+            return;
+        }
+        await Http.Json(ctx, new JsonObject
+        {
+            ["Capabilities"] = new JsonObject
+            {
+                ["SIP"] = true, ["DTMF"] = true, ["AudioCodec"] = true, ["MediaEncryption"] = true,
+                ["Certificate"] = ApiCatalog.HasConfig(s, "cert"), ["Attribute"] = true,
+            },
+        });
+    }
+
+    private static (int, JsonNode) Success(HttpContext ctx, JsonNode? data = null) =>
+        (200, new JsonObject { ["status"] = "success", ["data"] = data });
+
+    private static (int, JsonNode) Error(HttpContext ctx, int status, string message) =>
+        (status, new JsonObject { ["status"] = "error", ["error"] = new JsonObject { ["code"] = status, ["message"] = message } });
+
+    public static async Task CertAsync(HttpContext ctx, DeviceState s)
+    {
+        if (!ApiCatalog.HasConfig(s, "cert")) { await Http.NotFound(ctx); return; }
+        // The alias is taken from the raw target, since the client form-encodes it ('+' for a space).
+        var raw = ctx.Features.Get<IHttpRequestFeature>()!.RawTarget.Split('?')[0];
+        var rest = raw.Length > CertRoot.Length ? raw[(CertRoot.Length + 1)..] : "";
+        var parts = rest.Split('/').Select(WebUtility.UrlDecode).ToArray();
+        var method = ctx.Request.Method;
+        var data = (await Http.JsonAsync(ctx))?["data"];
+        int status;
+        JsonNode body;
+        lock (s.Lock) (status, body) = Cert(ctx, s, parts, method, data, raw);
+        await Http.Json(ctx, body, status);
+    }
+
+    private static (int, JsonNode) Cert(HttpContext ctx, DeviceState s, string?[] parts, string method, JsonNode? data, string raw)
+    {
+        {
+            switch (parts)
+            {
+                case ["create_certificate"] when method == "POST":
+                {
+                    var alias = data.Str("alias");
+                    if (string.IsNullOrEmpty(alias)) return Error(ctx, 400, "alias is required");
+                    if (s.Certificates.ContainsKey(alias)) return Error(ctx, 409, $"certificate {alias} exists");
+                    long? from = data?["valid_from"]?.GetValue<long>(), to = data?["valid_to"]?.GetValue<long>();
+                    var notBefore = from is { } f ? DateTimeOffset.FromUnixTimeSeconds(f) : DateTimeOffset.UtcNow;
+                    var notAfter = to is { } t ? DateTimeOffset.FromUnixTimeSeconds(t) : notBefore.AddYears(1);
+                    if (notAfter <= notBefore) return Error(ctx, 400, "valid_to must be after valid_from");
+                    var (cert, key) = Certificates.CreateSelfSigned(data.Str("subject") ?? alias, notBefore, notAfter);
+                    s.Certificates[alias] = new StoredCertificate { Alias = alias, Certificate = cert, Key = key, Source = "create_certificate" };
+                    Console.WriteLine($"[{s.Options.Name}] certificate {alias} created ({cert.Subject})");
+                    return Success(ctx, Describe(s.Certificates[alias]));
+                }
+                case [var alias, "get_csr"] when method == "POST":
+                {
+                    if (!s.Certificates.TryGetValue(alias!, out var stored)) return Error(ctx, 404, $"no certificate {alias}");
+                    if (stored.Key == null) return Error(ctx, 400, $"certificate {alias} has no private key on the device");
+                    var subject = data.Str("subject") ?? stored.Certificate?.Subject ?? alias!;
+                    return Success(ctx, Certificates.CsrPem(stored.Key, subject));
+                }
+                case [var alias] when method == "PATCH" && alias!.Length > 0:
+                {
+                    if (!s.Certificates.TryGetValue(alias, out var stored)) return Error(ctx, 404, $"no certificate {alias}");
+                    var cert = Certificates.Load(data.Str("certificate"));
+                    if (cert == null) return Error(ctx, 400, "certificate is not a certificate");
+                    if (stored.Key != null && !Certificates.Matches(cert, stored.Key)) return Error(ctx, 400, "certificate does not match the key of " + alias);
+                    stored.Certificate = cert;
+                    stored.Source = "uploaded";
+                    Console.WriteLine($"[{s.Options.Name}] certificate {alias} replaced ({cert.Subject})");
+                    return Success(ctx, Describe(stored));
+                }
+                case ["certificates"] when method == "POST":
+                    return AddWithKey(ctx, s, data.Str("alias"), data.Str("certificate"), data.Str("private_key"));
+                case ["certificates"] when method == "GET":
+                    return Success(ctx, new JsonArray(s.Certificates.Values.Select(c => (JsonNode)Describe(c)).ToArray()));
+                case ["ca_certificates"] when method == "POST":
+                {
+                    var alias = data.Str("alias");
+                    var cert = Certificates.Load(data.Str("certificate"));
+                    if (string.IsNullOrEmpty(alias)) return Error(ctx, 400, "alias is required");
+                    if (cert == null) return Error(ctx, 400, "certificate is not a certificate");
+                    if (s.CaCertificates.ContainsKey(alias)) return Error(ctx, 409, $"CA certificate {alias} exists");
+                    s.CaCertificates[alias] = cert.ExportCertificatePem();
+                    Console.WriteLine($"[{s.Options.Name}] CA certificate {alias} added ({cert.Subject})");
+                    return Success(ctx, new JsonObject { ["alias"] = alias, ["certificate"] = s.CaCertificates[alias] });
+                }
+                case ["ca_certificates"] when method == "GET":
+                    return Success(ctx, new JsonArray(s.CaCertificates.Select(c => (JsonNode)new JsonObject
+                        { ["alias"] = c.Key, ["certificate"] = c.Value }).ToArray()));
+                default:
+                    return Error(ctx, 404, $"{method} {raw} is not on this device");
+            }
+        }
+    }
+
+    /// <summary>Shared by the REST upload and the SOAP LoadCertificateWithPrivateKey.</summary>
+    public static string? AddCertificateWithKey(DeviceState s, string? alias, string? certificate, string? privateKey)
+    {
+        if (string.IsNullOrEmpty(alias)) return "alias is required";
+        var cert = Certificates.Load(certificate);
+        if (cert == null) return "certificate is not a certificate";
+        var key = Certificates.LoadKey(privateKey);
+        if (key == null) return "private key is not an RSA key";
+        if (!Certificates.Matches(cert, key)) return "certificate and private key do not match";
+        if (s.Certificates.ContainsKey(alias)) return $"certificate {alias} exists";
+        s.Certificates[alias] = new StoredCertificate { Alias = alias, Certificate = cert, Key = key, Source = "uploaded with key" };
+        Console.WriteLine($"[{s.Options.Name}] certificate {alias} uploaded with its key ({cert.Subject})");
+        return null;
+    }
+
+    private static (int, JsonNode) AddWithKey(HttpContext ctx, DeviceState s, string? alias, string? certificate, string? privateKey)
+    {
+        var error = AddCertificateWithKey(s, alias, certificate, privateKey);
+        return error == null ? Success(ctx, Describe(s.Certificates[alias!])) : Error(ctx, error.EndsWith("exists") ? 409 : 400, error);
+    }
+
+    public static JsonObject Describe(StoredCertificate c) => new()
+    {
+        ["alias"] = c.Alias,
+        ["subject"] = c.Certificate?.Subject,
+        ["issuer"] = c.Certificate?.Issuer,
+        ["valid_from"] = c.Certificate is { } a ? new DateTimeOffset(a.NotBefore.ToUniversalTime()).ToUnixTimeSeconds() : null,
+        ["valid_to"] = c.Certificate is { } b ? new DateTimeOffset(b.NotAfter.ToUniversalTime()).ToUnixTimeSeconds() : null,
+        ["has_private_key"] = c.Key != null,
+        ["source"] = c.Source,
+        ["certificate"] = c.Certificate?.ExportCertificatePem(),
+    };
+
+    public static async Task EapTlsAsync(HttpContext ctx, DeviceState s)
+    {
+        if (!ApiCatalog.HasConfig(s, "network-settings")) { await Http.NotFound(ctx); return; }
+        var method = ctx.Request.Method;
+        var data = method == "PATCH" ? (await Http.JsonAsync(ctx))?["data"] : null;
+        int status;
+        JsonNode body;
+        lock (s.Lock) (status, body) = EapTlsCall(ctx, s, method, data);
+        await Http.Json(ctx, body, status);
+    }
+
+    private static (int, JsonNode) EapTlsCall(HttpContext ctx, DeviceState s, string method, JsonNode? data)
+    {
+        if (method == "PATCH")
+        {
+            if (data?["trusted_ca_aliases"] is not JsonArray aliases) return Error(ctx, 400, "trusted_ca_aliases is required");
+            var names = aliases.Select(a => a?.GetValue<string>() ?? "").ToList();
+            var missing = names.Where(n => !s.CaCertificates.ContainsKey(n)).ToList();
+            if (missing.Count > 0) return Error(ctx, 400, "unknown CA certificate: " + string.Join(", ", missing));
+            s.EapTlsTrustedCaAliases.Clear();
+            s.EapTlsTrustedCaAliases.AddRange(names);
+            Console.WriteLine($"[{s.Options.Name}] 802.1X trusted CAs: {string.Join(", ", names)}");
+        }
+        else if (method != "GET") return Error(ctx, 405, "method not allowed");
+        return Success(ctx, EapTls(s));
+    }
+
+    public static JsonObject EapTls(DeviceState s) => new()
+    {
+        ["trusted_ca_aliases"] = new JsonArray(s.EapTlsTrustedCaAliases.Select(a => (JsonNode)JsonValue.Create(a)!).ToArray()),
+        ["identity"] = s.Dot1X?.Identity,
+        ["client_certificate_alias"] = s.Dot1X?.ClientCertificateId,
+        ["eap_method"] = s.Dot1X?.EapMethod,
+        ["token"] = s.Dot1X?.Token,
+    };
+}
