@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Axis.Core.Contracts;
-using Axis.Core.Contracts.Private;
 using Axis.Core.Logging;
 using Axis.MediaStreaming;
 using CA.Core.Extensions.System;

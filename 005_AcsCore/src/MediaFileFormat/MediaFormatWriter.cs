@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Axis.Core.Contracts;
-using Axis.Core.Contracts.Private;
 using Axis.MediaStreaming;
 
 namespace AcsCore.MediaFileFormat

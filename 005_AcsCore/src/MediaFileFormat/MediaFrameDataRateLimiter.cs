@@ -1,6 +1,5 @@
 using System;
 using Axis.Core.Contracts;
-using Axis.Core.Contracts.Private;
 using Axis.Core.Logging;
 using Axis.MediaStreaming;
 using CA.Core.Text;

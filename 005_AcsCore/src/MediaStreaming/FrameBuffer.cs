@@ -170,8 +170,7 @@ namespace AcsCore.MediaStreaming
         uint GetNumberOfFramesToPosition(uint position)
         {
             Parameter.Requires(positionOfFirstMediaFrame <= position,
-                 Txt.I($"positionOfFirstMediaFrame: {positionOfFirstMediaFrame}, " +
-                       $"position: {position}"));
+                 Txt.I($"positionOfFirstMediaFrame: {positionOfFirstMediaFrame}, position: {position}"));
 
             return position - positionOfFirstMediaFrame;
         }

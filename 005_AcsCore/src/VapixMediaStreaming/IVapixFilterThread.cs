@@ -1,6 +1,7 @@
 using System;
 using Axis.MediaStreaming;
 using Axis.MediaStreaming.RtspClient;
+using HttpConnection = Axis.MediaStreaming.RtspClient.HttpConnection;
 
 namespace AcsCore.VapixMediaStreaming
 {

@@ -5,7 +5,6 @@ namespace AcsCore.VapixMediaStreaming
 
     using Axis.Core.Contracts;
     using Axis.MediaStreaming;
-    using Axis.MediaStreaming.Format;
 
     /// <summary>
     /// Configuration of how to read a live media stream from a VAPIX camera.

@@ -8,7 +8,6 @@ namespace AcsCore.VapixMediaStreaming
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
     using Axis.MediaStreaming;
-    using Axis.MediaStreaming.Exceptions;
 
     /// <summary>
     /// Builds VAPIX MJPEG URLs.

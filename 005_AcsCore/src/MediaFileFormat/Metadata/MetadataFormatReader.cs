@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Axis.Core.Contracts;
-using Axis.Core.Contracts.Private;
 using Axis.Core.Logging;
 using Axis.MediaStreaming;
 using CA.Core.Extensions.System;

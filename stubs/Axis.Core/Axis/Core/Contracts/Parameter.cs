@@ -5,6 +5,22 @@ namespace Axis.Core.Contracts
 {
     public static class Parameter
     {
+        public static void RequiresNotNull(object value, string parameterName = null)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException(parameterName);
+            }
+        }
+
+        public static void Requires(bool condition, string message = null)
+        {
+            if (!condition)
+            {
+                throw new ArgumentException(message ?? "Parameter requirement not met.");
+            }
+        }
+
         public static void RequiresNotNullOrWhiteSpace(string value, string parameterName = null)
         {
             if (string.IsNullOrWhiteSpace(value))

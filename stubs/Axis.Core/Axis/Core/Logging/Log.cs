@@ -7,7 +7,10 @@ namespace Axis.Core.Logging
 {
     public static class Log
     {
-        private static readonly ILog Logger = LogManager.GetLogger("Axis");
+        private static readonly log4net.ILog Logger = LogManager.GetLogger("Axis");
+
+        /// <summary>A logger for the calling class.</summary>
+        public static Axis.Core.Logging.ILog Create() => new Log4NetLog(LogManager.GetLogger(new System.Diagnostics.StackFrame(1).GetMethod()?.DeclaringType ?? typeof(Log)));
 
         public static void Debug(string message) => Logger.Debug(message);
         public static void Debug(string format, params object[] args) => Logger.Debug(Format(format, args));

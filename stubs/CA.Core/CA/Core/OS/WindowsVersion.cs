@@ -5,6 +5,8 @@ namespace CA.Core.OS
 {
     public static class WindowsVersion
     {
+        public static readonly Version WindowsVistaVersion = new Version(6, 0);
+
         public static bool IsXP => Is(5, 1);
 
         public static bool IsServer2003 => Is(5, 2);

@@ -1,0 +1,32 @@
+// Stand-in for the maker's Axis.MediaStreaming library: HttpRtspClientConfiguration, written from AcsCore's callers.
+using Axis.MediaStreaming.RtspClient.HttpConnection;
+
+namespace Axis.MediaStreaming.RtspClient
+{
+    public class HttpRtspClientConfiguration
+    {
+        public HttpRtspClientConfiguration(
+            RtspClientSessionParameters sessionParameters,
+            HttpConnectionConfiguration connectionConfiguration,
+            ClockDriftSettings clockDriftSettings,
+            int maxRtpSequenceNumberGap,
+            StreamParameterReceivedAction streamParameterReceived = null)
+        {
+            SessionParameters = sessionParameters;
+            ConnectionConfiguration = connectionConfiguration;
+            ClockDriftSettings = clockDriftSettings;
+            MaxRtpSequenceNumberGap = maxRtpSequenceNumberGap;
+            StreamParameterReceived = streamParameterReceived;
+        }
+
+        public RtspClientSessionParameters SessionParameters { get; }
+
+        public HttpConnectionConfiguration ConnectionConfiguration { get; }
+
+        public ClockDriftSettings ClockDriftSettings { get; }
+
+        public int MaxRtpSequenceNumberGap { get; }
+
+        public StreamParameterReceivedAction StreamParameterReceived { get; }
+    }
+}
