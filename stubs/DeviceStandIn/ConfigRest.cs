@@ -90,14 +90,14 @@ public static class ConfigRest
                     Console.WriteLine($"[{s.Options.Name}] certificate {alias} created ({cert.Subject})");
                     return Success(ctx, Describe(s.Certificates[alias]));
                 }
-                case [var alias, "get_csr"] when method == "POST":
+                case ["certificates", var alias, "get_csr"] when method == "POST":
                 {
                     if (!s.Certificates.TryGetValue(alias!, out var stored)) return Error(ctx, 404, $"no certificate {alias}");
                     if (stored.Key == null) return Error(ctx, 400, $"certificate {alias} has no private key on the device");
                     var subject = data.Str("subject") ?? stored.Certificate?.Subject ?? alias!;
                     return Success(ctx, Certificates.CsrPem(stored.Key, subject));
                 }
-                case [var alias] when method == "PATCH" && alias!.Length > 0:
+                case ["certificates", var alias] when method == "PATCH" && alias!.Length > 0:
                 {
                     if (!s.Certificates.TryGetValue(alias, out var stored)) return Error(ctx, 404, $"no certificate {alias}");
                     var cert = Certificates.Load(data.Str("certificate"));

@@ -45,8 +45,10 @@ public static class Http
     {
         ctx.Response.StatusCode = status;
         ctx.Response.ContentType = "application/json";
-        return ctx.Response.WriteAsync(body.ToJsonString());
+        return ctx.Response.WriteAsync(body.ToJsonString(Options));
     }
+
+    private static readonly JsonSerializerOptions Options = new() { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     public static Task NotFound(HttpContext ctx) => Text(ctx, $"{ctx.Request.Path} is not on this device\n", 404);
 

@@ -298,7 +298,6 @@ public static class VapixCgi
                     ["resetSource"] = s.ResetSource,
                     ["rollbackSource"] = "",
                     ["rollbackReason"] = "",
-                    ["lastUpgradeAt"] = s.BootTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture),
                 }),
                 "reboot" => Reboot(s, req, method),
                 "getConfigurations" => Http.Reply(req, method, new JsonObject
