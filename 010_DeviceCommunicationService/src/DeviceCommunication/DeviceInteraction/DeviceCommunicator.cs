@@ -33,11 +33,11 @@ namespace DeviceCommunication.DeviceInteraction
         private static async Task<DeviceResponse> SendAsync(DeviceConnectInfo deviceConnectInfo, HttpMethod method, string urlPath,
             HttpContent content, CancellationToken ct)
         {
-            var handler = new HttpClientHandler
+            // WebRequestHandler sends through HttpWebRequest, whose digest authentication also works under Mono.
+            var handler = new WebRequestHandler
             {
                 AllowAutoRedirect = false,
-                Credentials = new NetworkCredential(deviceConnectInfo.UserName, deviceConnectInfo.Password),
-                PreAuthenticate = true
+                Credentials = new NetworkCredential(deviceConnectInfo.UserName, deviceConnectInfo.Password)
             };
             using (var client = new HttpClient(handler))
             {
