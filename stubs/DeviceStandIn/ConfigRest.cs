@@ -56,9 +56,16 @@ public static class ConfigRest
     private static (int, JsonNode) Error(HttpContext ctx, int status, string message) =>
         (status, new JsonObject { ["status"] = "error", ["error"] = new JsonObject { ["code"] = status, ["message"] = message } });
 
+    /// <summary>The REST APIs answer JSON even when their firmware does not have them.</summary>
+    private static Task NotOnDevice(HttpContext ctx)
+    {
+        var (status, body) = Error(ctx, 404, $"{ctx.Request.Path} is not on this device (firmware too old)");
+        return Http.Json(ctx, body, status);
+    }
+
     public static async Task CertAsync(HttpContext ctx, DeviceState s)
     {
-        if (!ApiCatalog.HasConfig(s, "cert")) { await Http.NotFound(ctx); return; }
+        if (!ApiCatalog.HasConfig(s, "cert")) { await NotOnDevice(ctx); return; }
         // The alias is taken from the raw target, since the client form-encodes it ('+' for a space).
         var raw = ctx.Features.Get<IHttpRequestFeature>()!.RawTarget.Split('?')[0];
         var rest = raw.Length > CertRoot.Length ? raw[(CertRoot.Length + 1)..] : "";
@@ -167,7 +174,7 @@ public static class ConfigRest
 
     public static async Task EapTlsAsync(HttpContext ctx, DeviceState s)
     {
-        if (!ApiCatalog.HasConfig(s, "network-settings")) { await Http.NotFound(ctx); return; }
+        if (!ApiCatalog.HasConfig(s, "network-settings")) { await NotOnDevice(ctx); return; }
         var method = ctx.Request.Method;
         var data = method == "PATCH" ? (await Http.JsonAsync(ctx))?["data"] : null;
         int status;
