@@ -1,0 +1,35 @@
+using System;
+using Axis.DependencyInjection;
+using DeviceCommunication.Service.ApiDiscovery;
+using DeviceCommunication.Service.Certificate;
+
+namespace DeviceCommunication.Tests
+{
+    /// <summary>010's services as the server's container builds them, and a stand-in device to call.</summary>
+    public sealed class DeviceServices : IDisposable
+    {
+        private readonly IResolver container;
+
+        public DeviceServices()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterAllTypesInAssemblies("DeviceCommunication");
+            container = builder.Build();
+            Discovery = container.Resolve<IApiDiscoveryService>();
+            Certificates = container.Resolve<ICertificateService>();
+            Soap = container.Resolve<ICertificateSoapService>();
+        }
+
+        public StandInDevice StandIn { get; } = new StandInDevice();
+        public IApiDiscoveryService Discovery { get; }
+        public ICertificateService Certificates { get; }
+        public ICertificateSoapService Soap { get; }
+        public DeviceCommunicationExample.ExampleCertificates Ca { get; } = new DeviceCommunicationExample.ExampleCertificates("CN=Tests CA");
+
+        public void Dispose()
+        {
+            container.Dispose();
+            StandIn.Dispose();
+        }
+    }
+}
