@@ -38,6 +38,7 @@ namespace DeviceCommunication.Tests
             process.BeginErrorReadLine();
             if (!started.Wait(TimeSpan.FromSeconds(30)) || !first.Contains("Device stand-in"))
             {
+                Dispose();
                 throw new InvalidOperationException("The stand-in device did not start: " + first);
             }
 
