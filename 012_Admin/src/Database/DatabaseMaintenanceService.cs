@@ -27,7 +27,7 @@ namespace Admin.Database
             // The caller is chosen by product: Companion reports as the CA maintenance caller,
             // every other product as the AQ caller.
             MaintenanceCaller caller = this.productInformation.AxisProduct == AxisProduct.Companion ? 
-                MaintenanceCaller.AdminCaMaintenance : MaintenanceCaller.AdminAqMaintenance;
+                MaintenanceCaller.AcsAdmin : MaintenanceCaller.AdmAdmin;
 
             MaintenanceParameters parameters = new MaintenanceParameters(
                 this.MainDatabasePath, 

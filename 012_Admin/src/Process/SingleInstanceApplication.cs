@@ -64,7 +64,7 @@ namespace Admin.Process
             }
             catch (TargetInvocationException ex)
             {
-                Log.Warn(ex);
+                Axis.Core.Logging.Log.Warn(ex);
                 MessageBox.Show(
                     Resources.SingleInstanceApplication_ErrorMessage,
                     Resources.SingleInstanceApplication_ErrorTitle,

@@ -8,7 +8,7 @@ namespace AcmConfig.RegistryAccess
     /// The server's admin settings under HKLM\SOFTWARE\Axis Communications\AXIS Device Manager Server
     /// (the key 003 reads BackupDir from). An unset value reads as null.
     /// </summary>
-    public class ServerRegistryAccessor : IServerAdminSettings
+    public class ServerRegistryAccessor : IServerAdminSettings, IIncomingPortsSettings
     {
         private const string KeyPath = @"SOFTWARE\Axis Communications\AXIS Device Manager Server";
 
@@ -36,6 +36,9 @@ namespace AcmConfig.RegistryAccess
         public bool? GetUseWebServices() => GetBool("UseWebServices");
         public int? GetWebServicePort() => GetInt("WebServicePort");
         public int? GetNumberOfParallelUpgradeJobs() => GetInt("NumberOfParallelUpgradeJobs");
+
+        /// <summary>The server's main HTTP port (012 reads it): the stored port number base, else the default.</summary>
+        public int MainHttpPort => GetPortNumberBase() ?? SettingsService.Get<IServerDefaultValues>().DefaultRemotingBasePort;
 
         public void SetTelemetry(bool value) => Set("Telemetry", value ? 1 : 0);
         public void SetBackupCount(int value) => Set("BackupCount", value);

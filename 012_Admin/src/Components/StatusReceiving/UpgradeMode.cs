@@ -5,6 +5,7 @@ namespace Admin.Components.StatusReceiving
     /// </summary>
     public enum UpgradeMode
     {
+        None,
         BackingUp,
         Upgrading,
         Done,

@@ -207,7 +207,7 @@ namespace Admin.UI.General
 
         private bool ValidateForHttpProxy()
         {
-            return this.ProxyType == Axis.Net.ProxyType.Http;
+            return this.ProxyType == Axis.Net.ProxyType.ManualProxy;
         }
 
         #endregion

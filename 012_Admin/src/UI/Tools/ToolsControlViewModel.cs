@@ -178,7 +178,7 @@ namespace Admin.UI.Tools
         /// </summary>
         public override void OnLoaded()
         {
-            Axis.Core.Logging.Log.Info("OnLoaded, " + nameof(StartupOptions) + " = {0}", startupService.StartupOptions);
+            Axis.Core.Logging.Log.Info("OnLoaded, " + nameof(StartupConfiguration) + " = {0}", startupService.StartupOptions);
             UpdateServiceStatus();
             UpdateNetworkLoggingState();
 

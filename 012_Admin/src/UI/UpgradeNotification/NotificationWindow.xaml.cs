@@ -1,4 +1,3 @@
-using Axis.UI.Modules.Dpi;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;

@@ -94,9 +94,8 @@ namespace Admin.UI.UpgradeNotification.Private
         internal void SetUpgradeProgress(string upgradingDatabaseName, double progress, int currentDatabaseVersion, int targetDatabaseVersion)
         {
             notificationWindowViewModel.Title = GetProgressDialogTitle(upgradingDatabaseName);
-            // The progress passed in is documented as percent, while the view model expects [0,1];
-            // the value is passed through unchanged.
-            notificationWindowViewModel.Progress = progress;
+            // The progress passed in is percent, while the view model expects [0,1].
+            notificationWindowViewModel.Progress = progress / 100;
             notificationWindowViewModel.ProgressText = string.Format(
                 CultureInfo.CurrentCulture,
                 Admin.Properties.Resources.UpgradeNotification_ProgressTextFormat,

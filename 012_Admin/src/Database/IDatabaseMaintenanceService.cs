@@ -1,0 +1,21 @@
+using System.Threading.Tasks;
+using Axis.Core.Threading;
+using DatabaseMaintenance;
+
+namespace Admin.Database
+{
+    public interface IDatabaseMaintenanceService
+    {
+        Task<MaintenanceInfo> GetMaintenanceInfoAsync();
+
+        Task<MaintenanceResult> MaintainDatabaseAsync(MaintenanceInfo maintenanceInfo, IPartialResult<MaintenanceProgress> maintenanceProgress);
+
+        Task<long> GetDatabaseSizeAsync();
+
+        Task<bool> DatabaseExistsAsync();
+
+        Task<bool> DiskHasEnoughSpaceAsync(long databaseSize);
+
+        long GetMinimumFreeSpace(long databaseSize);
+    }
+}

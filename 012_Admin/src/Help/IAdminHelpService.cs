@@ -1,0 +1,7 @@
+namespace Admin.Help
+{
+    public interface IAdminHelpService
+    {
+        void RegisterHelpCommandHandler();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Admin.Process
+{
+    public interface IApplicationWindowBehaviour
+    {
+        void AllowSetForegroundWindow();
+    }
+}

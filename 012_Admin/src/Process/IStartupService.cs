@@ -1,0 +1,11 @@
+namespace Admin.Process
+{
+    public interface IStartupService
+    {
+        StartupConfiguration StartupOptions { get; }
+
+        void AddStartupOptions(StartupConfiguration startupConfiguration);
+
+        bool RestartAsAdministrator(StartupOption startCommand);
+    }
+}

@@ -1,0 +1,8 @@
+using Axis.UI.Mvvm;
+
+namespace Admin.UI.Status
+{
+    public interface IStatusControlViewModel : IViewModelBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Admin.UI.Tools
+{
+    public interface IToolsProvider
+    {
+        string SystemReportToolName { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Admin.UI.UpgradeNotification
+{
+    public interface IUpgradeNotificationService
+    {
+        void Start();
+
+        void Stop();
+    }
+}
