@@ -135,7 +135,7 @@ namespace AcmAdminConsole
         static void RegisterSettings()
         {
             SettingsService.Init();
-            var productInformation = new AcmProductInformation(AxisProductType.AcmProductType);
+            var productInformation = new AcmProductInformation(AxisProductType.Acm);
             var locations = new AcmLocations(productInformation);
             
             SettingsService.Register<IProductInformation>(productInformation);
