@@ -183,6 +183,7 @@ namespace AcsCore.MediaStreaming
                 case MajorFormat.Metadata:
                 case MajorFormat.Audio:
                 case MajorFormat.Text:
+                case MajorFormat.EndOfStream:
                     return true;
                 default:
                     return false;

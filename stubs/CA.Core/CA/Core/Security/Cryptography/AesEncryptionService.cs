@@ -28,9 +28,9 @@ namespace CA.Core.Security.Cryptography
 
         public byte[] Decrypt(byte[] data, EncryptionKey key)
         {
-            if (data == null || data.Length < IvLength)
+            if (data == null || data.Length < 2 * IvLength || data.Length % IvLength != 0)
             {
-                throw new CryptographicException("Encrypted data is too short.");
+                throw new CryptographicException("Encrypted data has an invalid length.");
             }
 
             using (var aes = Aes.Create())
