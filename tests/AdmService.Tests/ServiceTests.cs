@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.ServiceProcess;
+using AcmConfig.ApplicationSettings;
+using AcmService;
+using CA.Core;
+using CA.Core.ApplicationSettings;
+using Server.Common;
+using Xunit;
+
+namespace AdmService.Tests
+{
+    /// <summary>001's service wrapped around a controller that records what the service asks of it.</summary>
+    public class ServiceTests
+    {
+        public ServiceTests()
+        {
+            SettingsService.Init();
+            SettingsService.Register<IProductInformation>(new AcmProductInformation(AxisProductType.Acm));
+        }
+
+        [Fact]
+        public void The_service_is_named_after_the_product_as_the_installer_names_it()
+        {
+            var installer = new ProjectInstaller();
+            var serviceInstaller = (ServiceInstaller)installer.Installers[1];
+
+            var service = new TestableService(new RecordingController());
+
+            Assert.Equal(AcmProductInformation.DisplayName, service.ServiceName);
+            Assert.Equal(service.ServiceName, serviceInstaller.ServiceName);
+            Assert.Equal(new[] { "winmgmt" }, serviceInstaller.ServicesDependedOn);
+        }
+
+        [Fact]
+        public void Stop_and_shutdown_stop_the_server()
+        {
+            var controller = new RecordingController();
+            var service = new TestableService(controller);
+
+            service.Stop();
+            service.Shutdown();
+
+            Assert.Equal(new[] { "StopServer(False)", "StopServer(False)" }, controller.Calls);
+        }
+
+        [Theory]
+        [InlineData(PowerBroadcastStatus.ResumeAutomatic, true, "Resume")]
+        [InlineData(PowerBroadcastStatus.ResumeSuspend, true, "Resume")]
+        [InlineData(PowerBroadcastStatus.QuerySuspend, false, null)]
+        [InlineData(PowerBroadcastStatus.Suspend, false, null)]
+        [InlineData(PowerBroadcastStatus.BatteryLow, true, null)]
+        public void Power_events_resume_the_server_and_refuse_suspend(PowerBroadcastStatus status, bool handled, string call)
+        {
+            var controller = new RecordingController();
+            var service = new TestableService(controller);
+
+            Assert.Equal(handled, service.Power(status));
+            Assert.Equal(call == null ? new string[0] : new[] { call }, controller.Calls);
+        }
+
+        private sealed class TestableService : Service
+        {
+            public TestableService(IServerController controller) : base(controller)
+            {
+            }
+
+            public new void Stop() => OnStop();
+
+            public void Shutdown() => OnShutdown();
+
+            public bool Power(PowerBroadcastStatus status) => OnPowerEvent(status);
+        }
+
+        private sealed class RecordingController : IServerController
+        {
+            public List<string> Calls { get; } = new List<string>();
+
+            public void StartInWindowsServiceMode() => Calls.Add("StartInWindowsServiceMode");
+
+            public void StopServer(bool restart) => Calls.Add($"StopServer({restart})");
+
+            public void Resume() => Calls.Add("Resume");
+        }
+    }
+}
