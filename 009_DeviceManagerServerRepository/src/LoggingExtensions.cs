@@ -1,4 +1,3 @@
-using DeviceManagerServer.Domain.Core.Enums;
 using DeviceManagerServer.Domain.Device;
 using Microsoft.Extensions.Logging;
 

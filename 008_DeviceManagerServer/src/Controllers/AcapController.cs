@@ -2,7 +2,6 @@ using DeviceManagerServer.Controllers.Request;
 using DeviceManagerServer.Controllers.Response;
 using DeviceManagerServer.Domain.Acap;
 using DeviceManagerServer.Domain.Device;
-using DeviceManagerServer.Domain.Exceptions;
 using DeviceManagerServer.Service.Acap;
 using DeviceManagerServer.Service.Job;
 using Microsoft.AspNetCore.Http.HttpResults;

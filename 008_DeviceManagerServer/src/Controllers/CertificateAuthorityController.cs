@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using DeviceManagerServer.Controllers.Base;
 using DeviceManagerServer.Controllers.Request;
 using DeviceManagerServer.Controllers.Response;
 using DeviceManagerServer.Domain.Certificate;
@@ -149,7 +148,7 @@ public static class CertificateAuthorityController
                 Thumbprint = c.ChainEndpoint.Thumbprint,
                 HasPrivateKey = c.ChainEndpoint.HasPrivateKey,
             },
-            CertificateAuthorityChain = certificateAuthorityService.Export(c, formatEnum.ToCertificateAuthorityFormat()),
+            CertificateAuthorityChain = certificateAuthorityService.Export(c, formatEnum.ToCertificateAuthorityFormat(), false),
             FileFormat = formatEnum.ToFileExtension()
         });
         
@@ -202,7 +201,7 @@ public static class CertificateAuthorityController
             },
             CertificateAuthorityChain = withPrivateKey
                 ? certificateAuthorityService.Export(chain, formatEnum.ToCertificateAuthorityFormat(), true)
-                : certificateAuthorityService.Export(chain, formatEnum.ToCertificateAuthorityFormat()),
+                : certificateAuthorityService.Export(chain, formatEnum.ToCertificateAuthorityFormat(), false),
             FileFormat = formatEnum.ToFileExtension()
         };
         

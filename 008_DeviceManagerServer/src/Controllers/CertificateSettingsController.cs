@@ -37,7 +37,7 @@ public static class CertificateSettingsController
 		// A null result from the repository is treated as invalid input and answered with 400.
 		group.MapPost("", async Task<Results<Created<DeviceCertificateSetting>, BadRequest>> (DeviceCertificateSettingDto value, ICertificateRepository certificateRepository) =>
 		{
-			var result = await certificateRepository.AddAsync(value);
+			var result = await certificateRepository.AddAsync(value.ToEntity());
 			if (result is null) return TypedResults.BadRequest();
 			// The location uses DeviceId, the same key the id routes use.
 			return TypedResults.Created($"api/certificate-settings/{result.DeviceId}", result);
@@ -48,7 +48,7 @@ public static class CertificateSettingsController
 			// The route id is compared with DeviceId, not a separate record id.
 			if (id != value.DeviceId) return TypedResults.BadRequest();
 
-			return await certificateRepository.UpdateAsync(id, value) ? TypedResults.NoContent() : TypedResults.NotFound();
+			return await certificateRepository.UpdateAsync(value.ToEntity()) ? TypedResults.NoContent() : TypedResults.NotFound();
 		});
 
 		group.MapDelete("/{id:int}",

@@ -22,7 +22,7 @@ public static class DeviceController
         // repository decides how it narrows the list.
         group.MapGet("", async (string? macAddress, string? address, int? port, IDeviceRepository deviceRepository) =>
         {
-            IEnumerable<Device> devices = await deviceRepository.GetAsync(macAddress,address,port);
+            IEnumerable<Device> devices = await deviceRepository.GetAsync(macAddress,address,port, []);
             return TypedResults.Ok(devices);
         });
 

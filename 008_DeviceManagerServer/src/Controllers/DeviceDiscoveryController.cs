@@ -2,7 +2,6 @@ using DeviceManagerServer.Controllers.Request;
 using DeviceManagerServer.Controllers.Response;
 using DeviceManagerServer.Domain.Device;
 using DeviceManagerServer.Domain.DeviceDiscover;
-using DeviceManagerServer.Domain.Schema.Api;
 using DeviceManagerServer.Service.Devices.Discovery;
 using DeviceManagerServer.Service.Job;
 using Microsoft.AspNetCore.Http.HttpResults;

@@ -1,3 +1,4 @@
+using DeviceManagerServer.Domain.Device;
 using DeviceManagerServer.Controllers.Dtos;
 using DeviceManagerServer.Models.Entities;
 using DeviceManagerServer.Repository.Database;
@@ -24,7 +25,7 @@ public static class DeviceTagController
                 (IDeviceTagRepository deviceTagRepository) =>
             {
                 var deviceTags = await deviceTagRepository.GetAllAsync();
-                return TypedResults.Ok(deviceTags);
+                return TypedResults.Ok(deviceTags.Select(DeviceTagDto.FromEntity));
             }).WithSummary("Get all device-tags")
             .WithDescription(
                 "Get all device-tags including the name of the tag and a list of device-ids for each device-tag");
@@ -88,9 +89,9 @@ public static class DeviceTagController
             Devices = devices
         };
 
-        bool updated = await deviceTagRepository.UpdateAsync(deviceTag);
+        var updated = await deviceTagRepository.UpdateAsync(deviceTag);
 
-        return updated ? TypedResults.NoContent() : TypedResults.NotFound();
+        return updated is not null ? TypedResults.NoContent() : TypedResults.NotFound();
     }
 
     /// <summary>
@@ -104,7 +105,7 @@ public static class DeviceTagController
     {
         var deviceTag = await deviceTagRepository.GetAsync(id);
 
-        return deviceTag is not null ? TypedResults.Ok(deviceTag) : TypedResults.NotFound();
+        return deviceTag is not null ? TypedResults.Ok(DeviceTagDto.FromEntity(deviceTag)) : TypedResults.NotFound();
     }
 
     /// <summary>
@@ -137,7 +138,7 @@ public static class DeviceTagController
             Devices = devices
         };
 
-        DeviceTag savedDeviceTag;
+        DeviceTag? savedDeviceTag;
         // A duplicate name surfaces as EntityAlreadyExistsException from the repository and
         // becomes a 400 with a message instead of a server error.
         try
@@ -147,6 +148,10 @@ public static class DeviceTagController
         catch (EntityAlreadyExistsException)
         {
             return TypedResults.BadRequest( "Name need to be unique");
+        }
+        if (savedDeviceTag is null)
+        {
+            return TypedResults.BadRequest("Name need to be unique");
         }
 
 
@@ -167,7 +172,7 @@ public static class DeviceTagController
     /// </summary>
     public static async Task<Results<Ok<IEnumerable<DeviceTagDto>>, NotFound>> GetDeviceTag(int id, IDeviceTagRepository deviceTagRepository)
     {
-        IEnumerable<DeviceTagDto> devices = await deviceTagRepository.GetTagsByDeviceIdAsync(id);
-        return TypedResults.Ok(devices);
+        var devices = await deviceTagRepository.GetTagsByDeviceIdAsync(new DeviceId(id)) ?? [];
+        return TypedResults.Ok(devices.Select(DeviceTagDto.FromEntity));
     }
 }

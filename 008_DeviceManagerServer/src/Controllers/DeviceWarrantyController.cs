@@ -51,7 +51,7 @@ namespace DeviceManagerServer.Controllers
         /// </summary>
         private static async Task<Results<Created<DeviceWarranty>, BadRequest>> CreateDeviceWarranty(IDeviceWarrantyRepository repository, DeviceWarranty item)
         {
-            DeviceWarranty? result = await repository.AddAsync(item);
+            DeviceWarranty? result = await repository.AddOrUpdateAsync(item.DeviceId ?? 0, item) ? item : null;
 
             if (result is null)
             {
@@ -72,7 +72,7 @@ namespace DeviceManagerServer.Controllers
                 return TypedResults.BadRequest();
             }
 
-            bool success = await repository.UpdateAsync(id, item);
+            bool success = await repository.AddOrUpdateAsync(id, item);
 
             // A false result from the repository is treated as "no such record".
             return success

@@ -3,7 +3,6 @@ using DeviceManagerServer.Controllers.Request;
 using DeviceManagerServer.Controllers.Response;
 using DeviceManagerServer.Domain.Device;
 using DeviceManagerServer.Domain.FirmwareManagement;
-using DeviceManagerServer.Domain.Schema.Api;
 using DeviceManagerServer.Service.FirmwareManagement;
 using DeviceManagerServer.Service.Job;
 using Microsoft.AspNetCore.Http.HttpResults;

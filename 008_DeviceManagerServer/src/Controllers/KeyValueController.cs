@@ -1,4 +1,3 @@
-using DeviceManagerServer.Controllers.Attributes;
 using DeviceManagerServer.Models;
 using DeviceManagerServer.Models.Entities;
 using DeviceManagerServer.Repository.Database;

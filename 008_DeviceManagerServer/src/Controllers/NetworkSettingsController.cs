@@ -37,7 +37,7 @@ public static class NetworkSettingsController
 		// Add a network setting
 		api.MapPost("", async Task<Results<Created<DeviceNetworkSetting>, BadRequest>> ([FromForm] NetworkSettingDto value, INetworkSettingsRepository networkSettingsRepository) =>
 		{
-			DeviceNetworkSetting? device = await networkSettingsRepository.AddAsync(value);
+			DeviceNetworkSetting? device = await networkSettingsRepository.AddAsync(value.ToEntity());
 
 			// The repository signals a rejected insert with null, which is reported as 400 and not
 			// as a conflict.
@@ -57,7 +57,7 @@ public static class NetworkSettingsController
 			if (id != value.DeviceId)
 				return TypedResults.BadRequest();
 
-			return await networkSettingsRepository.UpdateAsync(id, value) ? TypedResults.NoContent() : TypedResults.NotFound();
+			return await networkSettingsRepository.UpdateAsync(value.ToEntity()) ? TypedResults.NoContent() : TypedResults.NotFound();
 		});
 
 		// Delete a network setting

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Http.HttpResults;
 using DeviceManagerServer.Repository.Database;
 using DeviceManagerServer.Models.Entities;
-using DeviceManagerServer.Controllers.Dtos;
+using DeviceManagerServer.Repository.Dto;
 using DeviceManagerServer.Repository.Exceptions;
 
 namespace DeviceManagerServer.Controllers;

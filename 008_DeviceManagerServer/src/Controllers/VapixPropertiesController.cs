@@ -35,7 +35,7 @@ public static class VapixPropertiesController
         group.MapPost("", async Task<Results<Created<VapixProperty>, BadRequest>> 
             (VapixPropertyDto value, IVapixPropertiesRepository vapixPropertiesRepository) => {
 
-            VapixProperty? vapixProperty = await vapixPropertiesRepository.AddAsync(value);
+            VapixProperty? vapixProperty = await vapixPropertiesRepository.AddAsync(value.ToEntity());
             // A null from AddAsync yields a 400 with no body.
             if (vapixProperty is null)
             {
@@ -55,7 +55,7 @@ public static class VapixPropertiesController
                 return TypedResults.BadRequest();
             }
 
-            bool isChanged = await vapixPropertiesRepository.UpdateAsync(id, value);
+            bool isChanged = await vapixPropertiesRepository.UpdateAsync(value);
             // Any false result from UpdateAsync is reported as 404.
             return isChanged ? TypedResults.NoContent() : TypedResults.NotFound();
         });

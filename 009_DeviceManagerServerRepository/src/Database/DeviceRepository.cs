@@ -36,7 +36,7 @@ public class DeviceRepository : IDeviceRepository
         if (port.HasValue) query = query.Where(x => x.HttpPort == port || x.HttpsPort == port);
         // An empty model list means no model filter, not "match nothing"; devices with a null
         // model are excluded only when the filter applies.
-        if (deviceModels?.Count > 0) query = query.Where(x => x.Model is not null && deviceModels.Contains(x.Model));
+        if (deviceModels?.Count > 0) query = query.Where(x => x.Model != null && deviceModels.Contains(x.Model));
 
         return await query
             .Include(d => d.DeviceNetworkSetting)
@@ -328,11 +328,11 @@ public class DeviceRepository : IDeviceRepository
         // A device with no security mode is reached over HTTPS.
         if (securityMode is null) return HttpScheme.Https;
 
-        // Both Http and HttpAndHttps select plain HTTP; every other value, including ones outside
+        // Both HttpBasic and HttpDigest select plain HTTP; every other value, including ones outside
         // the enum, selects HTTPS.
         return (SecurityMode)securityMode.Value switch
         {
-            SecurityMode.Http or SecurityMode.HttpAndHttps => HttpScheme.Http,
+            SecurityMode.HttpBasic or SecurityMode.HttpDigest => HttpScheme.Http,
             _ => HttpScheme.Https,
         };
     }

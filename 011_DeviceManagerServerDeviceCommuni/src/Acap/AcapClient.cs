@@ -152,12 +152,12 @@ public class AcapClient(
             fileContent
         };
 
-        // A non-success HTTP status is reported as ArchitectureError, whatever the status was.
+        // A non-success HTTP status is reported as NotCompatible, whatever the status was.
         var response = await httpClient.PostAsync(uploadUrl, form, ct);
 
         if (!response.IsSuccessStatusCode)
         {
-            return UploadResult.ArchitectureError;
+            return UploadResult.NotCompatible;
         }
 
         string stringContent = await response.Content.ReadAsStringAsync(ct);
@@ -165,23 +165,23 @@ public class AcapClient(
         // A body with no digits at all counts as success.
         if (!TryParseErrorCode(stringContent, out int errorCode))
         {
-            return UploadResult.Success;
+            return UploadResult.Ok;
         }
 
         // Any device code outside this table throws instead of giving an UploadResult.
         return errorCode switch
         {
-            1 => UploadResult.PackageMissing,
-            2 => UploadResult.NameMissmatch,
-            3 => UploadResult.NoPermission,
-            5 => UploadResult.MemoryError,
-            10 => UploadResult.ArchitectureError,
-            12 => UploadResult.SigningKeyError,
-            13 => UploadResult.MinimumFirmwareError,
-            14 => UploadResult.MaximumFirmwareError,
-            15 => UploadResult.LicenseError,
-            27 => UploadResult.DuplicateError,
-            29 => UploadResult.PartialFailure,
+            1 => UploadResult.InvalidPackage,
+            2 => UploadResult.InvalidManifestOrConf,
+            3 => UploadResult.InvalidPermissions,
+            5 => UploadResult.TooLarge,
+            10 => UploadResult.NotCompatible,
+            12 => UploadResult.MissingSignature,
+            13 => UploadResult.NotCompatible,
+            14 => UploadResult.NotCompatible,
+            15 => UploadResult.UnknownError,
+            27 => UploadResult.AlreadyExists,
+            29 => UploadResult.UnknownError,
             _ => throw new DeviceCommunicationException(
                      new DeviceCommunicationErrorCode(HttpStatusCode.InternalServerError)),
         };
@@ -189,10 +189,10 @@ public class AcapClient(
 
     public async Task<UninstallResult> UninstallAcapAsync(ConnectInfo connectInfo, string acapName, CancellationToken ct)
     {
-        // A blank name never reaches the device and is reported as not installed.
+        // A blank name never reaches the device and is reported as not found.
         if (string.IsNullOrWhiteSpace(acapName))
         {
-            return UninstallResult.NotInstalled;
+            return UninstallResult.ApplicationNotFound;
         }
 
         var httpClient = _httpClientFactory.CreateClient(HttpClientIds.Device);
@@ -205,23 +205,23 @@ public class AcapClient(
         var response = await httpClient.PostAsync(uriBuilder.Uri, null, ct);
         if (!response.IsSuccessStatusCode)
         {
-            return UninstallResult.RequestFailed;
+            return UninstallResult.UnknownError;
         }
 
         string stringContent = await response.Content.ReadAsStringAsync(ct);
         if (!TryParseErrorCode(stringContent, out int errorCode))
         {
-            return UninstallResult.Success;
+            return UninstallResult.Ok;
         }
 
-        // Device codes 10 and any unknown code both become RequestFailed.
+        // Device codes 4, 10, 15 and any unknown code become UnknownError.
         return errorCode switch
         {
-            1 => UninstallResult.NotInstalled,
-            4 => UninstallResult.BusyError,
-            10 => UninstallResult.RequestFailed,
-            15 => UninstallResult.LicenseError,
-            _ => UninstallResult.RequestFailed,
+            1 => UninstallResult.ApplicationNotFound,
+            4 => UninstallResult.UnknownError,
+            10 => UninstallResult.UnknownError,
+            15 => UninstallResult.UnknownError,
+            _ => UninstallResult.UnknownError,
         };
     }
 

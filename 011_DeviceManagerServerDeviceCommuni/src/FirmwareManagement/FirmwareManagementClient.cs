@@ -51,9 +51,9 @@ public class FirmwareManagementClient(IHttpClientFactory httpClientFactory) : IF
             // Missing reset or rollback fields become empty strings, so FirmwareStatus never gets
             // null.
             return new FirmwareStatus(
-                resetSource: data.Data.ResetSource ?? "",
-                rollbackSource: data.Data.RollbackSource ?? "",
-                rollbackReason: data.Data.RollbackReason ?? ""
+                ResetSource: data.Data.ResetSource ?? "",
+                RollbackSource: data.Data.RollbackSource ?? "",
+                RollbackReason: data.Data.RollbackReason ?? ""
             );
         }
         catch (NotSupportedException)

@@ -114,19 +114,18 @@ public class NetworkPropertiesClient : INetworkPropertiesClient
         var ipv4PrefixLength = address?.PrefixLength ?? 0;
 
         return new NetworkProperties(
-            dhcp: configMode == "dhcp",
-            ipv4StaticIpAddress: staticConfigIpv4Address,
-            ipv4StaticIpPrefixLength: new PrefixLength(staticConfigIpv4PrefixLength),
-            ipv4StaticDefaultRouter: ipv4StaticDefaultRouter,
-            ipv4RealIpAddress: ipv4Address,
-            ipv4RealIpPrefixLength: new PrefixLength(ipv4PrefixLength),
-            ipv4RealDefaultRouter: defaultRouter
+            IsUsingDhcp: configMode == "dhcp",
+            StaticIpAddress: staticConfigIpv4Address,
+            StaticPrefixLength: new PrefixLength(staticConfigIpv4PrefixLength),
+            StaticDefaultRouter: ipv4StaticDefaultRouter,
+            CurrentIpAddress: ipv4Address,
+            CurrentPrefixLength: new PrefixLength(ipv4PrefixLength),
+            CurrentDefaultRouter: defaultRouter
         );
     }
 
     /// <summary>
-    /// IPv6 values go into the fields named for IPv4, since NetworkProperties takes them in those
-    /// parameters.
+    /// IPv6 values go into the same NetworkProperties fields as the IPv4 ones.
     /// </summary>
     private static NetworkProperties GetIpv6NetworkProperties(Ipv6 ipv6Config)
     {
@@ -143,13 +142,13 @@ public class NetworkPropertiesClient : INetworkPropertiesClient
         var ipv6Address = address?.Address;
         var ipv6PrefixLength = address?.PrefixLength ?? 0;
         return new NetworkProperties(
-            dhcp: configMode == "dhcp",
-            ipv4StaticIpAddress: staticConfigIpv6Address,
-            ipv4StaticIpPrefixLength: new PrefixLength(staticConfigIpv6PrefixLength),
-            ipv4StaticDefaultRouter: ipv6StaticDefaultRouter,
-            ipv4RealIpAddress: ipv6Address,
-            ipv4RealIpPrefixLength: new PrefixLength(ipv6PrefixLength),
-            ipv4RealDefaultRouter: defaultRouter
+            IsUsingDhcp: configMode == "dhcp",
+            StaticIpAddress: staticConfigIpv6Address,
+            StaticPrefixLength: new PrefixLength(staticConfigIpv6PrefixLength),
+            StaticDefaultRouter: ipv6StaticDefaultRouter,
+            CurrentIpAddress: ipv6Address,
+            CurrentPrefixLength: new PrefixLength(ipv6PrefixLength),
+            CurrentDefaultRouter: defaultRouter
         );
     }
 }

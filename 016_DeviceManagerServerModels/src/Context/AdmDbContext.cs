@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using DeviceManagerServer.Models.Entities;
+using DeviceManagerServer.Models.IdentityRoles;
+using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 
 namespace DeviceManagerServer.Models.Context
 {
-    public class AdmDbContext : DbContext
+    public class AdmDbContext : IdentityDbContext
     {
         /// <summary>
         /// This constructor passes no options, so any provider configuration must be supplied by
@@ -52,12 +54,21 @@ namespace DeviceManagerServer.Models.Context
 
         public virtual DbSet<DeviceModel> DeviceModel { get; set; }
 
+        public virtual DbSet<CertificateAuthority> CertificateAuthorities { get; set; }
+        public virtual DbSet<TlsSetting> TlsSettings { get; set; }
+        public virtual DbSet<Dot1XSetting> Dot1XSettings { get; set; }
+        public virtual DbSet<DeviceStrictSecurityMode> DeviceStrictSecurityModes { get; set; }
+        public virtual DbSet<Firmware> Firmwares { get; set; }
+        public virtual DbSet<FirmwareHwId> FirmwareHwIds { get; set; }
+
         /// <summary>
         /// This method maps every entity to fixed table and column names. Renaming a property does
         /// not change the stored schema unless its mapping is changed here as well.
         /// </summary>
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
+            base.OnModelCreating(modelBuilder);
+
             modelBuilder.Entity<AccessControl>(entity =>
             {
                 entity.HasKey(e => e.AccessControlId);
@@ -201,6 +212,8 @@ namespace DeviceManagerServer.Models.Context
                 entity.Property(e => e.StaticDefaultRouter).HasColumnName("STATIC_DEFAULT_ROUTER").HasMaxLength(255);
                 entity.Property(e => e.StaticIpAddress).HasColumnName("STATIC_IPADDRESS").HasMaxLength(255);
                 entity.Property(e => e.StaticSubnetMask).HasColumnName("STATIC_SUBNET_MASK").HasMaxLength(255);
+                entity.Property(e => e.StaticPrefixLength).HasColumnName("STATIC_PREFIX_LENGTH");
+                entity.Property(e => e.CurrentPrefixLength).HasColumnName("CURRENT_PREFIX_LENGTH");
 
                 entity.HasOne(d => d.Device)
                     .WithOne(p => p.DeviceNetworkSetting)
@@ -560,6 +573,92 @@ namespace DeviceManagerServer.Models.Context
                         .WithMany()
                         .HasForeignKey("REPLACED"));
             });
+
+            modelBuilder.Entity<CertificateAuthority>(entity =>
+            {
+                entity.HasKey(e => e.Thumbprint);
+                entity.ToTable("CERTIFICATE_AUTHORITY");
+                entity.Property(e => e.Thumbprint).HasColumnName("THUMBPRINT").HasMaxLength(255);
+            });
+
+            modelBuilder.Entity<TlsSetting>(entity =>
+            {
+                entity.HasKey(e => e.Id);
+                entity.ToTable("TLS_SETTING");
+                entity.Property(e => e.Id).HasColumnName("ID");
+                entity.Property(e => e.IgnoreCertificateValidation).HasColumnName("IGNORE_CERTIFICATE_VALIDATION");
+                entity.Property(e => e.CommonNameSyntax).HasColumnName("COMMON_NAME_SYNTAX");
+                entity.Property(e => e.ValidDays).HasColumnName("VALID_DAYS");
+                entity.Property(e => e.DefaultSigningThumbprintId).HasColumnName("DEFAULT_SIGNING_THUMBPRINT_ID").HasMaxLength(255);
+                entity.HasOne(e => e.DefaultSigningThumbprint)
+                    .WithMany()
+                    .HasForeignKey(e => e.DefaultSigningThumbprintId)
+                    .OnDelete(DeleteBehavior.SetNull);
+                entity.HasMany(e => e.VerificationThumbprint)
+                    .WithMany()
+                    .UsingEntity("TLS_SETTING_VERIFICATION_THUMBPRINT");
+            });
+
+            modelBuilder.Entity<Dot1XSetting>(entity =>
+            {
+                entity.HasKey(e => e.Id);
+                entity.ToTable("DOT1X_SETTING");
+                entity.Property(e => e.Id).HasColumnName("ID");
+                entity.Property(e => e.EapolVersion).HasColumnName("EAPOL_VERSION");
+                entity.Property(e => e.EapIdentityType).HasColumnName("EAP_IDENTITY_TYPE");
+                entity.Property(e => e.CustomEapIdentity).HasColumnName("CUSTOM_EAP_IDENTITY").HasMaxLength(255);
+                entity.Property(e => e.CommonNameSyntax).HasColumnName("COMMON_NAME_SYNTAX");
+                entity.Property(e => e.ValidDays).HasColumnName("VALID_DAYS");
+                entity.Property(e => e.DefaultSigningThumbprintId).HasColumnName("DEFAULT_SIGNING_THUMBPRINT_ID").HasMaxLength(255);
+                entity.HasOne(e => e.DefaultSigningThumbprint)
+                    .WithMany()
+                    .HasForeignKey(e => e.DefaultSigningThumbprintId)
+                    .OnDelete(DeleteBehavior.SetNull);
+                entity.HasMany(e => e.VerificationThumbprint)
+                    .WithMany()
+                    .UsingEntity("DOT1X_SETTING_VERIFICATION_THUMBPRINT");
+            });
+
+            modelBuilder.Entity<DeviceStrictSecurityMode>(entity =>
+            {
+                entity.HasKey(e => e.DeviceId);
+                entity.ToTable("DEVICE_STRICT_SECURITY_MODE");
+                entity.HasIndex(e => e.DeviceId).IsUnique();
+                entity.Property(e => e.DeviceId).HasColumnName("DEVICE_ID");
+                entity.Property(e => e.IsEnabled).HasColumnName("IS_ENABLED");
+                entity.HasOne(d => d.Device)
+                    .WithOne(p => p.DeviceStrictSecurityMode)
+                    .HasForeignKey<DeviceStrictSecurityMode>(d => d.DeviceId)
+                    .OnDelete(DeleteBehavior.Cascade);
+            });
+
+            modelBuilder.Entity<Firmware>(entity =>
+            {
+                entity.HasKey(e => e.FirmwareId);
+                entity.ToTable("FIRMWARE");
+                entity.Property(e => e.FirmwareId).HasColumnName("FIRMWARE_ID").ValueGeneratedNever();
+                entity.Property(e => e.Version).HasColumnName("VERSION").HasMaxLength(255);
+                entity.Property(e => e.Track).HasColumnName("TRACK").HasMaxLength(255);
+                entity.Property(e => e.Hash).HasColumnName("HASH").HasMaxLength(255);
+                entity.HasMany(e => e.HwIds)
+                    .WithOne()
+                    .HasForeignKey(e => e.FirmwareId)
+                    .OnDelete(DeleteBehavior.Cascade);
+            });
+
+            modelBuilder.Entity<FirmwareHwId>(entity =>
+            {
+                entity.HasKey(e => new { e.FirmwareId, e.HwId });
+                entity.ToTable("FIRMWARE_HWID");
+                entity.HasIndex(e => e.HwId);
+                entity.Property(e => e.FirmwareId).HasColumnName("FIRMWARE_ID");
+                entity.Property(e => e.HwId).HasColumnName("HW_ID").HasMaxLength(255);
+            });
+
+            modelBuilder.Entity<AdmServiceUser>();
+            modelBuilder.Entity<AdmServiceRole>();
+            modelBuilder.Entity<AdmServiceUserRole>();
+            modelBuilder.Entity<AdmServiceRoleClaim>();
         }
     }
 }

@@ -110,5 +110,7 @@ namespace DeviceManagerServer.Models.Entities
         /// Null both when no warranty row exists and when it was not loaded.
         /// </summary>
         public virtual DeviceWarranty? DeviceWarranty { get; set; }
+
+        public virtual DeviceStrictSecurityMode? DeviceStrictSecurityMode { get; set; }
     }
 }

@@ -31,6 +31,16 @@ namespace DeviceManagerServer.Models.Entities
         public string? StaticDefaultRouter { get; set; }
 
         /// <summary>
+        /// Represents Column: <c>StaticPrefixLength</c>
+        /// </summary>
+        public int? StaticPrefixLength { get; set; }
+
+        /// <summary>
+        /// Represents Column: <c>CurrentPrefixLength</c>
+        /// </summary>
+        public int? CurrentPrefixLength { get; set; }
+
+        /// <summary>
         /// Represents Column: <c>CurrentIpAddress</c>
         /// </summary>
         public string? CurrentIpAddress { get; set; }

@@ -8,8 +8,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace DeviceManagerServer.Sqlite.Migrations
 {
-    [DbContext(typeof(AdmDbContext))]
-    [Migration("20251112150949_Initial")]
     public partial class Initial : Migration
     {
         /// <inheritdoc />

@@ -93,40 +93,40 @@ public class AcapService : IAcapService
 
         switch (uploadResult)
         {
-            case UploadResult.Accepted:
+            case UploadResult.Ok:
                 progress.WriteResult(true);
                 break;
             case UploadResult.InvalidPackage:
                 progress.WriteError(progress.ErrorDescriber.ApplicationInvalidPackageError());
                 break;
-            case UploadResult.ApplicationVerificationFailed:
+            case UploadResult.MissingSignature:
                 progress.WriteError(progress.ErrorDescriber.ApplicationVerificationFailedError());
                 break;
-            case UploadResult.ApplicationFileSizeOutOfRange:
+            case UploadResult.TooLarge:
                 progress.WriteError(progress.ErrorDescriber.ApplicationFileTooLargeError());
                 break;
-            case UploadResult.ApplicationNotcompatible:
+            case UploadResult.NotCompatible:
                 progress.WriteError(progress.ErrorDescriber.ApplicationNotCompatibleError());
                 break;
-            case UploadResult.UnknownPackagingError:
+            case UploadResult.UnknownError:
                 progress.WriteError(progress.ErrorDescriber.ApplicationUnknownError());
                 break;
-            case UploadResult.UploadInProgress:
+            case UploadResult.OtherUploadInProgress:
                 progress.WriteError(progress.ErrorDescriber.ApplicationUploadInProgressError());
                 break;
-            case UploadResult.InsufficientPrivileges:
+            case UploadResult.InvalidPermissions:
                 progress.WriteError(progress.ErrorDescriber.ApplicationInsufficientPermissionsError());
                 break;
-            case UploadResult.ApplicationNameExists:
+            case UploadResult.AlreadyExists:
                 progress.WriteError(progress.ErrorDescriber.ApplicationAlreadyExistsError());
                 break;
             case UploadResult.Timeout:
                 progress.WriteError(progress.ErrorDescriber.ApplicationTimeoutError());
                 break;
-            case UploadResult.ApplicationUpgradeProhibited:
+            case UploadResult.UpgradeNotAllowed:
                 progress.WriteError(progress.ErrorDescriber.ApplicationUpgradeNotAllowedError());
                 break;
-            case UploadResult.InvalidManifestOrAppConfig:
+            case UploadResult.InvalidManifestOrConf:
                 progress.WriteError(progress.ErrorDescriber.ApplicationInvalidManifestOrConfError());
                 break;
             // Upload results with no case of their own fall back to the unknown error.
@@ -169,7 +169,7 @@ public class AcapService : IAcapService
         // Only four outcomes have their own error; all others map to unknown.
         switch (uninstallResult)
         {
-            case UninstallResult.Accepted:
+            case UninstallResult.Ok:
                 progress.WriteResult(true);
                 break;
             case UninstallResult.InvalidPackage:

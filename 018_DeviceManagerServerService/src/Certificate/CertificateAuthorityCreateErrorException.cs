@@ -8,6 +8,12 @@ public sealed class CertificateAuthorityCreateErrorException : Exception
 {
     public CertificateAuthorityErrorTag ErrorTag { get; }
 
+    public CertificateAuthorityCreateErrorException(CertificateAuthorityErrorTag errorTag)
+        : base(ParseErrorCode(errorTag))
+    {
+        ErrorTag = errorTag;
+    }
+
     /// <summary>
     /// Maps each tag to a fixed user-facing message. Tags without their own case, including future
     /// ones, get the generic unknown-error text.

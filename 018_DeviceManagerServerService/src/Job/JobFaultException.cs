@@ -9,4 +9,9 @@ namespace DeviceManagerServer.Service.Job;
 public class JobFaultException : Exception
 {
     public JobError JobError { get; }
+
+    public JobFaultException(JobError jobError) : base(jobError.Description)
+    {
+        JobError = jobError;
+    }
 }

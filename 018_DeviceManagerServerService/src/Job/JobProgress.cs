@@ -73,8 +73,8 @@ public class JobProgress : IJobProgress
         if (untypedResult is null)
         {
             return new ProgressResult<T>(
-                IsComplete: false,
-                ProgressPercent: progressPercent,
+                Completed: false,
+                ProgressPercentage: progressPercent,
                 StartedAt: startedAt,
                 CompletedAt: null,
                 Result: default!);
@@ -94,16 +94,16 @@ public class JobProgress : IJobProgress
         if (completedAt != DateTime.MinValue)
         {
             return new ProgressResult<T>(
-                IsComplete: true,
-                ProgressPercent: 100,
+                Completed: true,
+                ProgressPercentage: 100,
                 StartedAt: startedAt,
                 CompletedAt: completedAt,
                 Result: result);
         }
 
         return new ProgressResult<T>(
-            IsComplete: false,
-            ProgressPercent: progressPercent,
+            Completed: false,
+            ProgressPercentage: progressPercent,
             StartedAt: startedAt,
             CompletedAt: null,
             Result: result);

@@ -186,7 +186,7 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
             {
                 return
                 [
-                    new JobResult<T>(JobState.Cancelling, "N/A", 0, null, null, default, null)
+                    new JobResult<T>(JobState.Canceled, "N/A", 0, null, null, default, null)
                 ];
             }
 
@@ -213,7 +213,7 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
         {
             return
             [
-                new JobResult<T>(JobState.Cancelling, "N/A", 0, null, null, default, null)
+                new JobResult<T>(JobState.Canceled, "N/A", 0, null, null, default, null)
             ];
         }
 
@@ -238,7 +238,7 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
             catch (JobFaultException jfe)
             {
                 LoggingExtensions.LogExpectedJobError(logger, $"{typeof(T)}", jfe.Message);
-                return new JobResult<T>(JobState.Failed, jobContainer.Identifier, 0, null, null, default,
+                return new JobResult<T>(JobState.Faulted, jobContainer.Identifier, 0, null, null, default,
                     jfe.JobError);
             }
         });

@@ -1,3 +1,4 @@
+using DeviceManagerServer.Models.Entities;
 using System;
 
 namespace DeviceManagerServer.Controllers.Dtos;
@@ -27,4 +28,17 @@ public class DeviceCertificateSettingDto
     /// Earliest expiry among the device's certificates, or null when none is known.
     /// </summary>
     public DateTime? SoonestNotAfter { get; set; }
+
+    public DeviceCertificateSetting ToEntity() => new()
+    {
+        DeviceId = DeviceId,
+        IsDot1XEnabled = IsDot1XEnabled,
+        IsDot1XSupported = IsDot1XSupported,
+        IsHttpsEnabled = IsHttpsEnabled,
+        IsHttpsSupported = IsHttpsSupported,
+        Dot1XClientCertificateIdentity = Dot1XClientCertificateIdentity,
+        HttpsServerCertificateIdentity = HttpsServerCertificateIdentity,
+        MaxEapolVersionSupported = MaxEapolVersionSupported,
+        SoonestNotAfter = SoonestNotAfter,
+    };
 }

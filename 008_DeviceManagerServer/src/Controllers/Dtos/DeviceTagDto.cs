@@ -1,3 +1,4 @@
+using DeviceManagerServer.Models.Entities;
 using System.Collections.Generic;
 
 namespace DeviceManagerServer.Controllers.Dtos;
@@ -12,4 +13,11 @@ public class DeviceTagDto
     public string? Name { get; set; }
 
     public List<int> DeviceIds { get; set; } = new List<int>();
+
+    public static DeviceTagDto FromEntity(DeviceTag deviceTag) => new()
+    {
+        Id = deviceTag.Id,
+        Name = deviceTag.Name,
+        DeviceIds = deviceTag.Devices.Select(d => d.DeviceId).ToList()
+    };
 }

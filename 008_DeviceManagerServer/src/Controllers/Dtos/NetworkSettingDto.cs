@@ -1,3 +1,4 @@
+using DeviceManagerServer.Models.Entities;
 namespace DeviceManagerServer.Controllers.Dtos;
 
 /// <summary>
@@ -24,4 +25,16 @@ public class NetworkSettingDto
     public string? CurrentSubnetMask { get; set; }
 
     public string? CurrentDefaultRouter { get; set; }
+
+    public DeviceNetworkSetting ToEntity() => new()
+    {
+        DeviceId = DeviceId,
+        IsUsingDhcp = IsUsingDhcp,
+        StaticIpAddress = StaticIpAddress,
+        StaticSubnetMask = StaticSubnetMask,
+        StaticDefaultRouter = StaticDefaultRouter,
+        CurrentIpAddress = CurrentIpAddress,
+        CurrentSubnetMask = CurrentSubnetMask,
+        CurrentDefaultRouter = CurrentDefaultRouter,
+    };
 }

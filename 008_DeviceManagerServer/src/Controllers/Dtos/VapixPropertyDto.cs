@@ -1,3 +1,4 @@
+using DeviceManagerServer.Models.Entities;
 namespace DeviceManagerServer.Controllers.Dtos;
 
 /// <summary>
@@ -35,4 +36,22 @@ public class VapixPropertyDto
     public string? Imagemotiondetectiontext { get; set; }
 
     public string? Hasfailoverrecordingtext { get; set; }
+
+    public VapixProperty ToEntity() => new()
+    {
+        DeviceId = DeviceId,
+        HardwareId = Hardwareid,
+        Architecture = Architecture,
+        HttpApiVersionText = Httpapiversiontext,
+        EmbeddedDevelopmentVersionText = Embeddeddevelopmentversiontext,
+        HasMetadataApplication = Hasmetadataapplication,
+        HasMetadataStreamingText = Hasmetadatastreamingtext,
+        HasOnvifText = Hasonviftext,
+        RecordingDefaultDiskId = Recordingdefaultdiskid,
+        MotionText = Motiontext,
+        UpnpFriendlyName = Upnpfriendlyname,
+        ImageSourceMotionDetectionText = Imagesourcemotiondetectiontext,
+        ImageMotionDetectionText = Imagemotiondetectiontext,
+        HasFailoverRecordingText = Hasfailoverrecordingtext,
+    };
 }

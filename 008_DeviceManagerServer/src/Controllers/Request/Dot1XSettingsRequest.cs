@@ -127,16 +127,16 @@ public class Dot1XSettingsRequest
         switch (EapIdentityType.ToLower(CultureInfo.InvariantCulture))
         {
             case Dot1XEapIdentityTypeMacaddress:
-                result = Dot1XEapIdentityType.MacAddress;
+                result = Dot1XEapIdentityType.DeviceMacAddress;
                 return true;
             case Dot1XEapIdentityTypeHostname:
-                result = Dot1XEapIdentityType.Hostname;
+                result = Dot1XEapIdentityType.DeviceHostName;
                 return true;
             case Dot1XEapIdentityTypeCustom:
                 result = Dot1XEapIdentityType.Custom;
                 return true;
             default:
-                result = Dot1XEapIdentityType.MacAddress;
+                result = Dot1XEapIdentityType.DeviceMacAddress;
                 return false;
         }
     }

@@ -18,8 +18,8 @@ public class GenerateCertificateAuthorityRequest
     private const string KeyEncryptionAlgorithmSpec4096 = "4096";
     private const string KeyEncryptionAlgorithmSpecNist384 = "nist384";
     private const string KeyEncryptionAlgorithmSpecNist256 = "nist256";
-    private const CertificateKeyType DefaultRsaEncryptionAlgorithm = CertificateKeyType.NistRsa4096;
-    private const CertificateKeyType DefaultEccEncryptionAlgorithm = CertificateKeyType.NistEc384;
+    private const CertificateKeyType DefaultRsaEncryptionAlgorithm = CertificateKeyType.Rsa4096;
+    private const CertificateKeyType DefaultEccEncryptionAlgorithm = CertificateKeyType.Ecc384;
 
     public required string CommonName { get; set; }
     public required string Organization { get; set; }
@@ -80,7 +80,7 @@ public class GenerateCertificateAuthorityRequest
             }
             else if (isSpec2048)
             {
-                keyType = CertificateKeyType.NistRsa2048;
+                keyType = CertificateKeyType.Rsa2048;
             }
             else if (isSpec4096)
             {
@@ -113,7 +113,7 @@ public class GenerateCertificateAuthorityRequest
             }
             else if (isSpecNist256)
             {
-                keyType = CertificateKeyType.NistEc256;
+                keyType = CertificateKeyType.Ecc256;
             }
             else
             {

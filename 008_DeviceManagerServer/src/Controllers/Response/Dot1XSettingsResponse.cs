@@ -21,7 +21,7 @@ public class Dot1XSettingsResponse
         // An enum value with no string mapping throws instead of sending an undefined string.
         var syntax = settings.CommonNameSyntax switch
         {
-            Dot1XCommonNameSyntax.IpAddress => Dot1XCommonNameSyntaxIp,
+            Dot1XCommonNameSyntax.Ip => Dot1XCommonNameSyntaxIp,
             Dot1XCommonNameSyntax.Fqdn => Dot1XCommonNameSyntaxFqdn,
             Dot1XCommonNameSyntax.EapIdentity => Dot1XCommonNameSyntaxEapIdentity,
             _ => throw new ArgumentOutOfRangeException(nameof(settings), settings, null),
@@ -29,8 +29,8 @@ public class Dot1XSettingsResponse
 
         var eapIdentityType = settings.EapIdentityType switch
         {
-            Dot1XEapIdentityType.MacAddress => Dot1XEapIdentityTypeMacaddress,
-            Dot1XEapIdentityType.Hostname => Dot1XEapIdentityTypeHostname,
+            Dot1XEapIdentityType.DeviceMacAddress => Dot1XEapIdentityTypeMacaddress,
+            Dot1XEapIdentityType.DeviceHostName => Dot1XEapIdentityTypeHostname,
             Dot1XEapIdentityType.Custom => Dot1XEapIdentityTypeCustom,
             _ => throw new ArgumentOutOfRangeException(nameof(settings), settings, null),
         };

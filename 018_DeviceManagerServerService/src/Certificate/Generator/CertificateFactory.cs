@@ -10,8 +10,8 @@ public class CertificateFactory : ICertificateFactory
     {
         return type switch
         {
-            CertificateKeyType.ECnistP384 => new EccCertificateHandler(ECCurve.NamedCurves.nistP384),
-            CertificateKeyType.ECnistP256 => new EccCertificateHandler(ECCurve.NamedCurves.nistP256),
+            CertificateKeyType.Ecc384 => new EccCertificateHandler(ECCurve.NamedCurves.nistP384),
+            CertificateKeyType.Ecc256 => new EccCertificateHandler(ECCurve.NamedCurves.nistP256),
             CertificateKeyType.Rsa4096 => new RsaCertificateHandler(4096),
             CertificateKeyType.Rsa2048 => new RsaCertificateHandler(2048),
             _ => throw new ArgumentException("Certificate key type unknown!")

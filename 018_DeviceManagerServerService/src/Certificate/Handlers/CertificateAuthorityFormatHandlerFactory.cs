@@ -9,7 +9,7 @@ public static class CertificateAuthorityFormatHandlerFactory
         return format switch
         {
             CertificateAuthorityFormat.Pfx => new PfxCertificateAuthorityFormatHandler(),
-            CertificateAuthorityFormat.Cert => new DerCertificateAuthorityFormatHandler(),
+            CertificateAuthorityFormat.Der => new DerCertificateAuthorityFormatHandler(),
             CertificateAuthorityFormat.Pem => new PemCertificateAuthorityFormatHandler(),
             _=> throw new NotSupportedException($"Certificate authority format {format} is not supported.")
         };

@@ -83,7 +83,7 @@ public class AddDeviceService(
 
         // Duplicates are found by hardware address, not host, so a known device at a new address
         // is still rejected.
-        var existingDevices = await repository.GetAsync(deviceProperties.BasicProperties.Macaddress);
+        var existingDevices = await repository.GetAsync(deviceProperties.BasicProperties.Macaddress, null, null, []);
         if (existingDevices.Any())
         {
             // Every early exit removes the cached credential so a failed add leaves nothing

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Caching.Memory;
 using DeviceManagerServer.Domain.Device;
 using DeviceManagerServer.Repository.Database;
 using System.Net;
