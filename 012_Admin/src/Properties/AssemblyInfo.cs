@@ -1,4 +1,1 @@
-using System.Windows;
-
-// The default styles of GraphicButton and NotificationControl are in Themes/Generic.xaml.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Admin.Tests")]
