@@ -165,6 +165,22 @@ namespace AcsCore.Tests
         }
 
         [Fact]
+        public void FileReader_RejectsAFrameWhoseChecksumDoesNotMatch()
+        {
+            using (var recording = new Recording())
+            {
+                recording.Record(Recording.Frames(10));
+                var media = File.ReadAllBytes(recording.Files[0].MediaPath);
+                media[4 + 4 + 1] ^= 0x01; // low byte of the first frame's time
+                File.WriteAllBytes(recording.Files[0].MediaPath, media);
+
+                var reader = OpenFile(recording.Files[0]);
+                reader.Start();
+                Assert.Throws<MediaException>(() => reader.Read());
+            }
+        }
+
+        [Fact]
         public void IndexGenerator_RebuildsTheIndexTheWriterWrote()
         {
             using (var recording = new Recording())
