@@ -3,6 +3,7 @@ using DeviceManagerServer;
 using DeviceManagerServer.Configuration.Controllers;
 using DeviceManagerServer.Configuration.Logging;
 using DeviceManagerServer.Repository;
+using DeviceManagerServer.Repository.CertificateStore;
 using DeviceManagerServer.Configuration.Tls;
 using DeviceManagerServer.Models.Context;
 using DeviceManagerServer.Service.Logs;
@@ -102,7 +103,7 @@ public class Program
             // KeepAliveTimeout is read in seconds, default 60.
             serverOptions.Limits.KeepAliveTimeout = TimeSpan.FromSeconds(config.GetValue("ConnectionSettings:KeepAliveTimeout", 60));
         });
-        builder.Services.AddDbContextPool<AdmDbContext>(options =>
+        builder.Services.AddPooledDbContextFactory<AdmDbContext>(options =>
         {
             var provider = config.GetValue("Provider:Name", Provider.Sqlite.Name);
             var connectionString = config["Provider:ConnectionString"];
@@ -131,6 +132,7 @@ public class Program
                 options.UseNpgsql(connectionString, b => b.MigrationsAssembly(Provider.Postgres.Assembly));
             }
         }, poolSize: 1024);
+        builder.Services.AddScoped(sp => sp.GetRequiredService<IDbContextFactory<AdmDbContext>>().CreateDbContext());
         builder.Services.AddRateLimiter(options =>
         {
             options.GlobalLimiter = PartitionedRateLimiter.Create<HttpContext, string>(httpContext =>
@@ -155,6 +157,7 @@ public class Program
             };
         });
         builder.Services.ConfigureRepository();
+        builder.Services.AddTransient<IOsCertificateStore, OsCertificateStore>();
         builder.Services.AddScoped<IScopedLogCleanupJob, ScopedLogCleanupJob>();
         builder.Services.AddHostedService<LogCleanupBackgroundService>();
         var app = builder.Build();

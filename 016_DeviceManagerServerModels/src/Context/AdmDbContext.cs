@@ -129,7 +129,7 @@ namespace DeviceManagerServer.Models.Context
                 entity.HasIndex(e => e.DeviceId).IsUnique();
 
                 entity.Property(e => e.DeviceId).HasColumnName("DEVICE_ID");
-                entity.Property(e => e.Address).HasColumnName("ADDRESS").HasMaxLength(255);
+                entity.Property(e => e.Address).HasColumnName("ADDRESS").HasMaxLength(255).IsRequired();
                 entity.Property(e => e.ApiMode).HasColumnName("API_MODE");
                 entity.Property(e => e.DevicePassword).HasColumnName("DEVICE_PASSWORD").HasMaxLength(255);
                 entity.Property(e => e.DeviceUsername).HasColumnName("DEVICE_USERNAME").HasMaxLength(255);
@@ -260,8 +260,8 @@ namespace DeviceManagerServer.Models.Context
                 entity.Property(e => e.FileSize).HasColumnName("FILESIZE");
                 entity.Property(e => e.FirmwareId).HasColumnName("FIRMWARE_ID");
                 entity.Property(e => e.FirmwareStatus).HasColumnName("FIRMWARE_STATUS");
-                entity.Property(e => e.FirmwareVersion).HasColumnName("FIRMWARE_VERSION").HasMaxLength(255);
-                entity.Property(e => e.HardwareIds).HasColumnName("HARDWARE_IDS").HasMaxLength(255);
+                entity.Property(e => e.FirmwareVersion).HasColumnName("FIRMWARE_VERSION").HasMaxLength(255).IsRequired();
+                entity.Property(e => e.HardwareIds).HasColumnName("HARDWARE_IDS").HasMaxLength(255).IsRequired();
                 entity.Property(e => e.Hash).HasColumnName("HASH").HasMaxLength(255);
                 entity.Property(e => e.IsLocal).HasColumnName("IS_LOCAL");
                 entity.Property(e => e.Track).HasColumnName("TRACK").HasMaxLength(255);
@@ -300,7 +300,7 @@ namespace DeviceManagerServer.Models.Context
                 entity.HasKey(e => e.Key);
                 entity.ToTable("KEY_VALUE");
                 entity.Property(e => e.Key).HasColumnName("KEY").HasMaxLength(128);
-                entity.Property(e => e.Value).HasColumnName("VALUE");
+                entity.Property(e => e.Value).HasColumnName("VALUE").IsRequired();
             });
 
             modelBuilder.Entity<PrincipalIdentity>(entity =>
@@ -390,10 +390,10 @@ namespace DeviceManagerServer.Models.Context
                 entity.Property(e => e.TimeStamp).HasColumnName("TIMESTAMP_COL");
                 entity.Property(e => e.TriggerType).HasColumnName("TRIGGER_TYPE");
                 entity.Property(e => e.AlarmType).HasColumnName("ALARM_TYPE");
-                entity.Property(e => e.Title).HasColumnName("TITLE").HasMaxLength(255);
-                entity.Property(e => e.Description).HasColumnName("DESCRIPTION").HasMaxLength(255);
+                entity.Property(e => e.Title).HasColumnName("TITLE").HasMaxLength(255).IsRequired(false);
+                entity.Property(e => e.Description).HasColumnName("DESCRIPTION").HasMaxLength(255).IsRequired(false);
                 entity.Property(e => e.RuleId).HasColumnName("RULE_ID");
-                entity.Property(e => e.RuleName).HasColumnName("RULE_NAME").HasMaxLength(255);
+                entity.Property(e => e.RuleName).HasColumnName("RULE_NAME").HasMaxLength(255).IsRequired(false);
                 entity.Property(e => e.AlarmProcedureId).HasColumnName("ALARM_PROCEDURE_ID");
                 entity.Property(e => e.Acknowledged).HasColumnName("ACKNOWLEDGED");
             });
@@ -495,8 +495,8 @@ namespace DeviceManagerServer.Models.Context
                 entity.Property(x => x.Id).HasColumnName("ID");
                 // DeviceId here is the foreign key to DEVICES configured below.
                 entity.Property(x => x.DeviceId).HasColumnName("DEVICE_ID");
-                entity.Property(x => x.DeviceModel).HasColumnName("DEVICE_MODEL").HasMaxLength(255);
-                entity.Property(x => x.FirmwareVersion).HasColumnName("FIRMWARE_VERSION").HasMaxLength(255);
+                entity.Property(x => x.DeviceModel).HasColumnName("DEVICE_MODEL").HasMaxLength(255).IsRequired();
+                entity.Property(x => x.FirmwareVersion).HasColumnName("FIRMWARE_VERSION").HasMaxLength(255).IsRequired();
 
                 // No delete behaviour is given here, but the relationship is required, so Entity
                 // Framework Core applies cascade delete by convention. Deleting a device therefore
@@ -657,8 +657,15 @@ namespace DeviceManagerServer.Models.Context
 
             modelBuilder.Entity<AdmServiceUser>();
             modelBuilder.Entity<AdmServiceRole>();
-            modelBuilder.Entity<AdmServiceUserRole>();
-            modelBuilder.Entity<AdmServiceRoleClaim>();
+            modelBuilder.Entity<AdmServiceUserRole>(entity =>
+            {
+                entity.HasOne(e => e.Role).WithMany(r => r.UserRoles).HasForeignKey(e => e.RoleId);
+                entity.HasOne(e => e.User).WithMany(u => u.UserRoles).HasForeignKey(e => e.UserId);
+            });
+            modelBuilder.Entity<AdmServiceRoleClaim>(entity =>
+            {
+                entity.HasOne(e => e.Role).WithMany(r => r.RoleClaims).HasForeignKey(e => e.RoleId);
+            });
         }
     }
 }
