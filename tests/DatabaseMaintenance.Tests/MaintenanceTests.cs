@@ -124,6 +124,22 @@ namespace DatabaseMaintenance.Tests
         }
 
         [Fact]
+        public async Task Below_version_228_the_main_database_is_cleaned_and_the_licence_database_only_rebuilt()
+        {
+            string main = Create(MainPath, "200", null, LogTables.Concat(RecordingTables).Concat(FirmwareTable).ToArray());
+            string licence = Create(Path.Combine(folder, "LICENSE.FDB"), "200", null, LogTables);
+
+            MaintenanceInfo info = await maintenance.GetMaintenanceInfoAsync(Parameters());
+            MaintenanceResult result = await maintenance.PerformMaintenanceAsync(info, new Axis.Core.Threading.Progress<MaintenanceProgress>(null));
+
+            Assert.Equal(MaintenanceResult.Success, result);
+            Assert.Equal(new[] { 1, 0, 1, 1, 1 }, new[] { "ALARMKEYVALUE", "ALARMSEQUENCEIDS", "LOGKEYVALUE", "FILE_SEQ", "FIRMWARE_CAMERAMODELFIRMWARE" }.Select(t => Count(main, t)));
+            Assert.Equal("0", Scalar(main, "SELECT DBVALUE FROM APPSETTINGS WHERE DBKEY = 'NoOfUnexpectedServerShutdowns'"));
+            Assert.Equal(2, Count(licence, "ALARMKEYVALUE"));
+            Assert.Equal(16384, Convert.ToInt32(Scalar(licence, "SELECT MON$PAGE_SIZE FROM MON$DATABASE")));
+        }
+
+        [Fact]
         public async Task A_failed_compression_puts_the_pre_maintenance_copy_back()
         {
             Create(MainPath, "230", "MainValueObjectBase");
