@@ -666,6 +666,19 @@ namespace DeviceManagerServer.Models.Context
             {
                 entity.HasOne(e => e.Role).WithMany(r => r.RoleClaims).HasForeignKey(e => e.RoleId);
             });
+
+            // PostgreSQL's "timestamp with time zone" takes only UTC DateTimes: there the clock reading is
+            // stored as given and read back unmarked, as SQLite keeps it.
+            if (Database.ProviderName == "Npgsql.EntityFrameworkCore.PostgreSQL")
+            {
+                var clockReading = new Microsoft.EntityFrameworkCore.Storage.ValueConversion.ValueConverter<DateTime, DateTime>(
+                    v => DateTime.SpecifyKind(v, DateTimeKind.Utc), v => DateTime.SpecifyKind(v, DateTimeKind.Unspecified));
+                foreach (var property in modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetProperties())
+                    .Where(p => p.ClrType == typeof(DateTime) || p.ClrType == typeof(DateTime?)))
+                {
+                    property.SetValueConverter(clockReading);
+                }
+            }
         }
     }
 }
