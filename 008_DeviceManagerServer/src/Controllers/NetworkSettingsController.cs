@@ -47,7 +47,7 @@ public static class NetworkSettingsController
 			}
 
 			return TypedResults.Created($"api/network-setting/{device.DeviceId}", device);
-		});
+		}).DisableAntiforgery(); // the server hands out no anti-forgery token, and callers sign in with Negotiate
 
 		// Update a network setting at the given id
 		api.MapPut("/{id:int}", async Task<Results<NotFound, NoContent, BadRequest>> (int id, NetworkSettingDto value, INetworkSettingsRepository networkSettingsRepository) =>
