@@ -21,18 +21,10 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
 {
     public string DatabasePath { get; } = Path.Combine(Path.GetTempPath(), $"dms-test-{Guid.NewGuid():N}.db");
 
-    static ServerFactory() => Environment.SetEnvironmentVariable("ASPNETCORE_ENVIRONMENT", "Development");
-
-    public ServerFactory()
-    {
-        // Program reads the connection string while it builds, so it is handed over the way the
-        // host reads settings before the factory's own configuration applies.
-        Environment.SetEnvironmentVariable("Provider__ConnectionString", $"Data Source={DatabasePath}");
-    }
-
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseEnvironment("Development");
+        builder.UseSetting("Provider:ConnectionString", $"Data Source={DatabasePath}");
         // Negotiate needs Kestrel's connection features, which the test server lacks: its scheme is
         // served by the test handler instead, so Program's scheme and policies stay as they are.
         builder.ConfigureTestServices(services =>

@@ -115,8 +115,9 @@ public class ServerJobsTests(ServerFactory factory)
     public async Task Shutdown_StopsTheServer()
     {
         using var own = new ServerFactory();
+        var stopping = own.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping;
         var response = await own.SignedInClient().PostAsync("api/options/shutdown", null);
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.True(own.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping.IsCancellationRequested);
+        Assert.True(stopping.IsCancellationRequested);
     }
 }
