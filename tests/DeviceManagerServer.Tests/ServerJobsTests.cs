@@ -96,6 +96,20 @@ public class ServerJobsTests(ServerFactory factory)
     }
 
     [Fact]
+    public async Task RestorePointGroups_LeaveOutAnAutomaticPointSameAsThePreviousAutomaticOne()
+    {
+        var id = await RecordJobsTests.AddDeviceAsync(client, "AA:00:00:00:01:03");
+        var first = await (await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, new DateTime(2026, 12, 1), 1))).Content.ReadFromJsonAsync<JsonObject>();
+        var snapshot = first!["restorePointDeviceDtos"]![0]!.DeepClone();
+        await client.PostAsJsonAsync("api/restore-point/group/add", new { timestamp = new DateTime(2026, 12, 2), type = 1, restorePointDeviceDtos = new[] { snapshot } });
+        await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, new DateTime(2026, 12, 3), 1));
+
+        var groups = (await (await client.PostAsJsonAsync("api/restore-point/group/get-for-devices", new[] { id })).Content.ReadFromJsonAsync<JsonArray>())!;
+        Assert.Equal(2, groups.Count);
+        Assert.DoesNotContain(groups, g => g!["timestamp"]!.GetValue<DateTime>().Day == 2);
+    }
+
+    [Fact]
     public async Task LogCleanUp_ReadsTheLogSettingKeyForTheDaysToKeep()
     {
         await client.PostAsJsonAsync("api/key-value", new { key = "LogSetting", value = "{\"DaysToKeepLogs\":3}" });
