@@ -139,8 +139,8 @@ public static class DeviceTagController
         };
 
         DeviceTag? savedDeviceTag;
-        // A duplicate name surfaces as EntityAlreadyExistsException from the repository and
-        // becomes a 400 with a message instead of a server error.
+        // A duplicate name comes back from the repository as null (or EntityAlreadyExistsException)
+        // and becomes a 400 with a message instead of a server error.
         try
         {
             savedDeviceTag = await deviceTagRepository.AddAsync(deviceTag);
