@@ -6,6 +6,11 @@ using DeviceManagerServer.Repository;
 using DeviceManagerServer.Repository.CertificateStore;
 using DeviceManagerServer.Configuration.Tls;
 using DeviceManagerServer.Models.Context;
+using DeviceManagerServer.DeviceCommunication;
+using DeviceManagerServer.DeviceCommunication.Infrastructure;
+using DeviceManagerServer.Extensions;
+using DeviceManagerServer.Service;
+using DeviceManagerServer.Service.Devices.Communication;
 using DeviceManagerServer.Service.Logs;
 using Microsoft.AspNetCore.Authentication.Negotiate;
 using Microsoft.AspNetCore.Authorization;
@@ -157,7 +162,19 @@ public class Program
             };
         });
         builder.Services.ConfigureRepository();
-        builder.Services.AddTransient<IOsCertificateStore, OsCertificateStore>();
+        builder.Services.AddMemoryCache();
+        builder.Services.ConfigureDeviceCommunication();
+        builder.Services.ConfigureService(config.GetValue("Jobs:MaxParallelJobs", 5));
+        builder.Services.AddHttpClient(HttpClientIds.Device)
+            .ConfigurePrimaryHttpMessageHandler(sp => new HttpClientHandler
+            {
+                Credentials = sp.GetRequiredService<IDeviceCredentialCache>(),
+                ServerCertificateCustomValidationCallback = sp.GetRequiredService<IConnectValidationService>().ValidateCertificate!,
+            })
+            .AddHttpMessageHandler<HttpMessageHandlerDisableChunkEncoding>()
+            .AddHttpMessageHandler<HttpMessageHandlerDisableExpectContinue>()
+            .AddHttpMessageHandler<HttpMessageHandlerFixMissingUtf8Dash>()
+            .AddHttpMessageHandler<HttpMessageHandlerDiscardCredentialCacheOnUnauthorized>();
         builder.Services.AddScoped<IScopedLogCleanupJob, ScopedLogCleanupJob>();
         builder.Services.AddHostedService<LogCleanupBackgroundService>();
         var app = builder.Build();
@@ -165,8 +182,9 @@ public class Program
         // unmigrated schema; a failed migration stops startup.
         using (var scope = app.Services.CreateScope())
         {
-            var database = scope.ServiceProvider.GetRequiredService<AdmDbContext>().Database;
-            database.Migrate();
+            var context = scope.ServiceProvider.GetRequiredService<AdmDbContext>();
+            context.Database.Migrate();
+            scope.ServiceProvider.MigrateCaSettingsAsync(context).GetAwaiter().GetResult();
         }
         // The limiter runs before authentication, so User is still unauthenticated here and
         // partitioning falls back to the Host header.

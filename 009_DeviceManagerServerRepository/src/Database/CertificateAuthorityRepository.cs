@@ -165,9 +165,11 @@ public class CertificateAuthorityRepository(IDbContextFactory<AdmDbContext> dbCo
         // even when validation fails.
         x509Chain.Build(currentCertificate);
 
+        // The store's own copy is taken: on Linux a chain element's certificate comes without its
+        // private key.
         foreach (var element in x509Chain.ChainElements)
         {
-            chain.Add(element.Certificate);
+            chain.Add(storeCertificates.FirstOrDefault(c => c.Thumbprint == element.Certificate.Thumbprint) ?? element.Certificate);
         }
 
         return chain;

@@ -27,6 +27,15 @@ public static class ControllerConfiguration
             .RegisterDeviceModelApi()
             .RegisterDeviceWarrantyApi();
 
+        app.MapGroup("api")
+            .RegisterAcapApi()
+            .RegisterCertificateAuthorityApi()
+            .RegisterDateTimeApi()
+            .RegisterDeviceDiscoveryApi()
+            .RegisterFirmwareManagementApi()
+            .RegisterSettingsApi()
+            .RegisterStrictModeApi();
+
         return app;
     }
 
