@@ -261,6 +261,16 @@ namespace DeviceManagerServer.Sqlite.Migrations
                         onDelete: ReferentialAction.SetNull);
                 });
 
+            // The one settings row of each kind that the settings repositories read and update.
+            migrationBuilder.InsertData(
+                table: "TLS_SETTING",
+                columns: new[] { "IGNORE_CERTIFICATE_VALIDATION", "COMMON_NAME_SYNTAX", "VALID_DAYS" },
+                values: new object[] { false, 0, 0 });
+            migrationBuilder.InsertData(
+                table: "DOT1X_SETTING",
+                columns: new[] { "EAPOL_VERSION", "EAP_IDENTITY_TYPE", "CUSTOM_EAP_IDENTITY", "COMMON_NAME_SYNTAX", "VALID_DAYS" },
+                values: new object[] { 0, 0, "", 0, 0 });
+
             migrationBuilder.CreateTable(
                 name: "FIRMWARE_HWID",
                 columns: table => new

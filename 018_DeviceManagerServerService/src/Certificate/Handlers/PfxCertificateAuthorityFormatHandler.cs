@@ -56,9 +56,11 @@ public class PfxCertificateAuthorityFormatHandler : ICertificateAuthorityFormatH
         var certificateChain = BuildCertificateChain(collection, probableEndpointCertificate);
         // This will also enforce order of endpoint, ..., root along the way
         X509Certificate2Collection orderedChain = [];
+        // The file's own copy is taken: on Linux a chain element's certificate comes without its
+        // private key.
         foreach (var element in certificateChain.ChainElements)
         {
-            orderedChain.Add(element.Certificate);
+            orderedChain.Add(collection.FirstOrDefault(c => c.Thumbprint == element.Certificate.Thumbprint) ?? element.Certificate);
         }
 
         return orderedChain;
