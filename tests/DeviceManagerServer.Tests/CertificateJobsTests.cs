@@ -181,7 +181,7 @@ public class CertificateJobsTests(ServerFactory factory)
     }
 }
 
-/// <summary>Reads a job until it is no longer 202 (running).</summary>
+/// <summary>Reads a job until none of its devices is queued or running (a 207 comes as soon as one failed).</summary>
 public static class JobPoll
 {
     public static async Task<(HttpStatusCode Status, JsonObject Body)> UntilDoneAsync(HttpClient client, string location, int seconds = 60)
@@ -189,9 +189,11 @@ public static class JobPoll
         for (var end = DateTime.UtcNow.AddSeconds(seconds); ; await Task.Delay(200))
         {
             var response = await client.GetAsync(location);
-            if (response.StatusCode != HttpStatusCode.Accepted || DateTime.UtcNow > end)
+            var body = response.StatusCode == HttpStatusCode.NotFound ? new JsonObject() : (await response.Content.ReadFromJsonAsync<JsonObject>())!;
+            var states = (body["results"] ?? body["Results"])?.AsArray().Select(r => (r!["state"] ?? r["State"])!.GetValue<string>()) ?? [];
+            if (!states.Any(s => s is "Running" or "Queued") || DateTime.UtcNow > end)
             {
-                return (response.StatusCode, (await response.Content.ReadFromJsonAsync<JsonObject>())!);
+                return (response.StatusCode, body);
             }
         }
     }

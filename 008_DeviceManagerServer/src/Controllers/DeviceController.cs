@@ -1,3 +1,4 @@
+using DeviceManagerServer.Repository.Encryption;
 using DeviceManagerServer.Models.Entities;
 using DeviceManagerServer.Repository.Database;
 using Microsoft.AspNetCore.Http.HttpResults;
@@ -35,8 +36,11 @@ public static class DeviceController
 
         // A null result from AddAsync is reported as 400 rather than 500, so the repository
         // signals a rejected device by returning null.
-        group.MapPost("", async Task<Results<Created<Device>, BadRequest>> (Device value, IDeviceRepository deviceRepository) =>
+        group.MapPost("", async Task<Results<Created<Device>, BadRequest>> (Device value, IDeviceRepository deviceRepository, IStringEncryption encryptor) =>
         {
+            // Stored encrypted, as UpdateAsync stores them and GetCredential reads them.
+            value.DeviceUsername = value.DeviceUsername is null ? null : encryptor.Encrypt(value.DeviceUsername);
+            value.DevicePassword = value.DevicePassword is null ? null : encryptor.Encrypt(value.DevicePassword);
             Device? device = await deviceRepository.AddAsync(value);
             if (device is null)
             {
