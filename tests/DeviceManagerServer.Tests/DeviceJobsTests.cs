@@ -160,4 +160,27 @@ public class DeviceJobsTests(ServerFactory factory, StandInDevices devices) : IC
         Assert.True(results.Single(r => r!["Identifier"]!.GetValue<string>() == silentId.ToString())!["Problems"]![silentError] != null, job.Body.ToJsonString());
         await client.DeleteAsync($"api/devices/{silentId}");
     }
+    [Fact]
+    public async Task Job_OfADeviceThatNeverAnswers_IsRunningUntilCancelled()
+    {
+        using var listener = new System.Net.Sockets.TcpListener(IPAddress.Parse("127.0.0.39"), 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        var added = await client.PostAsJsonAsync("api/devices", new
+        {
+            macaddress = "ACCC8E00FFF9", address = "127.0.0.39", httpPort = port, securityMode = 1,
+            deviceUsername = "root", devicePassword = "secret", firmwareVersion = "12.11.0",
+        });
+        var id = (await added.Content.ReadFromJsonAsync<JsonObject>())!["deviceId"]!.GetValue<int>();
+        var created = await client.PostAsJsonAsync("api/jobs/devices/firmware/status", new { deviceIds = new[] { id } });
+        var location = created.Headers.Location!.ToString();
+        await Task.Delay(500);
+
+        Assert.Equal(HttpStatusCode.Accepted, (await client.GetAsync(location)).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await client.DeleteAsync(location)).StatusCode);
+        var cancelled = await client.GetAsync(location);
+        Assert.Equal(HttpStatusCode.MultiStatus, cancelled.StatusCode);
+        Assert.Equal("Canceled", (await cancelled.Content.ReadFromJsonAsync<JsonObject>())!["Results"]![0]!["State"]!.GetValue<string>());
+        await client.DeleteAsync($"api/devices/{id}");
+    }
 }
