@@ -159,6 +159,25 @@ public class CertificateJobsTests(ServerFactory factory)
     }
 
     [Fact]
+    public async Task Start_MovesLegacyTlsAndDot1XKeyValuesIntoTheSettings()
+    {
+        await client.PutAsJsonAsync("api/settings/certificate/tls", new { commonNameSyntax = "ip", validDays = 7 });
+        await client.PostAsJsonAsync("api/key-value", new { key = "HttpsSettings", value = "{\"IgnoreCertificateValidation\":true,\"CommonNameSyntax\":1}" });
+        await client.PostAsJsonAsync("api/key-value", new { key = "Dot1XSettings", value = "{\"EapolVersion\":2,\"EapIdentityType\":2,\"CustomEapIdentity\":\"legacy\",\"CommonNameSyntax\":2}" });
+
+        // A second host on the same database file: Program's start runs again.
+        using var restarted = factory.WithWebHostBuilder(_ => { });
+        var again = restarted.CreateClient(new() { BaseAddress = new Uri("https://localhost") });
+        again.DefaultRequestHeaders.Add(TestAuthHandler.Header, "tester");
+
+        var tls = (await again.GetFromJsonAsync<JsonObject>("api/settings/certificate/tls"))!;
+        Assert.Equal((true, "fqdn", 7), (tls["ignoreCertificateValidation"]!.GetValue<bool>(), tls["commonNameSyntax"]!.GetValue<string>(), tls["validDays"]!.GetValue<int>()));
+        var dot1X = (await again.GetFromJsonAsync<JsonObject>("api/settings/certificate/dot1x"))!;
+        Assert.Equal(("custom", "legacy", "eapidentity"), (dot1X["eapIdentityType"]!.GetValue<string>(), dot1X["customEapIdentity"]!.GetValue<string>(), dot1X["commonNameSyntax"]!.GetValue<string>()));
+        Assert.Equal(HttpStatusCode.NotFound, (await again.GetAsync("api/key-value/HttpsSettings")).StatusCode);
+    }
+
+    [Fact]
     public async Task TimeZone_IsTheServersZoneSerialized()
     {
         var zone = await client.GetFromJsonAsync<string>("api/date-time/time-zone");
