@@ -370,7 +370,7 @@ namespace Admin.UI.Tools
         private string GetFirmwareFileDirectory()
         {
             string path = locations.FirmwareFilesFolderPath;
-            if (CA.Core.Build.IsDebug)
+            if (AcmConfig.Build.IsDebug)
             {
                 // This code is not ment to be appreciated
                 //   it is here to fix a problem for debug builds
