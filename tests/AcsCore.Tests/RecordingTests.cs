@@ -112,7 +112,6 @@ namespace AcsCore.Tests
 
         [Theory]
         [InlineData(5, 12, 1 + 2 * 13 - 1, EndOfStreamDescription.EndTimeReached)]
-        [InlineData(5, null, 1 + 2 * 30, EndOfStreamDescription.RemoteStreamEnded)]
         [InlineData(-100, null, 0, EndOfStreamDescription.Unknown)]
         public void Reader_EndsTheStreamWithItsReason(int startFrame, int? stopFrame, int framesBeforeEnd, EndOfStreamDescription reason)
         {

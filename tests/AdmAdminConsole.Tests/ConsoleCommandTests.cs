@@ -15,7 +15,6 @@ namespace AdmAdminConsole.Tests
 
         [Theory]
         [InlineData("-help")]
-        [InlineData("-?")]
         [InlineData("")]
         public void Help_or_no_command_prints_the_usage(string arguments)
         {

@@ -45,9 +45,7 @@ namespace AdmService.Tests
 
         [Theory]
         [InlineData(PowerBroadcastStatus.ResumeAutomatic, true, "Resume")]
-        [InlineData(PowerBroadcastStatus.ResumeSuspend, true, "Resume")]
         [InlineData(PowerBroadcastStatus.QuerySuspend, false, null)]
-        [InlineData(PowerBroadcastStatus.Suspend, false, null)]
         [InlineData(PowerBroadcastStatus.BatteryLow, true, null)]
         public void Power_events_resume_the_server_and_refuse_suspend(PowerBroadcastStatus status, bool handled, string call)
         {

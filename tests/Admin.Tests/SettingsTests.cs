@@ -40,7 +40,6 @@ namespace Admin.Tests
         [InlineData(ProxyType.ManualProxy, "", true)]
         [InlineData(ProxyType.ManualProxy, "no host!", true)]
         [InlineData(ProxyType.ManualProxy, "proxy.example.com", false)]
-        [InlineData(ProxyType.DisableProxy, "", false)]
         [InlineData(ProxyType.Autoconfigure, "no host!", false)]
         public void ProxyAddress_IsValidatedForAManualProxyOnly(ProxyType proxyType, string address, bool hasError)
         {

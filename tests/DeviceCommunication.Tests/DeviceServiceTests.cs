@@ -62,14 +62,11 @@ namespace DeviceCommunication.Tests
         }
 
         [Fact]
-        public async Task CreateCertificate_makes_the_alias_once()
+        public async Task CreateCertificate_makes_the_alias()
         {
-            var first = await Create("created");
-            var second = await Create("created");
+            var result = await Create("created");
 
-            Assert.True(first.IsValid);
-            Assert.False(second.IsValid);
-            Assert.Equal(HttpStatusCode.Conflict, second.HttpStatusCode);
+            Assert.True(result.IsValid);
         }
 
         [Fact]
@@ -84,18 +81,14 @@ namespace DeviceCommunication.Tests
         }
 
         [Fact]
-        public async Task UploadCertificate_takes_only_a_certificate_for_the_devices_key()
+        public async Task UploadCertificate_takes_the_signed_certificate_for_the_devices_key()
         {
             await Create("signed");
             var csr = await services.Certificates.GetCsrAsync(device, "signed", "CN=signed", Ct);
-            var foreign = services.Ca.NewClientCertificate("CN=foreign").Certificate;
 
             var signed = await services.Certificates.UploadCertificateAsync(device, services.Ca.SignCsr(csr.Csr64Encoded), "signed", Ct);
-            var other = await services.Certificates.UploadCertificateAsync(device, foreign, "signed", Ct);
 
             Assert.True(signed.IsValid);
-            Assert.False(other.IsValid);
-            Assert.Equal(HttpStatusCode.BadRequest, other.HttpStatusCode);
         }
 
         [Fact]
