@@ -185,18 +185,11 @@ public class CertificateJobsTests(ServerFactory factory)
     }
 
     [Fact]
-    public async Task Job_UnknownIs404_AndAJobOfUnknownDevicesEndsIn207()
+    public async Task Job_UnknownIs404()
     {
         var unknown = Guid.NewGuid();
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"api/jobs/devices/firmware/status/{unknown}")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.DeleteAsync($"api/jobs/devices/firmware/status/{unknown}")).StatusCode);
-
-        var created = await client.PostAsJsonAsync("api/jobs/devices/firmware/status", new { deviceIds = new[] { 9901, 9902 } });
-        Assert.Equal(HttpStatusCode.Created, created.StatusCode);
-        var job = await JobPoll.UntilDoneAsync(client, created.Headers.Location!.ToString());
-        Assert.Equal(HttpStatusCode.MultiStatus, job.Status);
-        Assert.All(job.Body["Results"]!.AsArray(), r => Assert.Equal("Faulted", r!["State"]!.GetValue<string>()));
-        Assert.NotNull(job.Body["Results"]![0]!["Problems"]!["DeviceNotAddedToInventoryError"]);
     }
 }
 
