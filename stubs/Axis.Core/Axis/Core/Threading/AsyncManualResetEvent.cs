@@ -8,8 +8,6 @@ namespace Axis.Core.Threading
     {
         private readonly Nito.AsyncEx.AsyncManualResetEvent inner = new Nito.AsyncEx.AsyncManualResetEvent();
 
-        public bool IsSet => inner.IsSet;
-
         public void Set() => inner.Set();
 
         public void Reset() => inner.Reset();
