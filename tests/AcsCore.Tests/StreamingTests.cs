@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AcsCore.AsfExport;
@@ -293,6 +296,57 @@ namespace AcsCore.Tests
             Assert.Equal(Recording.T0, ((HttpRtspClient)playback.Source).Configuration.SessionParameters.MediaStartTime);
             Assert.Throws<ArgumentException>(() => creator.Create(output, Camera(), new VapixMediaStreamConfiguration("profile")));
             Assert.Throws<ArgumentException>(() => creator.Create(output, Camera(), new VapixMediaStreamConfiguration(null, AudioRequest.NoAudio)));
+        }
+
+        [Fact]
+        public void Vapix_MjpegStreamYieldsOneFramePerImage()
+        {
+            var images = new[] { 300, 20000, 45000, 7000 }.Select((n, i) => new byte[] { 0xFF, 0xD8 }.Concat(Recording.Payload(n, i)).Concat(new byte[] { 0xFF, 0xD9 }).ToArray()).ToList();
+            var body = new MemoryStream();
+            foreach (var image in images)
+            {
+                var header = Encoding.ASCII.GetBytes("--myboundary\r\nContent-Type: image/jpeg\r\nContent-Length: " + image.Length + "\r\n\r\n");
+                body.Write(header, 0, header.Length);
+                body.Write(image, 0, image.Length);
+                body.Write(new byte[] { 13, 10 }, 0, 2);
+            }
+
+            body.Write(Encoding.ASCII.GetBytes("--myboundary--\r\n"), 0, 16);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var server = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var request = new StreamReader(stream);
+                    while (!string.IsNullOrEmpty(request.ReadLine()))
+                    {
+                    }
+
+                    var head = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: multipart/x-mixed-replace; boundary=myboundary\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    var bytes = body.ToArray();
+                    for (var offset = 0; offset < bytes.Length; offset += 777)
+                    {
+                        stream.Write(bytes, offset, Math.Min(777, bytes.Length - offset));
+                        stream.Flush();
+                        Thread.Sleep(1);
+                    }
+                }
+            });
+            var camera = new AxisCamera("127.0.0.1", 1, ((IPEndPoint)listener.LocalEndpoint).Port, 8443, 5, "root", "pass", null, SchemaMode.Http);
+            var output = new FrameList();
+            var thread = new VapixFilterThreadCreator("test", TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(20), new ClockDriftSettings(TimeSpan.FromSeconds(2)), 100, 10)
+                .Create(output, camera, new VapixMediaStreamConfiguration(Video(VideoEncoding.Mjpeg)));
+
+            thread.Start();
+            server.Wait(TimeSpan.FromSeconds(10));
+            SpinWait.SpinUntil(() => output.Calls.Contains("Stop"), TimeSpan.FromSeconds(10));
+            thread.Stop();
+            listener.Stop();
+
+            Assert.Equal(images, output.Items.Select(f => f.GetData()));
         }
 
         [Fact]
