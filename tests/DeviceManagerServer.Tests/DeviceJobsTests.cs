@@ -123,6 +123,18 @@ public class DeviceJobsTests(ServerFactory factory, StandInDevices devices) : IC
     }
 
     [Fact]
+    public async Task Job_OverSeveralDevices_KeepsTheResultOfEach()
+    {
+        // More devices than job workers (5), so containers of the job are still queued while others finish.
+        var ids = Enumerable.Range(98761, 12).ToArray();
+        for (var run = 0; run < 20; run++)
+        {
+            var job = await RunAsync("api/jobs/devices/firmware/status", new { deviceIds = ids });
+            Assert.Equal(ids.Select(id => id.ToString()), job.Body["Results"]!.AsArray().Select(r => r!["Identifier"]!.GetValue<string>()).Order());
+        }
+    }
+
+    [Fact]
     public async Task StrictMode_IsAskedOfNewerFirmwareOnlyAndStored()
     {
         var (a, b) = await devices.AddToAsync(client);

@@ -156,9 +156,10 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
             return false;
         }
 
-        // A job is completed only when every container reports finished; cached entries live for
-        // one day.
-        bool result = jobContainers?.All(j => j.JobProgress.IsFinished) == true;
+        // A job is completed only when none of its containers is still queued and every dequeued
+        // one reports finished; cached entries live for one day.
+        bool result = !jobContainerQueue.Any(j => j.JobId == jobId)
+            && jobContainers?.All(j => j.JobProgress.IsFinished) == true;
         if (result)
         {
             using (ICacheEntry cache = MemoryCache.CreateEntry(jobId))
