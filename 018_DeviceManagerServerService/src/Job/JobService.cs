@@ -72,9 +72,17 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
 
         try
         {
-            // One release per container; an empty spec list releases zero and only returns a job
-            // id.
-            semaphoreSlim.Release(specs.Count);
+            // One release per container; an empty spec list releases nothing and is recorded as
+            // completed at once, with no results.
+            if (specs.Count > 0)
+            {
+                semaphoreSlim.Release(specs.Count);
+            }
+            else
+            {
+                runningOrCompletedJobs.TryAdd(jobId, []);
+                TryMarkJobCompleted(jobId);
+            }
         }
         catch (SemaphoreFullException)
         {
