@@ -139,21 +139,33 @@ public class RecordJobsTests(ServerFactory factory)
     }
 
     [Fact]
-    public async Task PrincipalIdentity_IsAddedAndListed()
+    public async Task PrincipalIdentity_IsAddedListedAndUpdated()
     {
         var added = await client.PostAsJsonAsync("api/principal-identity", new { username = "u1", longName = "User One", domain = "ADM", sid = "S-1-5-21-1" });
         Assert.Equal(HttpStatusCode.Created, added.StatusCode);
         var list = await client.GetFromJsonAsync<JsonArray>("api/principal-identity");
         Assert.Contains(list!, p => p!["sid"]!.GetValue<string>() == "S-1-5-21-1");
+
+        var identity = (await added.Content.ReadFromJsonAsync<JsonObject>())!;
+        identity["longName"] = "User Uno";
+        Assert.Equal(HttpStatusCode.NoContent, (await client.PutAsJsonAsync($"api/principal-identity/{identity["principalIdentityId"]}", identity)).StatusCode);
+        list = await client.GetFromJsonAsync<JsonArray>("api/principal-identity");
+        Assert.Contains(list!, p => p!["longName"]!.GetValue<string>() == "User Uno");
     }
 
     [Fact]
-    public async Task AuthorizationRule_IsAddedAndListed()
+    public async Task AuthorizationRule_IsAddedListedAndUpdated()
     {
         var added = await client.PostAsJsonAsync("api/authorization", new { name = "operators", sid = "S-1-5-32-99", isProtected = false });
         Assert.Equal(HttpStatusCode.Created, added.StatusCode);
         var list = await client.GetFromJsonAsync<JsonArray>("api/authorization");
         Assert.Contains(list!, p => p!["name"]!.GetValue<string>() == "operators");
+
+        var rule = (await added.Content.ReadFromJsonAsync<JsonObject>())!;
+        rule["name"] = "viewers";
+        Assert.Equal(HttpStatusCode.NoContent, (await client.PutAsJsonAsync($"api/authorization/{rule["id"]}", rule)).StatusCode);
+        list = await client.GetFromJsonAsync<JsonArray>("api/authorization");
+        Assert.Contains(list!, p => p!["name"]!.GetValue<string>() == "viewers");
     }
 
     [Fact]

@@ -38,14 +38,14 @@ public class AuthorizationRuleRepository(AdmDbContext dbContext) : IAuthorizatio
     /// <inheritdoc />
     public async Task<bool> UpdateAsync(AuthorizationRule authorizationRule)
     {
-        // Loading the tracked row first means SetValues marks only changed properties, unlike
-        // overwriting the whole entity.
+        // Loading the row first and attaching it (the context may not track queries) means
+        // SetValues marks only changed properties, unlike overwriting the whole entity.
         var existing = await dbContext.AuthorizationRules.FindAsync(authorizationRule.Id);
         if (existing is null)
         {
             return false;
         }
-        dbContext.Entry(existing).CurrentValues.SetValues(authorizationRule);
+        dbContext.Attach(existing).CurrentValues.SetValues(authorizationRule);
 
         try
         {

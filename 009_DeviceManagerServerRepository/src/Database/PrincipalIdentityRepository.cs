@@ -20,14 +20,15 @@ public class PrincipalIdentityRepository(AdmDbContext dbContext) : IPrincipalIde
 
     public async Task<bool> UpdateAsync(PrincipalIdentity principalIdentity)
     {
-        // Loads the tracked row first so SetValues copies only changed scalar values onto it.
+        // Loads the row first and attaches it (the context may not track queries) so SetValues
+        // copies only changed scalar values onto it.
         var existing = await dbContext.Principalidentities.FindAsync(principalIdentity.PrincipalIdentityId);
         if (existing is null)
         {
             return false;
         }
 
-        dbContext.Entry(existing).CurrentValues.SetValues(principalIdentity);
+        dbContext.Attach(existing).CurrentValues.SetValues(principalIdentity);
         try
         {
             await dbContext.SaveChangesAsync();
