@@ -33,7 +33,7 @@ public class PostgresTests
     }
 
     [Fact]
-    public async Task EmptyDatabase_IsMigrated_AndJobLastRunStampsAreKept()
+    public async Task EmptyDatabase_IsMigrated_AndJobLastRunStampsAndKeyValuesAreKeptAndUpdated()
     {
         using var server = new PostgresServer();
         var client = server.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
@@ -44,6 +44,14 @@ public class PostgresTests
             Assert.Equal(HttpStatusCode.Created, added.StatusCode);
             var stamp = await client.GetFromJsonAsync<JsonObject>("api/job-last-run/Warranty");
             Assert.Equal("2026-12-14T10:30:00", stamp!["timestamp"]!.GetValue<string>());
+            var updated = await client.PutAsJsonAsync("api/job-last-run/Warranty", new { key = "Warranty", timestamp = "2026-12-15T08:00:00" });
+            Assert.Equal(HttpStatusCode.NoContent, updated.StatusCode);
+            stamp = await client.GetFromJsonAsync<JsonObject>("api/job-last-run/Warranty");
+            Assert.Equal("2026-12-15T08:00:00", stamp!["timestamp"]!.GetValue<string>());
+
+            await client.PostAsJsonAsync("api/key-value", new { key = "k1", value = "v1" });
+            Assert.Equal(HttpStatusCode.NoContent, (await client.PutAsJsonAsync("api/key-value/k1", new { key = "k1", value = "v2" })).StatusCode);
+            Assert.Equal("v2", (await client.GetFromJsonAsync<JsonObject>("api/key-value/k1"))!["value"]!.GetValue<string>());
 
             using var scope = server.Services.CreateScope();
             var database = scope.ServiceProvider.GetRequiredService<AdmDbContext>().Database;

@@ -53,6 +53,6 @@ public class JobLastRunRepository(AdmDbContext dbContext) : IJobLastRunRepositor
 
     private async Task<bool> ExistsAsync(string key)
     {
-        return await dbContext.JobLastRuns.FirstOrDefaultAsync(k => k.Key == key) is not null;
+        return await dbContext.JobLastRuns.AsNoTracking().FirstOrDefaultAsync(k => k.Key == key) is not null;
     }
 }

@@ -101,7 +101,7 @@ public class KeyValueRepository(IDbContextFactory<AdmDbContext> dbContextFactory
 
     private static async Task<bool> ExistsAsync(string key, AdmDbContext dbContext)
     {
-        return await dbContext.KeyValues.FirstOrDefaultAsync(k => k.Key == key) is not null;
+        return await dbContext.KeyValues.AsNoTracking().FirstOrDefaultAsync(k => k.Key == key) is not null;
     }
 
     private static bool Exists(string key, AdmDbContext dbContext)
