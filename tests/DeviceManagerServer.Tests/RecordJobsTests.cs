@@ -120,13 +120,17 @@ public class RecordJobsTests(ServerFactory factory)
     }
 
     [Fact]
-    public async Task FirmwareInfo_IsAddedSinglyAndInBatches()
+    public async Task FirmwareInfo_IsAddedSinglyAndInBatchesAndDeletedById()
     {
         var single = await client.PostAsJsonAsync("api/firmware-info", new { firmwareVersion = "11.1", hardwareIds = "7a1" });
         Assert.Equal(HttpStatusCode.Created, single.StatusCode);
         var batch = await client.PostAsJsonAsync("api/firmware-info/batch", new[] { new { firmwareVersion = "11.2", hardwareIds = "7a1" }, new { firmwareVersion = "11.3", hardwareIds = "7a2" } });
         var all = (await batch.Content.ReadFromJsonAsync<JsonArray>())!;
         Assert.Contains(all, f => f!["firmwareVersion"]!.GetValue<string>() == "11.3");
+
+        var id = (await single.Content.ReadFromJsonAsync<JsonObject>())!["firmwareInfoId"];
+        Assert.Equal(HttpStatusCode.NoContent, (await client.DeleteAsync($"api/firmware-info/{id}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"api/firmware-info/{id}")).StatusCode);
     }
 
     [Fact]

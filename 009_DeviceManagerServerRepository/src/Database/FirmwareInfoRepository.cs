@@ -90,7 +90,7 @@ public class FirmwareInfoRepository(AdmDbContext dbContext) : IFirmwareInfoRepos
     {
         // Runs straight against the database without loading or tracking entities; tracked copies
         // are not updated.
-        int x = await dbContext.Firmwareinfos.Where(item => item.FirmwareId == id).ExecuteDeleteAsync();
+        int x = await dbContext.Firmwareinfos.Where(item => item.FirmwareInfoId == id).ExecuteDeleteAsync();
 
         return x > 0;
     }
