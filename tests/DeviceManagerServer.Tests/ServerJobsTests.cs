@@ -49,16 +49,15 @@ public class ServerJobsTests(ServerFactory factory)
         Assert.Contains(expected, await response.Content.ReadAsStringAsync());
     }
 
-    private static object Group(int deviceId, DateTime at, int type) => new
+    private static object Group(int deviceId, DateTime at, int type, params int[] otherDeviceIds) => new
     {
         globalId = Guid.NewGuid().ToString(),
         timestamp = at,
         type,
         description = "rp",
-        restorePointDeviceDtos = new[]
-        {
-            new { deviceId, deviceModel = "M1", firmwareVersion = "11.1", pluginData = new[] { new { pluginType = 1, data = "{}" } } },
-        },
+        restorePointDeviceDtos = otherDeviceIds.Prepend(deviceId)
+            .Select(id => new { deviceId = id, deviceModel = "M1", firmwareVersion = "11.1", pluginData = new[] { new { pluginType = 1, data = "{}" } } })
+            .ToArray(),
     };
 
     [Fact]
@@ -79,10 +78,11 @@ public class ServerJobsTests(ServerFactory factory)
     public async Task RestorePointCleanUp_KeepsTheNewestAutomaticPointsAndTheManualOnes()
     {
         var id = await RecordJobsTests.AddDeviceAsync(client, "AA:00:00:00:01:02");
+        var other = await RecordJobsTests.AddDeviceAsync(client, "AA:00:00:00:01:04");
         var start = new DateTime(2026, 12, 1, 0, 0, 0, DateTimeKind.Utc);
         for (var day = 0; day < 3; day++)
         {
-            await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, start.AddDays(day), 1));
+            await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, start.AddDays(day), 1, other));
         }
         await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, start.AddDays(-5), 0));
 
@@ -101,7 +101,8 @@ public class ServerJobsTests(ServerFactory factory)
         var id = await RecordJobsTests.AddDeviceAsync(client, "AA:00:00:00:01:03");
         var first = await (await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, new DateTime(2026, 12, 1), 1))).Content.ReadFromJsonAsync<JsonObject>();
         var snapshot = first!["restorePointDeviceDtos"]![0]!.DeepClone();
-        await client.PostAsJsonAsync("api/restore-point/group/add", new { timestamp = new DateTime(2026, 12, 2), type = 1, restorePointDeviceDtos = new[] { snapshot } });
+        var shared = await client.PostAsJsonAsync("api/restore-point/group/add", new { timestamp = new DateTime(2026, 12, 2), type = 1, restorePointDeviceDtos = new[] { snapshot } });
+        Assert.Equal(HttpStatusCode.Created, shared.StatusCode);
         await client.PostAsJsonAsync("api/restore-point/group/add", Group(id, new DateTime(2026, 12, 3), 1));
 
         var groups = (await (await client.PostAsJsonAsync("api/restore-point/group/get-for-devices", new[] { id })).Content.ReadFromJsonAsync<JsonArray>())!;

@@ -54,8 +54,9 @@ public class RestorePointRepository(AdmDbContext context) : IRestorePointReposit
 
         foreach (var deviceDto in restorePointGroupDto.RestorePointDeviceDtos)
         {
-            // A snapshot that is already stored is shared with the new group instead of copied.
-            var existing = deviceDto.Id == 0 ? null : await context.RestorePointDevices.FindAsync(deviceDto.Id);
+            // A snapshot that is already stored is shared with the new group instead of copied; it
+            // is read tracked, so the group's Add does not insert it again.
+            var existing = deviceDto.Id == 0 ? null : await context.RestorePointDevices.AsTracking().FirstOrDefaultAsync(d => d.Id == deviceDto.Id);
             if (existing != null)
             {
                 group.RestorePointDevices.Add(existing);
@@ -93,7 +94,10 @@ public class RestorePointRepository(AdmDbContext context) : IRestorePointReposit
         foreach (var deviceId in deviceIds)
         {
             // Newest automatic groups of the device are kept; older ones lose the device's snapshot.
+            // Read tracked (as the orphans below), so removing the device's snapshot from a
+            // group's list is saved.
             var oldGroups = await context.RestorePointGroups
+                .AsTracking()
                 .Include(g => g.RestorePointDevices)
                 .Where(g => g.Type == (int)RestorePointGroupType.Automatic &&
                             g.RestorePointDevices.Any(d => d.DeviceId == deviceId))
@@ -115,6 +119,7 @@ public class RestorePointRepository(AdmDbContext context) : IRestorePointReposit
             await SaveAsync();
 
             var orphans = await context.RestorePointDevices
+                .AsTracking()
                 .Where(d => d.DeviceId == deviceId && !d.RestorePointGroups.Any())
                 .ToListAsync();
             context.RestorePointDevices.RemoveRange(orphans);
