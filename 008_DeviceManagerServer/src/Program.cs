@@ -124,8 +124,10 @@ public class Program
                     Pooling = true,
                 };
                 // DefaultTimeout is in seconds for the connection and CommandTimeout in seconds
-                // per command, both bounding waits on a locked SQLite file.
-                options.UseSqlite(builder.ConnectionString, b => b.MigrationsAssembly(Provider.Sqlite.Assembly).CommandTimeout(5));
+                // per command, both bounding waits on a locked SQLite file; a command that still
+                // meets SQLITE_BUSY or SQLITE_LOCKED is retried by SqliteBusyExecutionStrategy.
+                options.UseSqlite(builder.ConnectionString, b => b.MigrationsAssembly(Provider.Sqlite.Assembly).CommandTimeout(5)
+                    .ExecutionStrategy(dependencies => new SqliteBusyExecutionStrategy(dependencies)));
                 options.UseQueryTrackingBehavior(QueryTrackingBehavior.NoTracking);
                 options.EnableSensitiveDataLogging(false);
                 options.EnableServiceProviderCaching();
