@@ -72,9 +72,17 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
 
         try
         {
-            // One release per container; an empty spec list releases zero and only returns a job
-            // id.
-            semaphoreSlim.Release(specs.Count);
+            // One release per container; an empty spec list releases nothing and is recorded as
+            // completed at once, with no results.
+            if (specs.Count > 0)
+            {
+                semaphoreSlim.Release(specs.Count);
+            }
+            else
+            {
+                runningOrCompletedJobs.TryAdd(jobId, []);
+                TryMarkJobCompleted(jobId);
+            }
         }
         catch (SemaphoreFullException)
         {
@@ -156,9 +164,10 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
             return false;
         }
 
-        // A job is completed only when every container reports finished; cached entries live for
-        // one day.
-        bool result = jobContainers?.All(j => j.JobProgress.IsFinished) == true;
+        // A job is completed only when none of its containers is still queued and every dequeued
+        // one reports finished; cached entries live for one day.
+        bool result = !jobContainerQueue.Any(j => j.JobId == jobId)
+            && jobContainers?.All(j => j.JobProgress.IsFinished) == true;
         if (result)
         {
             using (ICacheEntry cache = MemoryCache.CreateEntry(jobId))
