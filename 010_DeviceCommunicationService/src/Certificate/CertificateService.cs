@@ -56,15 +56,16 @@ public class CertificateService(IDeviceCommunicator deviceCommunicator)
         // Create a HTTP POST request to get the CSR
         var getCsrResponse = await deviceCommunicator.PostAsync(deviceConnectInfo, query, JsonContent.Create(requestInfo), ct);
         
-        // Deserializes the body regardless of status, so an error body that is not JSON throws
-        // here instead of returning a failed result.
-        var responseBody = JsonSerializer.Deserialize<CreateCsrResponse>(getCsrResponse.Body)!;
+        // The body of a failed call is not read: it need not be JSON (a 401 has none).
+        var responseBody = getCsrResponse.HttpResponseMessage.IsSuccessStatusCode
+            ? JsonSerializer.Deserialize<CreateCsrResponse>(getCsrResponse.Body)
+            : null;
         
         return new CreateCsrResponseInfo(
             getCsrResponse.HttpResponseMessage.StatusCode, 
             getCsrResponse.HttpResponseMessage.ReasonPhrase, 
             getCsrResponse.HttpResponseMessage.IsSuccessStatusCode,
-            responseBody.Data);
+            responseBody?.Data);
     }
 
     public async Task<UploadResponseInfo> UploadCertificateAsync(DeviceConnectInfo deviceConnectInfo, string encodedCertificate, 
@@ -139,7 +140,9 @@ public class CertificateService(IDeviceCommunicator deviceCommunicator)
         const string query = "/config/rest/cert/v1/ca_certificates";
 
         var deviceResponse = await deviceCommunicator.GetAsync(deviceConnectInfo, query, ct);
-        var response = JsonSerializer.Deserialize<GetCaIdentitiesResponse>(deviceResponse.Body);
+        var response = deviceResponse.HttpResponseMessage.IsSuccessStatusCode
+            ? JsonSerializer.Deserialize<GetCaIdentitiesResponse>(deviceResponse.Body)
+            : null;
         return new CaIdentityResponseInfo(
             deviceResponse.HttpResponseMessage.StatusCode,
             deviceResponse.HttpResponseMessage.ReasonPhrase,
