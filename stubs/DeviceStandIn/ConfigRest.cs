@@ -34,21 +34,68 @@ public static class ConfigRest
     {
         // Only a device with SIP has the call service.
         if (!s.Options.Sip) { await Http.NotFound(ctx); return; }
-        var req = await Http.JsonAsync(ctx);
-        if (req is not JsonObject o || !o.ContainsKey("axcall:GetServiceCapabilities"))
-        {
-            await Http.Json(ctx, new JsonObject { ["error"] = new JsonObject { ["code"] = 400, ["message"] = "Unknown request" } }, 400);
-            return;
-        }
-        await Http.Json(ctx, new JsonObject
-        {
-            ["Capabilities"] = new JsonObject
-            {
-                ["SIP"] = true, ["DTMF"] = true, ["AudioCodec"] = true, ["MediaEncryption"] = true,
-                ["Certificate"] = ApiCatalog.HasConfig(s, "cert"), ["Attribute"] = true,
-            },
-        });
+        // One operation per request: {"axcall:<operation>": {parameters}}.
+        var operation = (await Http.JsonAsync(ctx) as JsonObject)?.FirstOrDefault();
+        int status;
+        JsonNode body;
+        lock (s.Lock) (status, body) = Call(s, operation?.Key ?? "", operation?.Value);
+        await Http.Json(ctx, body, status);
     }
+
+    private static (int, JsonNode) Call(DeviceState s, string operation, JsonNode? prm)
+    {
+        switch (operation)
+        {
+            case "axcall:GetServiceCapabilities":
+                return (200, new JsonObject
+                {
+                    ["Capabilities"] = new JsonObject
+                    {
+                        ["SIP"] = true, ["DTMF"] = true, ["AudioCodec"] = true, ["MediaEncryption"] = true,
+                        ["Certificate"] = ApiCatalog.HasConfig(s, "cert"), ["Attribute"] = true,
+                    },
+                });
+            case "axcall:GetSIPConfiguration":
+                return (200, new JsonObject { ["SIPConfiguration"] = s.SipConfiguration.DeepClone() });
+            case "axcall:SetSIPConfiguration" when (prm?["SIPConfiguration"]) is JsonObject configuration:
+                s.SipConfiguration = (JsonObject)configuration.DeepClone();
+                Console.WriteLine($"[{s.Options.Name}] SIP configuration set: {configuration.ToJsonString()}");
+                return (200, new JsonObject());
+            case "axcall:GetSIPAccounts":
+                return (200, new JsonObject { ["SIPAccounts"] = new JsonArray(s.SipAccounts.Values.Select(a => a.DeepClone()).ToArray()) });
+            case "axcall:SetSIPAccount" when (prm?["SIPAccount"]) is JsonObject account:
+                return Set(s, s.SipAccounts, "SIP account", account, "SIPAccountId");
+            case "axcall:RemoveSIPAccount":
+                return Remove(s, s.SipAccounts, "SIP account", prm.Str("SIPAccountId"));
+            case "axcall:SetDTMFConfiguration" when (prm?["DTMFConfiguration"]) is JsonObject dtmfConfiguration:
+                return Set(s, s.DtmfConfigurations, "DTMF configuration", dtmfConfiguration, "DTMFConfigurationId");
+            case "axcall:RemoveDTMFConfiguration":
+                return Remove(s, s.DtmfConfigurations, "DTMF configuration", prm.Str("DTMFConfigurationId"));
+            default:
+                return CallError("Unknown request");
+        }
+    }
+
+    /// <summary>An item without an Id is added under a new one; one with an Id is added or changed under it.</summary>
+    private static (int, JsonNode) Set(DeviceState s, Dictionary<string, JsonObject> items, string what, JsonObject item, string idName)
+    {
+        var id = item.Str("Id") is { Length: > 0 } given ? given : (++s.LastCallServiceId).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        var stored = (JsonObject)item.DeepClone();
+        stored["Id"] = id;
+        items[id] = stored;
+        Console.WriteLine($"[{s.Options.Name}] {what} {id} set ({item.Str("Name")})");
+        return (200, new JsonObject { [idName] = id });
+    }
+
+    private static (int, JsonNode) Remove(DeviceState s, Dictionary<string, JsonObject> items, string what, string? id)
+    {
+        if (id == null || !items.Remove(id)) return CallError($"no {what} {id}");
+        Console.WriteLine($"[{s.Options.Name}] {what} {id} removed");
+        return (200, new JsonObject());
+    }
+
+    private static (int, JsonNode) CallError(string message) =>
+        (400, new JsonObject { ["error"] = new JsonObject { ["code"] = 400, ["message"] = message } });
 
     private static (int, JsonNode) Success(HttpContext ctx, JsonNode? data = null) =>
         (200, new JsonObject { ["status"] = "success", ["data"] = data });

@@ -1,5 +1,6 @@
-// Stand-in for a network camera: the state it keeps between calls (parameters, users, clock, apps, certificates).
+// Stand-in for a network camera: the state it keeps between calls (parameters, users, clock, apps, certificates, SIP).
 using System.Security.Cryptography;
+using System.Text.Json.Nodes;
 using System.Security.Cryptography.X509Certificates;
 
 namespace DeviceStandIn;
@@ -43,6 +44,11 @@ public sealed class DeviceState
     public string? TlsCertificateId { get; set; }
     public List<string> EapTlsTrustedCaAliases { get; } = new();
     public Dot1XConfiguration? Dot1X { get; set; }
+    /// <summary>The call service's SIP configuration, SIP accounts and DTMF configurations (by id), on a device started with --sip.</summary>
+    public JsonObject SipConfiguration { get; set; } = new() { ["SIPEnabled"] = false, ["SIPPort"] = 5060, ["SIPTLSPort"] = 5061 };
+    public Dictionary<string, JsonObject> SipAccounts { get; } = new();
+    public Dictionary<string, JsonObject> DtmfConfigurations { get; } = new();
+    public int LastCallServiceId { get; set; }
     public int RestartCount { get; set; }
     public string ResetSource { get; set; } = "power";
     public DateTime BootTimeUtc { get; set; } = DateTime.UtcNow;
