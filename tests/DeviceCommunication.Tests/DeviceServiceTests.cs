@@ -4,7 +4,10 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using DeviceCommunication.DeviceInteraction;
+using DeviceCommunication.Service;
 using DeviceCommunication.Service.ApiDiscovery;
+using DeviceCommunication.Service.SessionInitiationProtocol;
+using DeviceCommunication.Service.SessionInitiationProtocol.RequestResponse;
 using Xunit;
 
 namespace DeviceCommunication.Tests
@@ -32,15 +35,18 @@ namespace DeviceCommunication.Tests
         }
 
         [Fact]
-        public async Task Wrong_credentials_give_an_invalid_result_with_the_status()
+        public async Task Wrong_credentials_give_invalid_results_with_the_status()
         {
             var stranger = new DeviceConnectInfo(device.Address, "root", "wrong");
 
-            var result = await services.Discovery.GetApiListAsync(stranger, Ct);
+            var apiList = await services.Discovery.GetApiListAsync(stranger, Ct);
+            var csr = await services.Certificates.GetCsrAsync(stranger, "csr", "CN=csr", Ct);
+            var time = await services.Time.GetDateTimeInfoAsync(stranger, Ct);
+            var accounts = await services.Sip.GetSipAccountsAsync(stranger, Ct);
 
-            Assert.False(result.IsValid);
-            Assert.Equal(HttpStatusCode.Unauthorized, result.HttpStatusCode);
-            Assert.Null(result.ApiList);
+            Assert.All(new ResponseInfo[] { apiList, csr, time, accounts },
+                r => Assert.Equal((false, HttpStatusCode.Unauthorized), (r.IsValid, r.HttpStatusCode)));
+            Assert.Null(apiList.ApiList);
         }
 
         [Fact]
@@ -153,6 +159,43 @@ namespace DeviceCommunication.Tests
             var result = await services.Soap.SetDot1XConfigurationAsync(device, "dot1x-eap", new[] { "dot1x-ca" }, "dot1x", Ct);
 
             Assert.True(result.IsValid);
+        }
+
+        [Fact]
+        public async Task SetDateTime_and_SetPosixTimeZone_are_read_back_by_GetDateTimeInfo()
+        {
+            var set = new DateTime(2025, 6, 1, 12, 0, 0, DateTimeKind.Utc);
+
+            var setTime = await services.Time.SetDateTimeAsync(device, set, Ct);
+            var setZone = await services.Time.SetPosixTimeZoneAsync(device, "CET-1CEST,M3.5.0,M10.5.0/3", true, Ct);
+            var info = await services.Time.GetDateTimeInfoAsync(device, Ct);
+
+            Assert.True(setTime.IsValid && setZone.IsValid && info.IsValid);
+            Assert.InRange(DateTimeOffset.Parse(info.DateTime, System.Globalization.CultureInfo.InvariantCulture) - set, TimeSpan.Zero, TimeSpan.FromSeconds(30));
+            Assert.Equal("CET-1CEST,M3.5.0,M10.5.0/3", info.TimeZone);
+        }
+
+        [Fact]
+        public async Task Sip_configuration_and_accounts_are_set_read_back_and_removed()
+        {
+            var configuration = (await services.Sip.GetSipConfigurationAsync(device, Ct)).SipConfigurationData.SipConfiguration;
+            configuration.SipEnabled = true;
+            configuration.SipPort = 5070;
+            var setConfiguration = await services.Sip.SetSipConfigurationAsync(device, new SipConfigurationData { SipConfiguration = configuration }, Ct);
+            var readConfiguration = (await services.Sip.GetSipConfigurationAsync(device, Ct)).SipConfigurationData.SipConfiguration;
+            var dtmf = await services.Sip.SetDtmfConfigurationAsync(device, "tests-dtmf", Ct);
+            var account = new SipAccountJson { Enabled = true, Name = "tests", UserId = "1001", Registrar = "127.0.0.1", DtmfConfigurationId = dtmf.DtmfConfigurationId };
+            var added = await services.Sip.SetSipAccountAsync(device, new SipAccountData { SipAccount = account }, Ct);
+            var listed = await services.Sip.GetSipAccountsAsync(device, Ct);
+            var removed = await services.Sip.RemoveSipAccountAsync(device, added.SipAccountId, Ct);
+            var afterRemove = await services.Sip.GetSipAccountsAsync(device, Ct);
+            var removedDtmf = await services.Sip.RemoveDtmfConfigurationAsync(device, dtmf.DtmfConfigurationId, Ct);
+
+            Assert.True(setConfiguration.IsValid && dtmf.IsValid && added.IsValid && removed.IsValid && removedDtmf.IsValid);
+            Assert.Equal((true, 5070), (readConfiguration.SipEnabled, readConfiguration.SipPort));
+            var stored = Assert.Single(listed.SipAccounts).SipAccount;
+            Assert.Equal((added.SipAccountId, "1001", dtmf.DtmfConfigurationId), (stored.Id, stored.UserId, stored.DtmfConfigurationId));
+            Assert.Empty(afterRemove.SipAccounts);
         }
 
         private Task<Service.Certificate.CreateCertificateResponseInfo> Create(string alias) =>
