@@ -39,4 +39,15 @@ namespace Admin.Tests
         public UpgradeStatus CurrentUpgradeStatus => new UpgradeStatus();
         public string CertificateId { get; set; }
     }
+
+    /// <summary>The server's folder where the test makes its databases.</summary>
+    internal class ServerFolder : ILocations
+    {
+        public ServerFolder(string path) => UnversionedServerApplicationPath = path;
+        public string ApplicationAssemblyDirectory => null;
+        public string UnversionedServerApplicationPath { get; }
+        public string ServerDebugLogFolderPathCurrentVersion => UnversionedServerApplicationPath;
+        public string InstallationDebugLogFolderPathCurrentVersion => null;
+        public string FirmwareFilesFolderPath => null;
+    }
 }

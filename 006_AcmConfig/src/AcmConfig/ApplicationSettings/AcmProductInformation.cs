@@ -18,7 +18,8 @@ namespace AcmConfig.ApplicationSettings
 
         public AxisProductType ProductType { get; }
 
-        public AxisProduct AxisProduct => AxisProduct.Acm;
+        /// <summary>The product whose databases are ADM.FDB, ADM_LOGS.FDB and ADM_RECORDINGS.FDB.</summary>
+        public AxisProduct AxisProduct => AxisProduct.ExecutiveEdition;
 
         public string ProductDisplayName => DisplayName;
 
