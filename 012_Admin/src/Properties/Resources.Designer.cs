@@ -176,7 +176,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This utility performs routine maintenance on the database, such as removing orphaned data and rebuilding indexes. This utility requires at least {0}GB of disk space to be safely performed.
+        ///   Looks up a localized string similar to This utility performs routine maintenance on the database, such as removing orphaned data and rebuilding indexes. This utility requires at least {0} of disk space to be safely performed.
         ///
         ///This utility requires the application service to be stopped. Please ensure that all users are logged off and no processes are running before executing this maintenance.
         ///
@@ -189,11 +189,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}
-        ///
-        ///Database maintenance has failed with the following error:
-        ///
-        ///{1}.
+        ///   Looks up a localized string similar to Failed to set the database access mode.
         /// </summary>
         public static string DatabaseMaintainer_SetDatabaseAccessModeFailed {
             get {
@@ -247,7 +243,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unused Firmware cleanup has been completed..
+        ///   Looks up a localized string similar to  unused firmware files have been removed..
         /// </summary>
         public static string FirmwareCleanup_FilesRemoved {
             get {
@@ -274,9 +270,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The service could not be started.
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to The service could not be started..
         /// </summary>
         public static string Maintenance_CouldNotStartService {
             get {
@@ -285,9 +279,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The service could not be stopped.
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to The service could not be stopped..
         /// </summary>
         public static string Maintenance_CouldNotStopService {
             get {
@@ -566,7 +558,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Database backup {0}% Complete.
+        ///   Looks up a localized string similar to Database backup in progress.
         /// </summary>
         public static string NotifyIcon_ToolTip_DatabaseBackup {
             get {
@@ -575,7 +567,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Upgrading {0}% Complete.
+        ///   Looks up a localized string similar to Database upgrade in progress.
         /// </summary>
         public static string NotifyIcon_ToolTip_Upgrading {
             get {
@@ -584,9 +576,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The service could not be restarted.
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to The service could not be restarted..
         /// </summary>
         public static string Restart_Error {
             get {
@@ -606,7 +596,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Incoming TCP port ranges 44170 and 44180 must be opened to allow communications with the server..
+        ///   Looks up a localized string similar to {0} cannot receive connections: its incoming TCP ports {1} are blocked. Open them in the firewall, then restart the service from {2}..
         /// </summary>
         public static string ServerStatusEvent_IncomingPortsBlocked {
             get {
@@ -651,9 +641,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The service could not be started.
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to The service could not be started..
         /// </summary>
         public static string Start_Error {
             get {
@@ -779,9 +767,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The service could not be stopped.
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to The service could not be stopped..
         /// </summary>
         public static string Stop_Error {
             get {
@@ -799,7 +785,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}% complete - {1}.
+        ///   Looks up a localized string similar to Upgrading from version {0} to version {1}.
         /// </summary>
         public static string UpgradeNotification_ProgressTextFormat {
             get {

@@ -1,0 +1,39 @@
+using System.Globalization;
+using Admin.Database;
+using Admin.Properties;
+using Admin.UI.Database;
+using Admin.UI.UpgradeNotification.Private;
+using CA.Core.Properties;
+using DatabaseMaintenance;
+using Xunit;
+
+namespace Admin.Tests
+{
+    public class TextsTests
+    {
+        /// <summary>
+        /// Each text takes exactly the arguments its caller gives, in that order, and leaves no placeholder.
+        /// </summary>
+        [Fact]
+        public void Texts_TakeTheirCallersArguments()
+        {
+            var notification = new NotificationWindowViewModel();
+            new UpgradeNotificationService(null, null, notification, null).SetUpgradeProgress("ADM.FDB", 42, 5, 7);
+            string runQuestion = string.Format(CultureInfo.CurrentCulture, Resources.DatabaseMaintainer_RunQuestion, DataSizeConverter.GetByteSizeText(6L << 30));
+            string filesRemoved = $"{3}{Resources.FirmwareCleanup_FilesRemoved}";
+            string portsBlocked = Resources.ServerStatusEvent_IncomingPortsBlocked.FormatUI("ADM Server", "80, 443", "ADM Service Control");
+
+            Assert.All(new[]
+            {
+                MessageConverter.MaintenanceResultToMessage(MaintenanceResult.SetDatabaseAccessModeFailed), notification.ProgressText,
+                runQuestion, Resources.Start_Error, Resources.Stop_Error, Resources.Restart_Error, Resources.Maintenance_CouldNotStartService,
+                Resources.Maintenance_CouldNotStopService, Resources.NotifyIcon_ToolTip_DatabaseBackup, Resources.NotifyIcon_ToolTip_Upgrading,
+                filesRemoved, portsBlocked,
+            }, text => Assert.DoesNotMatch("[{}]", text));
+            Assert.Contains("version 5 to version 7", notification.ProgressText);
+            Assert.Contains("at least 6.00 GB of disk space", runQuestion);
+            Assert.StartsWith("3 unused firmware files", filesRemoved);
+            Assert.Matches("^ADM Server .* ports 80, 443 .* ADM Service Control\\.$", portsBlocked);
+        }
+    }
+}
