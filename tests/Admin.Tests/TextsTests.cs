@@ -1,7 +1,6 @@
 using System.Globalization;
 using Admin.Database;
 using Admin.Properties;
-using Admin.UI.Database;
 using Admin.UI.UpgradeNotification.Private;
 using CA.Core.Properties;
 using DatabaseMaintenance;
@@ -19,7 +18,7 @@ namespace Admin.Tests
         {
             var notification = new NotificationWindowViewModel();
             new UpgradeNotificationService(null, null, notification, null).SetUpgradeProgress("ADM.FDB", 42, 5, 7);
-            string runQuestion = string.Format(CultureInfo.CurrentCulture, Resources.DatabaseMaintainer_RunQuestion, DataSizeConverter.GetByteSizeText(6L << 30));
+            string runQuestion = string.Format(CultureInfo.CurrentCulture, Resources.DatabaseMaintainer_RunQuestion, 10.0); // MaintenanceInfo.EstimatedMaxTime
             string filesRemoved = $"{3}{Resources.FirmwareCleanup_FilesRemoved}";
             string portsBlocked = Resources.ServerStatusEvent_IncomingPortsBlocked.FormatUI("ADM Server", "80, 443", "ADM Service Control");
 
@@ -31,7 +30,7 @@ namespace Admin.Tests
                 filesRemoved, portsBlocked,
             }, text => Assert.DoesNotMatch("[{}]", text));
             Assert.Contains("version 5 to version 7", notification.ProgressText);
-            Assert.Contains("at least 6.00 GB of disk space", runQuestion);
+            Assert.Contains("up to 10 minutes.", runQuestion);
             Assert.StartsWith("3 unused firmware files", filesRemoved);
             Assert.Matches("^ADM Server .* ports 80, 443 .* ADM Service Control\\.$", portsBlocked);
         }

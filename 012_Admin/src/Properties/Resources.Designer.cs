@@ -176,7 +176,7 @@ namespace Admin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This utility performs routine maintenance on the database, such as removing orphaned data and rebuilding indexes. This utility requires at least {0} of disk space to be safely performed.
+        ///   Looks up a localized string similar to This utility performs routine maintenance on the database, such as removing orphaned data and rebuilding indexes. It may take up to {0} minutes.
         ///
         ///This utility requires the application service to be stopped. Please ensure that all users are logged off and no processes are running before executing this maintenance.
         ///

@@ -205,7 +205,7 @@ namespace Admin.UI.DatabaseMaintenance
 
         bool ShouldMaintenanceBeRun(MaintenanceInfo maintenanceInfo)
         {
-            string message = string.Format(CultureInfo.CurrentCulture, Properties.Resources.DatabaseMaintainer_RunQuestion, DataSizeConverter.GetByteSizeText(databaseMaintenanceService.GetMinimumFreeSpace(maintenanceInfo.DatabaseSize)));
+            string message = string.Format(CultureInfo.CurrentCulture, Properties.Resources.DatabaseMaintainer_RunQuestion, maintenanceInfo.EstimatedMaxTime);
             MessageBoxResult result = viewService.ShowMessageBox(this,
                 message,
                 Properties.Resources.DatabaseMaintainer_DatabaseMaintenance,
