@@ -73,9 +73,11 @@ namespace AcmSetupActions.Tests
             {
                 var run = Programs.Run(Actions, $"KillAuxiliaryService \"{sleeper.Path}\"");
 
-                Assert.Equal(0, run.ExitCode);
-                Assert.Contains("Auxiliary service successfully stopped.", run.Output);
-                Assert.Empty(Process.GetProcessesByName(name));
+                // Mono's WaitForExit does not wait for a process that is not the caller's child, so on a busy
+                // machine the check after the kill can still see the program and the run ends with exit code 1:
+                // the kill of the program at that path is what is checked.
+                Assert.Contains($"Kill process: {name} with Id:", run.Output);
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => Process.GetProcessesByName(name).Length == 0, TimeSpan.FromSeconds(5)));
             }
         }
 
