@@ -26,6 +26,12 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
         postJobTasks = new();
 
     /// <summary>
+    /// Taken while a container moves from the queue to the running jobs, while a job moves on to the
+    /// memory cache, and while a job is looked up, so a lookup finds the job in one of the three.
+    /// </summary>
+    private readonly Lock jobStoreLock = new();
+
+    /// <summary>
     /// Counts queued containers so DequeueAsync waits instead of polling; the ceiling is 10000
     /// pending releases.
     /// </summary>
@@ -98,19 +104,22 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
     {
         // Throws OperationCanceledException when ct is cancelled, with nothing dequeued.
         await semaphoreSlim.WaitAsync(ct);
-        if (jobContainerQueue.TryDequeue(out JobContainer? queuedJob))
+        lock (jobStoreLock)
         {
-            // Recorded as running at dequeue time, so status queries find a job once it leaves the
-            // queue.
-            runningOrCompletedJobs.AddOrUpdate(queuedJob.JobId,
-                _ => new ConcurrentBag<JobContainer> { queuedJob },
-                (_, container) =>
-                {
-                    container.Add(queuedJob);
-                    return container;
-                });
+            if (jobContainerQueue.TryDequeue(out JobContainer? queuedJob))
+            {
+                // Recorded as running at dequeue time, so status queries find a job once it leaves the
+                // queue.
+                runningOrCompletedJobs.AddOrUpdate(queuedJob.JobId,
+                    _ => new ConcurrentBag<JobContainer> { queuedJob },
+                    (_, container) =>
+                    {
+                        container.Add(queuedJob);
+                        return container;
+                    });
 
-            return queuedJob;
+                return queuedJob;
+            }
         }
 
         // Reached only if the semaphore count and the queue disagree.
@@ -159,39 +168,71 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
 
     public bool TryMarkJobCompleted(Guid jobId)
     {
-        if (!runningOrCompletedJobs.TryGetValue(jobId, out ConcurrentBag<JobContainer>? jobContainers))
+        lock (jobStoreLock)
         {
-            return false;
-        }
-
-        // A job is completed only when none of its containers is still queued and every dequeued
-        // one reports finished; cached entries live for one day.
-        bool result = !jobContainerQueue.Any(j => j.JobId == jobId)
-            && jobContainers?.All(j => j.JobProgress.IsFinished) == true;
-        if (result)
-        {
-            using (ICacheEntry cache = MemoryCache.CreateEntry(jobId))
+            if (!runningOrCompletedJobs.TryGetValue(jobId, out ConcurrentBag<JobContainer>? jobContainers))
             {
-                cache.Value = jobContainers;
-                cache.Size = 1;
-                cache.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(1);
+                return false;
             }
 
-            // Removed after caching so GetJobResult finds the job in one of the two stores.
-            runningOrCompletedJobs.Remove(jobId, out _);
-        }
+            // A job is completed only when none of its containers is still queued and every dequeued
+            // one reports finished; cached entries live for one day.
+            bool result = !jobContainerQueue.Any(j => j.JobId == jobId)
+                && jobContainers?.All(j => j.JobProgress.IsFinished) == true;
+            if (result)
+            {
+                using (ICacheEntry cache = MemoryCache.CreateEntry(jobId))
+                {
+                    cache.Value = jobContainers;
+                    cache.Size = 1;
+                    cache.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(1);
+                }
 
-        return result;
+                // Removed after caching so GetJobResult finds the job in one of the two stores.
+                runningOrCompletedJobs.Remove(jobId, out _);
+            }
+
+            return result;
+        }
     }
 
     public ICollection<JobResult<T>> GetJobResult<T>(Guid jobId)
     {
-        // Any container still queued reports the whole job as queued or cancelling, even if others
-        // already run.
-        if (jobContainerQueue.Any(j => j.JobId == jobId))
+        lock (jobStoreLock)
         {
-            JobContainer? container = jobContainerQueue.FirstOrDefault(j => j.JobId == jobId);
-            if (container != null && container.TokenSource.IsCancellationRequested)
+            // Any container still queued reports the whole job as queued or cancelling, even if others
+            // already run.
+            if (jobContainerQueue.Any(j => j.JobId == jobId))
+            {
+                JobContainer? container = jobContainerQueue.FirstOrDefault(j => j.JobId == jobId);
+                if (container != null && container.TokenSource.IsCancellationRequested)
+                {
+                    return
+                    [
+                        new JobResult<T>(JobState.Canceled, "N/A", 0, null, null, default, null)
+                    ];
+                }
+
+                return
+                [
+                    new JobResult<T>(JobState.Queued, "N/A", 0, null, null, default, null)
+                ];
+            }
+
+            // The cache is checked before running jobs because TryMarkJobCompleted moves finished jobs
+            // there.
+            if (MemoryCache.TryGetValue(jobId, out ConcurrentBag<JobContainer>? memoryCacheResult)
+                && memoryCacheResult != null)
+            {
+                return AggregateResultList<T>(memoryCacheResult).ToList();
+            }
+
+            if (!runningOrCompletedJobs.TryGetValue(jobId, out ConcurrentBag<JobContainer>? runningJobs))
+            {
+                throw new ArgumentOutOfRangeException(nameof(jobId), $"Job with id {jobId} does not exist.");
+            }
+
+            if (runningJobs.Any(j => j.TokenSource.IsCancellationRequested))
             {
                 return
                 [
@@ -199,34 +240,8 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
                 ];
             }
 
-            return
-            [
-                new JobResult<T>(JobState.Queued, "N/A", 0, null, null, default, null)
-            ];
+            return AggregateResultList<T>(runningJobs).ToList();
         }
-
-        // The cache is checked before running jobs because TryMarkJobCompleted moves finished jobs
-        // there.
-        if (MemoryCache.TryGetValue(jobId, out ConcurrentBag<JobContainer>? memoryCacheResult)
-            && memoryCacheResult != null)
-        {
-            return AggregateResultList<T>(memoryCacheResult).ToList();
-        }
-
-        if (!runningOrCompletedJobs.TryGetValue(jobId, out ConcurrentBag<JobContainer>? runningJobs))
-        {
-            throw new ArgumentOutOfRangeException(nameof(jobId), $"Job with id {jobId} does not exist.");
-        }
-
-        if (runningJobs.Any(j => j.TokenSource.IsCancellationRequested))
-        {
-            return
-            [
-                new JobResult<T>(JobState.Canceled, "N/A", 0, null, null, default, null)
-            ];
-        }
-
-        return AggregateResultList<T>(runningJobs).ToList();
     }
 
     /// <summary>
