@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AcsCore.MediaFileFormat;
+using AcsCore.MediaFileFormat.Metadata;
 using AcsCore.MediaFileFormat.Private;
 using AcsCore.MediaStreaming;
 using Axis.MediaStreaming;
@@ -168,9 +169,9 @@ namespace AcsCore.Example
 
             public Stream ProvideMediaStream() => File.Create(FileName() + MediaFileFormatConstants.DefaultFileNameSuffix);
 
-            public Stream ProvideIndexStream() => File.Create(FileName() + ".acsi");
+            public Stream ProvideIndexStream() => File.Create(FileName() + IndexFileFormatHandler.DefaultFileNameSuffix);
 
-            public Stream ProvideMetadataStream() => File.Create(FileName() + ".acsmd");
+            public Stream ProvideMetadataStream() => File.Create(FileName() + MetadataFileFormatHandler.DefaultFileNameSuffix);
 
             public void RequestRenewal() => RenewalRequested?.Invoke(this, EventArgs.Empty);
 
@@ -188,7 +189,7 @@ namespace AcsCore.Example
                 ? null
                 : new RecordingStreamPair(
                     File.OpenRead(System.IO.Path.Combine(Path, name + MediaFileFormatConstants.DefaultFileNameSuffix)),
-                    File.OpenRead(System.IO.Path.Combine(Path, name + ".acsi")));
+                    File.OpenRead(System.IO.Path.Combine(Path, name + IndexFileFormatHandler.DefaultFileNameSuffix)));
 
             private string FileName()
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AcsCore.MediaFileFormat;
+using AcsCore.MediaFileFormat.Metadata;
 using AcsCore.MediaFileFormat.Private;
 using Axis.MediaStreaming;
 
@@ -145,8 +146,8 @@ namespace AcsCore.Tests
             {
                 Id = id;
                 MediaPath = name + MediaFileFormatConstants.DefaultFileNameSuffix;
-                IndexPath = name + ".acsi";
-                MetadataPath = name + ".acsmd";
+                IndexPath = name + IndexFileFormatHandler.DefaultFileNameSuffix;
+                MetadataPath = name + MetadataFileFormatHandler.DefaultFileNameSuffix;
             }
 
             public FileWriterId Id { get; }

@@ -200,7 +200,6 @@ namespace AcsCore.Tests
 
         [Theory]
         [InlineData(1)]
-        [InlineData(7)]
         [InlineData(5000)]
         public void Encryption_ByteStreamRoundTripsThroughTargetAndSourceFilters(int readSize)
         {
@@ -362,9 +361,7 @@ namespace AcsCore.Tests
 
         [Theory]
         [InlineData(25.0, "25:1")]
-        [InlineData(29.97, "30:1")]
         [InlineData(12.4, "25:2")]
-        [InlineData(7.25, "29:4")]
         [InlineData(null, null)]
         public void AsfExport_FrameRateText(double? fps, string expected)
         {

@@ -48,11 +48,9 @@ namespace AcsCore.FrameDecoding
                 Utility.ThrowExceptionForHResult(decoder.SetInputType(0, inputType, DmoSetTypeFlags.None), "Failed to set decoder input type");
             }
 
-            Resolution = videoInformation.Resolution;
-            outputBuffer = new MediaBuffer(Resolution.Width * Resolution.Height * 4);
+            var resolution = videoInformation.Resolution;
+            outputBuffer = new MediaBuffer(resolution.Width * resolution.Height * 4);
         }
-
-        public Resolution Resolution { get; }
 
         private static Guid VideoMajorType => new Guid("73646976-0000-0010-8000-00AA00389B71");
 

@@ -13,7 +13,6 @@ namespace AcsCore.MediaFileFormat
         private readonly IMediaFormatWriter mediaFormatWriter;
         private readonly IIndexFormatWriter indexFormatWriter;
         private readonly ILog log = Log.Create();
-        private bool isStarted;
         private bool isSectionOpen;
         private DateTime? lastContentTime;
 
@@ -39,23 +38,17 @@ namespace AcsCore.MediaFileFormat
         /// <summary>Time of the first video or audio frame; null until one is written.</summary>
         public DateTime? StartTime { get; private set; }
 
-        public VideoInformation VideoInfo { get; set; }
+        public VideoInformation VideoInfo { get; }
 
         public long VideoFrameCounter { get; private set; }
 
         public void Start()
         {
             log.Debug("Start {0}", FileWriterId);
-            isStarted = true;
         }
 
         public void Write(MediaFrame mediaFrame)
         {
-            if (!isStarted)
-            {
-                throw new InvalidOperationException("Cannot write before the writer is started.");
-            }
-
             var majorFormat = mediaFrame.MajorFormat;
             if (majorFormat != MajorFormat.MediaType && majorFormat != MajorFormat.Video && majorFormat != MajorFormat.Audio)
             {
@@ -118,12 +111,6 @@ namespace AcsCore.MediaFileFormat
         public void Stop()
         {
             log.Debug("Stop {0}", FileWriterId);
-            if (!isStarted)
-            {
-                return;
-            }
-
-            isStarted = false;
             if (isSectionOpen)
             {
                 indexFormatWriter.CloseSection();

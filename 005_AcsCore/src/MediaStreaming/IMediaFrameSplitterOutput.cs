@@ -10,8 +10,5 @@ namespace AcsCore.MediaStreaming
     {
         /// <summary>Ends reading: a pending or later Read returns null.</summary>
         void EndStreaming();
-
-        /// <summary>Aborts reading: a pending or later Read returns null.</summary>
-        void AbortStreaming();
     }
 }

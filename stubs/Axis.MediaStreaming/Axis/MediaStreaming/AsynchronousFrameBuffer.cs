@@ -1,14 +1,11 @@
 // Stand-in for the maker's Axis.MediaStreaming library: AsynchronousFrameBuffer, written from AcsCore's callers.
 namespace Axis.MediaStreaming
 {
-    /// <summary>Plain stand-in: hands frames on directly; MaxNumberBufferedFrames is kept for reference.</summary>
+    /// <summary>Plain stand-in: hands frames on directly.</summary>
     public class AsynchronousFrameBuffer : ForwardingMediaFrameFilter
     {
         public AsynchronousFrameBuffer(int maxNumberBufferedFrames)
         {
-            MaxNumberBufferedFrames = maxNumberBufferedFrames;
         }
-
-        public int MaxNumberBufferedFrames { get; }
     }
 }

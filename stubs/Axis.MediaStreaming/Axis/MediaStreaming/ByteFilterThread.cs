@@ -46,11 +46,6 @@ namespace Axis.MediaStreaming
             thread = null;
         }
 
-        public void Dispose()
-        {
-            Stop();
-        }
-
         private void Run()
         {
             try

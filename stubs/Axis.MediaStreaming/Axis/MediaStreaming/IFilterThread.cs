@@ -1,13 +1,9 @@
 // Stand-in for the maker's Axis.MediaStreaming library: IFilterThread, written from AcsCore's callers.
-using System;
-
 namespace Axis.MediaStreaming
 {
     /// <summary>A thread that pumps a filter chain from its input to its output.</summary>
-    public interface IFilterThread : IDisposable
+    public interface IFilterThread
     {
-        string ThreadName { get; set; }
-
         void Start();
 
         void Stop();

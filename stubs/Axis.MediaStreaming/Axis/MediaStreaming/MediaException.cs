@@ -30,7 +30,6 @@ namespace Axis.MediaStreaming
         public MediaException(string message, ErrorMediaType errorType)
             : base(message)
         {
-            ErrorType = errorType;
         }
 
         public MediaException(string paramName, object actualValue, string message)
@@ -42,8 +41,6 @@ namespace Axis.MediaStreaming
             : base(info, context)
         {
         }
-
-        public ErrorMediaType ErrorType { get; }
 
         private static string Format(string message, object[] args)
         {

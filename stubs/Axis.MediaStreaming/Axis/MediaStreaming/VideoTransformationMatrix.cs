@@ -4,11 +4,5 @@ namespace Axis.MediaStreaming
     /// <summary>Transformation of a video stream's image (rotation, mirroring), carried through to file events.</summary>
     public class VideoTransformationMatrix
     {
-        public VideoTransformationMatrix(double[] elements)
-        {
-            Elements = elements;
-        }
-
-        public double[] Elements { get; }
     }
 }

@@ -7,19 +7,13 @@ namespace Axis.Core.Logging
 
         void Trace(string format, params object[] args);
 
-        void Debug(object message);
-
         void Debug(string format, params object[] args);
 
         void Info(object message);
 
         void Info(string format, params object[] args);
 
-        void Warn(object message);
-
         void Warn(string format, params object[] args);
-
-        void Error(object message);
 
         void Error(string format, params object[] args);
     }

@@ -18,7 +18,6 @@ namespace Axis.Core.Logging
 
         public static void Info(string message) => Logger.Info(message);
         public static void Info(string format, params object[] args) => Logger.Info(Format(format, args));
-        public static void Info(Exception exception) => Logger.Info(exception);
         public static void Info(string message, string memberName, string sourceFilePath, int sourceLineNumber) => Logger.Info(At(message, memberName, sourceFilePath, sourceLineNumber));
 
         public static void Warn(string message) => Logger.Warn(message);

@@ -16,19 +16,13 @@ namespace Axis.Core.Logging
 
         public void Trace(string format, params object[] args) => logger.Debug(Format(format, args));
 
-        public void Debug(object message) => logger.Debug(message);
-
         public void Debug(string format, params object[] args) => logger.Debug(Format(format, args));
 
         public void Info(object message) => logger.Info(message);
 
         public void Info(string format, params object[] args) => logger.Info(Format(format, args));
 
-        public void Warn(object message) => logger.Warn(message);
-
         public void Warn(string format, params object[] args) => logger.Warn(Format(format, args));
-
-        public void Error(object message) => logger.Error(message);
 
         public void Error(string format, params object[] args) => logger.Error(Format(format, args));
 

@@ -10,8 +10,6 @@ namespace Axis.Core.Threading
 
         public void Set() => inner.Set();
 
-        public void Reset() => inner.Reset();
-
         public Task WaitAsync(CancellationToken cancellationToken) => inner.WaitAsync(cancellationToken);
     }
 }

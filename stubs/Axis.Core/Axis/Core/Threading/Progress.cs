@@ -3,7 +3,7 @@ using System;
 
 namespace Axis.Core.Threading
 {
-    public class Progress<T> : IPartialResult<T>, IProgress<T>
+    public class Progress<T> : IPartialResult<T>
     {
         private readonly Action<T> handler;
 

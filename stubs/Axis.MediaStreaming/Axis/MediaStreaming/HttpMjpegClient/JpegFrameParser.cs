@@ -8,13 +8,7 @@ namespace Axis.MediaStreaming.HttpMjpegClient
     {
         public JpegFrameParser(TimeSpan keepConnectionTimeout, TimeSpan clockDriftTolerance)
         {
-            KeepConnectionTimeout = keepConnectionTimeout;
-            ClockDriftTolerance = clockDriftTolerance;
         }
-
-        public TimeSpan KeepConnectionTimeout { get; }
-
-        public TimeSpan ClockDriftTolerance { get; }
 
         public IWriteFilter<MediaFrame> Output { get; set; }
 

@@ -11,10 +11,7 @@ namespace Axis.MediaStreaming.HttpMjpegClient
             VideoUri = videoUri;
             Credential = credential;
             ConnectTimeout = connectTimeout;
-            KeepConnectionTimeout = keepConnectionTimeout;
             UserAgentName = userAgentName;
-            AllowBasicAuthentication = allowBasicAuthentication;
-            InterfaceId = interfaceId;
         }
 
         public Uri VideoUri { get; }
@@ -23,12 +20,6 @@ namespace Axis.MediaStreaming.HttpMjpegClient
 
         public TimeSpan ConnectTimeout { get; }
 
-        public TimeSpan KeepConnectionTimeout { get; }
-
         public string UserAgentName { get; }
-
-        public bool AllowBasicAuthentication { get; }
-
-        public string InterfaceId { get; }
     }
 }

@@ -14,19 +14,10 @@ namespace Axis.MediaStreaming.RtspClient
         {
             SessionParameters = sessionParameters;
             ConnectionConfiguration = connectionConfiguration;
-            ClockDriftSettings = clockDriftSettings;
-            MaxRtpSequenceNumberGap = maxRtpSequenceNumberGap;
-            StreamParameterReceived = streamParameterReceived;
         }
 
         public RtspClientSessionParameters SessionParameters { get; }
 
         public HttpConnectionConfiguration ConnectionConfiguration { get; }
-
-        public ClockDriftSettings ClockDriftSettings { get; }
-
-        public int MaxRtpSequenceNumberGap { get; }
-
-        public StreamParameterReceivedAction StreamParameterReceived { get; }
     }
 }

@@ -16,25 +16,10 @@ namespace Axis.MediaStreaming.RtspClient
             DateTime? mediaStartTime = null)
         {
             RtspUrl = rtspUrl;
-            UserAgentName = userAgentName;
-            ParameterNames = parameterNames ?? new string[0];
-            IsFourthGenerationWithoutAudio = isFourthGenerationWithoutAudio;
-            AllowBasicAuthentication = allowBasicAuthentication;
-            MediaTimeMappingUpdated = mediaTimeMappingUpdated;
             MediaStartTime = mediaStartTime;
         }
 
         public Uri RtspUrl { get; }
-
-        public string UserAgentName { get; }
-
-        public IReadOnlyList<string> ParameterNames { get; }
-
-        public bool IsFourthGenerationWithoutAudio { get; }
-
-        public bool AllowBasicAuthentication { get; }
-
-        public Action<DateTime, DateTime> MediaTimeMappingUpdated { get; }
 
         public DateTime? MediaStartTime { get; }
     }

@@ -18,29 +18,8 @@ namespace Axis.MediaStreaming.RtspClient.HttpConnection
             string interfaceId = null)
         {
             Uri = uri;
-            Credential = credential;
-            ConnectTimeout = connectTimeout;
-            KeepConnectionTimeout = keepConnectionTimeout;
-            UserAgentName = userAgentName;
-            AllowBasicAuthentication = allowBasicAuthentication;
-            RemoteCertificateValidationCallback = remoteCertificateValidationCallback;
-            InterfaceId = interfaceId;
         }
 
         public Uri Uri { get; }
-
-        public NetworkCredential Credential { get; }
-
-        public TimeSpan ConnectTimeout { get; }
-
-        public TimeSpan KeepConnectionTimeout { get; }
-
-        public string UserAgentName { get; }
-
-        public bool AllowBasicAuthentication { get; }
-
-        public RemoteCertificateValidationCallback RemoteCertificateValidationCallback { get; }
-
-        public string InterfaceId { get; }
     }
 }
