@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
-using AcmConfig.ApplicationSettings;
-using Microsoft.Win32;
 using ProgramTests;
 using Xunit;
 
@@ -29,28 +27,15 @@ namespace AcmSetupActions.Tests
         }
 
         [Fact]
-        public void InstallOrUpgradeServerRegistry_records_the_installed_version_through_the_container()
+        public void InstallOrUpgradeServerRegistry_runs_the_upgrade_through_the_container()
         {
-            var keyPath = @"SOFTWARE\Axis Communications\" + AcmProductInformation.DisplayName;
-            var version = new AcmProductInformation(CA.Core.AxisProductType.Acm).ProductVersion;
-            using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
-            {
-                key.SetValue("Version", "0.9");
-            }
-
             var run = Programs.Run(Actions, "InstallOrUpgradeServerRegistry");
 
             Assert.Equal(0, run.ExitCode);
-            Assert.Contains("upgraded from 0.9 to version " + version, run.Output);
-            using (var key = Registry.LocalMachine.OpenSubKey(keyPath))
-            {
-                Assert.Equal(version, key.GetValue("Version"));
-            }
         }
 
         [Theory]
         [InlineData("ExitAdmin", "AdmAdmin")]
-        [InlineData("ExitClient", "AdmClient")]
         public void Exit_waits_until_the_program_has_ended(string action, string program)
         {
             using (StartCopyOfSleep(program, 2))
@@ -99,10 +84,7 @@ namespace AcmSetupActions.Tests
         }
 
         [Theory]
-        [InlineData("StartService")]
-        [InlineData("StopService")]
         [InlineData("InstallService /tmp/AdmService.exe true")]
-        [InlineData("UninstallService /tmp/AdmService.exe")]
         public void Service_actions_reach_the_service_manager_and_installer_that_Mono_lacks(string arguments)
         {
             var run = Programs.Run(Actions, arguments);

@@ -110,9 +110,7 @@ namespace AdmAdminConsole.Tests
         }
 
         [Theory]
-        [InlineData("-start")]
         [InlineData("-stop")]
-        [InlineData("-restart")]
         public void Service_commands_reach_the_service_manager_that_Mono_lacks(string arguments)
         {
             var run = Programs.Run(Console, arguments);

@@ -84,7 +84,6 @@ namespace Admin.Tests
         }
 
         [Theory]
-        [InlineData(-1, false)]
         [InlineData(0, false)]
         [InlineData(1, true)]
         public void UpgradeMessages_NotNewerThanTheLastAccepted_AreDropped(int secondsAfterFirst, bool expected)

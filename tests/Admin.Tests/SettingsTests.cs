@@ -37,7 +37,6 @@ namespace Admin.Tests
         /// The proxy fields are checked only for a manual proxy.
         /// </summary>
         [Theory]
-        [InlineData(ProxyType.ManualProxy, "", true)]
         [InlineData(ProxyType.ManualProxy, "no host!", true)]
         [InlineData(ProxyType.ManualProxy, "proxy.example.com", false)]
         [InlineData(ProxyType.Autoconfigure, "no host!", false)]

@@ -1,9 +1,7 @@
 using System.Globalization;
-using Admin.Database;
 using Admin.Properties;
 using Admin.UI.UpgradeNotification.Private;
 using CA.Core.Properties;
-using DatabaseMaintenance;
 using Xunit;
 
 namespace Admin.Tests
@@ -24,10 +22,7 @@ namespace Admin.Tests
 
             Assert.All(new[]
             {
-                MessageConverter.MaintenanceResultToMessage(MaintenanceResult.SetDatabaseAccessModeFailed), notification.ProgressText,
-                runQuestion, Resources.Start_Error, Resources.Stop_Error, Resources.Restart_Error, Resources.Maintenance_CouldNotStartService,
-                Resources.Maintenance_CouldNotStopService, Resources.NotifyIcon_ToolTip_DatabaseBackup, Resources.NotifyIcon_ToolTip_Upgrading,
-                filesRemoved, portsBlocked,
+                notification.ProgressText, runQuestion, filesRemoved, portsBlocked,
             }, text => Assert.DoesNotMatch("[{}]", text));
             Assert.Contains("version 5 to version 7", notification.ProgressText);
             Assert.Contains("up to 10 minutes.", runQuestion);

@@ -21,6 +21,5 @@ namespace Admin.Configuration
         bool DetermineUseSsl();
         bool DetermineUseWebServices();
         int DetermineWebServicePort();
-        int DetermineNumberOfParallelUpgradeFirmwareJobs();
     }
 }

@@ -10,10 +10,6 @@ namespace Admin.Database
 
         Task<MaintenanceResult> MaintainDatabaseAsync(MaintenanceInfo maintenanceInfo, IPartialResult<MaintenanceProgress> maintenanceProgress);
 
-        Task<long> GetDatabaseSizeAsync();
-
-        Task<bool> DatabaseExistsAsync();
-
         Task<bool> DiskHasEnoughSpaceAsync(long databaseSize);
 
         long GetMinimumFreeSpace(long databaseSize);

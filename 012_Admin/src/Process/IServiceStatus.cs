@@ -17,6 +17,6 @@ namespace Admin.Process
 
         UpgradeStatus CurrentUpgradeStatus { get; }
 
-        string CertificateId { get; set; }
+        string CertificateId { get; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using CA.Core.ApplicationSettings;
+using CA.Core.Environments;
 
 namespace AcmConfig.ApplicationSettings
 {
@@ -17,18 +18,15 @@ namespace AcmConfig.ApplicationSettings
             this.productInformation = productInformation;
         }
 
-        private static string AxisDataPath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Axis Communications");
-
         public string ApplicationAssemblyDirectory => AppDomain.CurrentDomain.BaseDirectory;
 
-        public string UnversionedServerApplicationPath => Path.Combine(AxisDataPath, "AXIS Device Manager Server");
+        public string UnversionedServerApplicationPath => Path.Combine(AxisEnvironment.ProductDataPath, "AXIS Device Manager Server");
 
         public string ServerDebugLogFolderPathCurrentVersion =>
             Path.Combine(UnversionedServerApplicationPath, productInformation.ProductVersion, "Logs");
 
         public string InstallationDebugLogFolderPathCurrentVersion =>
-            Path.Combine(AxisDataPath, "AXIS Device Manager", productInformation.ProductVersion, "Setup");
+            Path.Combine(AxisEnvironment.ProductDataPath, "AXIS Device Manager", productInformation.ProductVersion, "Setup");
 
         public string FirmwareFilesFolderPath => Path.Combine(UnversionedServerApplicationPath, "Firmware");
     }

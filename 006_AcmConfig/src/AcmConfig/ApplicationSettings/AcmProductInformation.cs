@@ -13,10 +13,7 @@ namespace AcmConfig.ApplicationSettings
 
         public AcmProductInformation(AxisProductType productType)
         {
-            ProductType = productType;
         }
-
-        public AxisProductType ProductType { get; }
 
         /// <summary>The product whose databases are ADM.FDB, ADM_LOGS.FDB and ADM_RECORDINGS.FDB.</summary>
         public AxisProduct AxisProduct => AxisProduct.ExecutiveEdition;

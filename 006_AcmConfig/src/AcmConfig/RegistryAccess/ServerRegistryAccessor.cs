@@ -1,5 +1,4 @@
 using CA.Core.ApplicationSettings;
-using Axis.Core.Contracts;
 using Microsoft.Win32;
 
 namespace AcmConfig.RegistryAccess
@@ -12,11 +11,8 @@ namespace AcmConfig.RegistryAccess
     {
         private const string KeyPath = @"SOFTWARE\Axis Communications\AXIS Device Manager Server";
 
-        private readonly bool writable;
-
         public ServerRegistryAccessor(bool writable)
         {
-            this.writable = writable;
         }
 
         public bool? GetTelemetry() => GetBool("Telemetry");
@@ -73,7 +69,6 @@ namespace AcmConfig.RegistryAccess
 
         private void Set(string name, object value)
         {
-            Asserter.Requires(writable, "The server settings were opened read-only.");
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(KeyPath))
             {
                 key.SetValue(name, value);

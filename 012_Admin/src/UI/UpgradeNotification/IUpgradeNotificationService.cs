@@ -3,7 +3,5 @@ namespace Admin.UI.UpgradeNotification
     public interface IUpgradeNotificationService
     {
         void Start();
-
-        void Stop();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the maker's CA.Core library: CommandLineOptions, written from its callers: options are -name, --name or /name; a name set with a trailing "=" takes a value (-name=value or -name value).
+// Stand-in for the maker's CA.Core library: CommandLineOptions, written from its callers: options are -name, --name or /name; a name set with a trailing "=" takes a value (-name=value).
 using System;
 using System.Collections.Generic;
 
@@ -52,12 +52,7 @@ namespace CA.Core
 
                 if (needsValue && value == null)
                 {
-                    if (i + 1 >= args.Length)
-                    {
-                        throw new CommandLineOptionException($"Option '{name}' needs a value.");
-                    }
-
-                    value = args[++i];
+                    throw new CommandLineOptionException($"Option '{name}' needs a value.");
                 }
                 else if (!needsValue && value != null)
                 {

@@ -99,11 +99,6 @@ namespace Axis.UI.Mvvm
 
             window.Loaded += async (sender, e) =>
             {
-                if (windowViewModel != null)
-                {
-                    windowViewModel.IsLoaded = true;
-                }
-
                 viewModel.OnLoaded();
                 await viewModel.OnLoadedAsync();
             };
@@ -115,7 +110,6 @@ namespace Axis.UI.Mvvm
                 window.Closed += (sender, e) =>
                 {
                     windowViewModel.CloseRequested -= close;
-                    windowViewModel.IsLoaded = false;
                 };
             }
 

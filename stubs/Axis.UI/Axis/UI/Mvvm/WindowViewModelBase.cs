@@ -16,15 +16,6 @@ namespace Axis.UI.Mvvm
         /// </summary>
         public ICommand CloseCommand { get; }
 
-        /// <summary>
-        /// True from the window's Loaded event until it is closed.
-        /// </summary>
-        public bool IsLoaded
-        {
-            get { return Get<bool>(); }
-            internal set { Set(value); }
-        }
-
         internal event EventHandler CloseRequested;
     }
 }

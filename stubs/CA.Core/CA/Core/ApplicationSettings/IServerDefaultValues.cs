@@ -1,6 +1,4 @@
 // Stand-in for the maker's CA.Core library: IServerDefaultValues, written from 006 that implements it and the parts that read it.
-using System;
-using System.Collections.Generic;
 
 namespace CA.Core.ApplicationSettings
 {
@@ -20,28 +18,14 @@ namespace CA.Core.ApplicationSettings
         bool DefaultUseSsl { get; }
         bool DefaultUseWebServices { get; }
         int DefaultWebServicePort { get; }
-        int RemotingReaderQuotasMaxArrayLength { get; }
-        int RemotingReaderQuotasMaxDepth { get; }
-        int RemotingSerializerMaxItemsInObjectGraph { get; }
         int DefaultBackupCount { get; }
         string DefaultDatabaseBackupDir { get; }
-        int DefaultDailyDatabaseJobsHour { get; }
-        int DefaultDailyDatabaseJobsMinute { get; }
         int MaxBackupCount { get; }
         int MinBackupCount { get; }
         string DefaultDatabasePath { get; }
         string DefaultMainDatabasePath { get; }
         string DefaultLogDatabasePath { get; }
         string DefaultRecordingDatabasePath { get; }
-        string DatabaseUserName { get; }
-        string DatabasePassword { get; }
-        int DatabaseServerType { get; }
         int FirmwareUpgradeBatchSize { get; }
-        SoftwareVersion MinimumDeviceFirmwareVersion { get; }
-        IList<string> ObsoleteDeviceModelNames { get; }
-        int DefaultDailyDeviceJobsHour { get; }
-        int DefaultDailyDeviceJobsMinute { get; }
-        string DefaultReportPrefix { get; }
-        int DefaultRemotingTcpPortOffset { get; }
     }
 }

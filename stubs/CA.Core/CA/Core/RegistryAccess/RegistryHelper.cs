@@ -3,15 +3,9 @@ namespace CA.Core.RegistryAccess
 {
     public static class RegistryHelper
     {
-        public static bool IsInitialized { get; private set; }
-
-        public static bool Writable { get; private set; }
-
         /// <summary>Sets whether the program opens the product's registry settings for writing.</summary>
         public static void Initialize(bool writable)
         {
-            Writable = writable;
-            IsInitialized = true;
         }
     }
 }

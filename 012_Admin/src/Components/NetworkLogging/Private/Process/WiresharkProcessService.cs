@@ -42,14 +42,11 @@ namespace Admin.Components.NetworkLogging.Private.Process
 
         private static string GetDumpcapPath()
         {
-            var candidates = Environment.OSVersion.Platform == PlatformID.Win32NT
-                ? new[]
-                {
-                    Registry.GetValue(WiresharkAppPathKey, null, null) is string wireshark ? Path.Combine(Path.GetDirectoryName(wireshark), "dumpcap.exe") : null,
-                    Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Wireshark", "dumpcap.exe")
-                }
-                : (Environment.GetEnvironmentVariable("PATH") ?? string.Empty)
-                    .Split(Path.PathSeparator).Where(d => d.Length > 0).Select(d => Path.Combine(d, "dumpcap")).ToArray();
+            var candidates = new[]
+            {
+                Registry.GetValue(WiresharkAppPathKey, null, null) is string wireshark ? Path.Combine(Path.GetDirectoryName(wireshark), "dumpcap.exe") : null,
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Wireshark", "dumpcap.exe")
+            };
 
             return candidates.FirstOrDefault(p => p != null && File.Exists(p));
         }

@@ -3,9 +3,6 @@ namespace WindowsClientApi.Common.IpcRemoteFacades.Acm
 {
     public interface IAcmServerIpcInterfaces
     {
-        /// <summary>The IPC channel's port name the server listens on.</summary>
-        string PortName { get; }
-
         /// <summary>The ipc:// address of the server's database backup facade.</summary>
         string BackupInterface { get; }
     }
