@@ -51,8 +51,7 @@ public static class ConfigRest
                 {
                     ["Capabilities"] = new JsonObject
                     {
-                        ["SIP"] = true, ["DTMF"] = true, ["AudioCodec"] = true, ["MediaEncryption"] = true,
-                        ["Certificate"] = ApiCatalog.HasConfig(s, "cert"), ["Attribute"] = true,
+                        ["SIP"] = true,
                     },
                 });
             case "axcall:GetSIPConfiguration":
@@ -97,16 +96,16 @@ public static class ConfigRest
     private static (int, JsonNode) CallError(string message) =>
         (400, new JsonObject { ["error"] = new JsonObject { ["code"] = 400, ["message"] = message } });
 
-    private static (int, JsonNode) Success(HttpContext ctx, JsonNode? data = null) =>
+    private static (int, JsonNode) Success(JsonNode? data = null) =>
         (200, new JsonObject { ["status"] = "success", ["data"] = data });
 
-    private static (int, JsonNode) Error(HttpContext ctx, int status, string message) =>
+    private static (int, JsonNode) Error(int status, string message) =>
         (status, new JsonObject { ["status"] = "error", ["error"] = new JsonObject { ["code"] = status, ["message"] = message } });
 
     /// <summary>The REST APIs answer JSON even when their firmware does not have them.</summary>
     private static Task NotOnDevice(HttpContext ctx)
     {
-        var (status, body) = Error(ctx, 404, $"{ctx.Request.Path} is not on this device (firmware too old)");
+        var (status, body) = Error(404, $"{ctx.Request.Path} is not on this device (firmware too old)");
         return Http.Json(ctx, body, status);
     }
 
@@ -121,11 +120,11 @@ public static class ConfigRest
         var data = (await Http.JsonAsync(ctx))?["data"];
         int status;
         JsonNode body;
-        lock (s.Lock) (status, body) = Cert(ctx, s, parts, method, data, raw);
+        lock (s.Lock) (status, body) = Cert(s, parts, method, data, raw);
         await Http.Json(ctx, body, status);
     }
 
-    private static (int, JsonNode) Cert(HttpContext ctx, DeviceState s, string?[] parts, string method, JsonNode? data, string raw)
+    private static (int, JsonNode) Cert(DeviceState s, string?[] parts, string method, JsonNode? data, string raw)
     {
         {
             switch (parts)
@@ -133,55 +132,52 @@ public static class ConfigRest
                 case ["create_certificate"] when method == "POST":
                 {
                     var alias = data.Str("alias");
-                    if (string.IsNullOrEmpty(alias)) return Error(ctx, 400, "alias is required");
-                    if (s.Certificates.ContainsKey(alias)) return Error(ctx, 409, $"certificate {alias} exists");
+                    if (string.IsNullOrEmpty(alias)) return Error(400, "alias is required");
+                    if (s.Certificates.ContainsKey(alias)) return Error(409, $"certificate {alias} exists");
                     long? from = data?["valid_from"]?.GetValue<long>(), to = data?["valid_to"]?.GetValue<long>();
                     var notBefore = from is { } f ? DateTimeOffset.FromUnixTimeSeconds(f) : DateTimeOffset.UtcNow;
                     var notAfter = to is { } t ? DateTimeOffset.FromUnixTimeSeconds(t) : notBefore.AddYears(1);
-                    if (notAfter <= notBefore) return Error(ctx, 400, "valid_to must be after valid_from");
+                    if (notAfter <= notBefore) return Error(400, "valid_to must be after valid_from");
                     var (cert, key) = Certificates.CreateSelfSigned(data.Str("subject") ?? alias, notBefore, notAfter);
-                    s.Certificates[alias] = new StoredCertificate { Alias = alias, Certificate = cert, Key = key, Source = "create_certificate" };
+                    s.Certificates[alias] = new StoredCertificate { Alias = alias, Certificate = cert, Key = key };
                     Console.WriteLine($"[{s.Options.Name}] certificate {alias} created ({cert.Subject})");
-                    return Success(ctx, Describe(s.Certificates[alias]));
+                    return Success();
                 }
                 case ["certificates", var alias, "get_csr"] when method == "POST":
                 {
-                    if (!s.Certificates.TryGetValue(alias!, out var stored)) return Error(ctx, 404, $"no certificate {alias}");
-                    if (stored.Key == null) return Error(ctx, 400, $"certificate {alias} has no private key on the device");
+                    if (!s.Certificates.TryGetValue(alias!, out var stored)) return Error(404, $"no certificate {alias}");
+                    if (stored.Key == null) return Error(400, $"certificate {alias} has no private key on the device");
                     var subject = data.Str("subject") ?? stored.Certificate?.Subject ?? alias!;
-                    return Success(ctx, Certificates.CsrPem(stored.Key, subject));
+                    return Success(Certificates.CsrPem(stored.Key, subject));
                 }
                 case ["certificates", var alias] when method == "PATCH" && alias!.Length > 0:
                 {
-                    if (!s.Certificates.TryGetValue(alias, out var stored)) return Error(ctx, 404, $"no certificate {alias}");
+                    if (!s.Certificates.TryGetValue(alias, out var stored)) return Error(404, $"no certificate {alias}");
                     var cert = Certificates.Load(data.Str("certificate"));
-                    if (cert == null) return Error(ctx, 400, "certificate is not a certificate");
-                    if (stored.Key != null && !Certificates.Matches(cert, stored.Key)) return Error(ctx, 400, "certificate does not match the key of " + alias);
+                    if (cert == null) return Error(400, "certificate is not a certificate");
+                    if (stored.Key != null && !Certificates.Matches(cert, stored.Key)) return Error(400, "certificate does not match the key of " + alias);
                     stored.Certificate = cert;
-                    stored.Source = "uploaded";
                     Console.WriteLine($"[{s.Options.Name}] certificate {alias} replaced ({cert.Subject})");
-                    return Success(ctx, Describe(stored));
+                    return Success();
                 }
                 case ["certificates"] when method == "POST":
-                    return AddWithKey(ctx, s, data.Str("alias"), data.Str("certificate"), data.Str("private_key"));
-                case ["certificates"] when method == "GET":
-                    return Success(ctx, new JsonArray(s.Certificates.Values.Select(c => (JsonNode)Describe(c)).ToArray()));
+                    return AddWithKey(s, data.Str("alias"), data.Str("certificate"), data.Str("private_key"));
                 case ["ca_certificates"] when method == "POST":
                 {
                     var alias = data.Str("alias");
                     var cert = Certificates.Load(data.Str("certificate"));
-                    if (string.IsNullOrEmpty(alias)) return Error(ctx, 400, "alias is required");
-                    if (cert == null) return Error(ctx, 400, "certificate is not a certificate");
-                    if (s.CaCertificates.ContainsKey(alias)) return Error(ctx, 409, $"CA certificate {alias} exists");
+                    if (string.IsNullOrEmpty(alias)) return Error(400, "alias is required");
+                    if (cert == null) return Error(400, "certificate is not a certificate");
+                    if (s.CaCertificates.ContainsKey(alias)) return Error(409, $"CA certificate {alias} exists");
                     s.CaCertificates[alias] = cert.ExportCertificatePem();
                     Console.WriteLine($"[{s.Options.Name}] CA certificate {alias} added ({cert.Subject})");
-                    return Success(ctx, new JsonObject { ["alias"] = alias, ["certificate"] = s.CaCertificates[alias] });
+                    return Success();
                 }
                 case ["ca_certificates"] when method == "GET":
-                    return Success(ctx, new JsonArray(s.CaCertificates.Select(c => (JsonNode)new JsonObject
+                    return Success(new JsonArray(s.CaCertificates.Select(c => (JsonNode)new JsonObject
                         { ["alias"] = c.Key, ["certificate"] = c.Value }).ToArray()));
                 default:
-                    return Error(ctx, 404, $"{method} {raw} is not on this device");
+                    return Error(404, $"{method} {raw} is not on this device");
             }
         }
     }
@@ -196,28 +192,16 @@ public static class ConfigRest
         if (key == null) return "private key is not an RSA key";
         if (!Certificates.Matches(cert, key)) return "certificate and private key do not match";
         if (s.Certificates.ContainsKey(alias)) return $"certificate {alias} exists";
-        s.Certificates[alias] = new StoredCertificate { Alias = alias, Certificate = cert, Key = key, Source = "uploaded with key" };
+        s.Certificates[alias] = new StoredCertificate { Alias = alias, Certificate = cert, Key = key };
         Console.WriteLine($"[{s.Options.Name}] certificate {alias} uploaded with its key ({cert.Subject})");
         return null;
     }
 
-    private static (int, JsonNode) AddWithKey(HttpContext ctx, DeviceState s, string? alias, string? certificate, string? privateKey)
+    private static (int, JsonNode) AddWithKey(DeviceState s, string? alias, string? certificate, string? privateKey)
     {
         var error = AddCertificateWithKey(s, alias, certificate, privateKey);
-        return error == null ? Success(ctx, Describe(s.Certificates[alias!])) : Error(ctx, error.EndsWith("exists") ? 409 : 400, error);
+        return error == null ? Success() : Error(error.EndsWith("exists") ? 409 : 400, error);
     }
-
-    public static JsonObject Describe(StoredCertificate c) => new()
-    {
-        ["alias"] = c.Alias,
-        ["subject"] = c.Certificate?.Subject,
-        ["issuer"] = c.Certificate?.Issuer,
-        ["valid_from"] = c.Certificate is { } a ? new DateTimeOffset(a.NotBefore.ToUniversalTime()).ToUnixTimeSeconds() : null,
-        ["valid_to"] = c.Certificate is { } b ? new DateTimeOffset(b.NotAfter.ToUniversalTime()).ToUnixTimeSeconds() : null,
-        ["has_private_key"] = c.Key != null,
-        ["source"] = c.Source,
-        ["certificate"] = c.Certificate?.ExportCertificatePem(),
-    };
 
     public static async Task EapTlsAsync(HttpContext ctx, DeviceState s)
     {
@@ -226,32 +210,16 @@ public static class ConfigRest
         var data = method == "PATCH" ? (await Http.JsonAsync(ctx))?["data"] : null;
         int status;
         JsonNode body;
-        lock (s.Lock) (status, body) = EapTlsCall(ctx, s, method, data);
+        lock (s.Lock) (status, body) = EapTlsCall(s, method, data);
         await Http.Json(ctx, body, status);
     }
 
-    private static (int, JsonNode) EapTlsCall(HttpContext ctx, DeviceState s, string method, JsonNode? data)
+    private static (int, JsonNode) EapTlsCall(DeviceState s, string method, JsonNode? data)
     {
-        if (method == "PATCH")
-        {
-            if (data?["trusted_ca_aliases"] is not JsonArray aliases) return Error(ctx, 400, "trusted_ca_aliases is required");
-            var names = aliases.Select(a => a?.GetValue<string>() ?? "").ToList();
-            var missing = names.Where(n => !s.CaCertificates.ContainsKey(n)).ToList();
-            if (missing.Count > 0) return Error(ctx, 400, "unknown CA certificate: " + string.Join(", ", missing));
-            s.EapTlsTrustedCaAliases.Clear();
-            s.EapTlsTrustedCaAliases.AddRange(names);
-            Console.WriteLine($"[{s.Options.Name}] 802.1X trusted CAs: {string.Join(", ", names)}");
-        }
-        else if (method != "GET") return Error(ctx, 405, "method not allowed");
-        return Success(ctx, EapTls(s));
+        if (method != "PATCH") return Error(405, "method not allowed");
+        if (data?["trusted_ca_aliases"] is not JsonArray aliases) return Error(400, "trusted_ca_aliases is required");
+        var names = aliases.Select(a => a?.GetValue<string>() ?? "").ToList();
+        Console.WriteLine($"[{s.Options.Name}] 802.1X trusted CAs: {string.Join(", ", names)}");
+        return Success();
     }
-
-    public static JsonObject EapTls(DeviceState s) => new()
-    {
-        ["trusted_ca_aliases"] = new JsonArray(s.EapTlsTrustedCaAliases.Select(a => (JsonNode)JsonValue.Create(a)!).ToArray()),
-        ["identity"] = s.Dot1X?.Identity,
-        ["client_certificate_alias"] = s.Dot1X?.ClientCertificateId,
-        ["eap_method"] = s.Dot1X?.EapMethod,
-        ["token"] = s.Dot1X?.Token,
-    };
 }

@@ -43,7 +43,6 @@ public static class DeviceAuth
 
         if (user != null)
         {
-            ctx.Items["user"] = user;
             return true;
         }
 
@@ -80,12 +79,8 @@ public static class DeviceAuth
         }
 
         var ha1 = Md5($"{user}:{realm}:{password}");
-        if (p.TryGetValue("algorithm", out var alg) && alg.Equals("MD5-sess", StringComparison.OrdinalIgnoreCase))
-            ha1 = Md5($"{ha1}:{nonce}:{p.GetValueOrDefault("cnonce")}");
         var ha2 = Md5($"{method}:{uri}");
-        var expected = p.TryGetValue("qop", out var qop)
-            ? Md5($"{ha1}:{nonce}:{p.GetValueOrDefault("nc")}:{p.GetValueOrDefault("cnonce")}:{qop}:{ha2}")
-            : Md5($"{ha1}:{nonce}:{ha2}");
+        var expected = Md5($"{ha1}:{nonce}:{p.GetValueOrDefault("nc")}:{p.GetValueOrDefault("cnonce")}:{p.GetValueOrDefault("qop")}:{ha2}");
         return string.Equals(expected, response, StringComparison.OrdinalIgnoreCase) ? user : null;
     }
 

@@ -5,21 +5,17 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace DeviceStandIn;
 
-public sealed record InstalledApp(string Name, string NiceName, string Vendor, string Version, string ConfigurationPage);
+public sealed record InstalledApp(string Name, string NiceName, string Version, string ConfigurationPage);
 
 public sealed class StoredCertificate
 {
     public required string Alias { get; init; }
     public X509Certificate2? Certificate { get; set; }
     public RSA? Key { get; set; }
-    public string Source { get; set; } = "";
 }
 
 public sealed class Dot1XConfiguration
 {
-    public string Token { get; set; } = "";
-    public string Identity { get; set; } = "";
-    public int EapMethod { get; set; }
     public List<string> CaCertificateIds { get; set; } = new();
     public string ClientCertificateId { get; set; } = "";
 }
@@ -42,7 +38,6 @@ public sealed class DeviceState
     public Dictionary<string, StoredCertificate> Certificates { get; } = new();
     public Dictionary<string, string> CaCertificates { get; } = new();
     public string? TlsCertificateId { get; set; }
-    public List<string> EapTlsTrustedCaAliases { get; } = new();
     public Dot1XConfiguration? Dot1X { get; set; }
     /// <summary>The call service's SIP configuration, SIP accounts and DTMF configurations (by id), on a device started with --sip.</summary>
     public JsonObject SipConfiguration { get; set; } = new() { ["SIPEnabled"] = false, ["SIPPort"] = 5060, ["SIPTLSPort"] = 5061 };
@@ -51,7 +46,6 @@ public sealed class DeviceState
     public int LastCallServiceId { get; set; }
     public int RestartCount { get; set; }
     public string ResetSource { get; set; } = "power";
-    public DateTime BootTimeUtc { get; set; } = DateTime.UtcNow;
 
     public DeviceState(DeviceOptions o)
     {
@@ -112,7 +106,6 @@ public sealed class DeviceState
     {
         RestartCount++;
         ResetSource = source;
-        BootTimeUtc = DateTime.UtcNow;
         Console.WriteLine($"[{Options.Name}] restarted ({source}), restart #{RestartCount}");
     }
 }

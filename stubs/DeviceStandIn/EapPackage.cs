@@ -8,10 +8,10 @@ namespace DeviceStandIn;
 
 /// <summary>
 /// What an app package says of itself: manifest.json (acapPackageConf.setup: appName, friendlyName, version,
-/// vendor, embeddedSdkVersion; acapPackageConf.configuration.settingPage) or package.conf (APPNAME, PACKAGENAME,
-/// APPMAJORVERSION.APPMINORVERSION.APPMICROVERSION, VENDOR, SETTINGSPAGEFILE).
+/// embeddedSdkVersion; acapPackageConf.configuration.settingPage) or package.conf (APPNAME, PACKAGENAME,
+/// APPMAJORVERSION.APPMINORVERSION.APPMICROVERSION, SETTINGSPAGEFILE).
 /// </summary>
-public sealed record EapPackage(string Name, string NiceName, string Version, string Vendor, string? SettingsPage, string? EmbeddedSdkVersion)
+public sealed record EapPackage(string Name, string NiceName, string Version, string? SettingsPage, string? EmbeddedSdkVersion)
 {
     /// <summary>Null when the upload is no readable package.</summary>
     public static EapPackage? Read(Stream stream)
@@ -44,7 +44,7 @@ public sealed record EapPackage(string Name, string NiceName, string Version, st
         var name = setup.Str("appName");
         var version = setup.Str("version");
         if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(version)) return null;
-        return new EapPackage(name, setup.Str("friendlyName") ?? name, version, setup.Str("vendor") ?? "",
+        return new EapPackage(name, setup.Str("friendlyName") ?? name, version,
             conf?["configuration"].Str("settingPage"), setup.Str("embeddedSdkVersion"));
     }
 
@@ -56,7 +56,7 @@ public sealed record EapPackage(string Name, string NiceName, string Version, st
         var version = string.Join(".", new[] { "APPMAJORVERSION", "APPMINORVERSION", "APPMICROVERSION" }
             .Select(k => values.GetValueOrDefault(k)).Where(v => !string.IsNullOrEmpty(v)));
         if (version.Length == 0) return null;
-        return new EapPackage(name, values.GetValueOrDefault("PACKAGENAME") ?? name, version, values.GetValueOrDefault("VENDOR") ?? "",
+        return new EapPackage(name, values.GetValueOrDefault("PACKAGENAME") ?? name, version,
             values.GetValueOrDefault("SETTINGSPAGEFILE") is { Length: > 0 } page ? page : null, null);
     }
 }

@@ -60,12 +60,6 @@ public sealed partial class PosixTimeZone
             day = first.AddDays(((f[2] - (int)first.DayOfWeek) + 7) % 7 + 7 * (f[1] - 1));
             while (day.Month != f[0]) day = day.AddDays(-7);  // week 5 means the last one
         }
-        else if (r.StartsWith('J'))
-        {
-            var n = int.Parse(r[1..], CultureInfo.InvariantCulture);
-            day = new DateTime(year, 1, 1).AddDays(n - 1);
-            if (DateTime.IsLeapYear(year) && n >= 60) day = day.AddDays(1);
-        }
         else
         {
             day = new DateTime(year, 1, 1).AddDays(int.Parse(r, CultureInfo.InvariantCulture));

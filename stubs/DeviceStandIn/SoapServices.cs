@@ -128,7 +128,7 @@ public static class SoapServices
         var notAfter = ParseTime(Value(op, "ValidNotAfter")) ?? notBefore.AddYears(1);
         if (notAfter <= notBefore) return Fault("Sender", "InvalidArgVal", "ValidNotAfter must be after ValidNotBefore");
         var (cert, key) = Certificates.CreateSelfSigned(string.IsNullOrEmpty(cn) ? id : "CN=" + cn, notBefore, notAfter);
-        s.Certificates[id] = new StoredCertificate { Alias = id, Certificate = cert, Key = key, Source = "CreateCertificate2" };
+        s.Certificates[id] = new StoredCertificate { Alias = id, Certificate = cert, Key = key };
         Console.WriteLine($"[{s.Options.Name}] certificate {id} created ({cert.Subject})");
         return Ok(new XElement(Acertificates + "CreateCertificate2Response",
             new XElement(Acertificates + "Id", id), new XElement(Acertificates + "Certificate", Convert.ToBase64String(cert.RawData))));
@@ -153,9 +153,6 @@ public static class SoapServices
     {
         var config = new Dot1XConfiguration
         {
-            Token = Value(op, "Dot1XConfigurationToken") ?? "",
-            Identity = Value(op, "Identity") ?? "",
-            EapMethod = int.TryParse(Value(op, "EAPMethod"), out var m) ? m : 0,
             CaCertificateIds = All(op, "CACertificateID").Select(e => e.Value.Trim()).ToList(),
             ClientCertificateId = All(op, "TLSConfiguration").Select(t => Value(t, "CertificateID")).FirstOrDefault() ?? "",
         };
@@ -164,9 +161,7 @@ public static class SoapServices
         if (!s.Certificates.TryGetValue(config.ClientCertificateId, out var client) || client.Key == null)
             return Fault("Sender", "CertificateNotFound", $"No client certificate with key {config.ClientCertificateId}");
         s.Dot1X = config;
-        s.EapTlsTrustedCaAliases.Clear();
-        s.EapTlsTrustedCaAliases.AddRange(config.CaCertificateIds);
-        Console.WriteLine($"[{s.Options.Name}] 802.1X {config.Token}: identity {config.Identity}, client {config.ClientCertificateId}, CAs {string.Join(", ", config.CaCertificateIds)}");
+        Console.WriteLine($"[{s.Options.Name}] 802.1X: client {config.ClientCertificateId}, CAs {string.Join(", ", config.CaCertificateIds)}");
         return Ok(new XElement(Tds + "SetDot1XConfigurationResponse"));
     }
 }

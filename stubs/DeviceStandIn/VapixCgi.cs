@@ -293,8 +293,6 @@ public static class VapixCgi
             {
                 "status" => Http.Reply(req, method, new JsonObject
                 {
-                    ["activeFirmwareVersion"] = s.Options.Firmware,
-                    ["isCommitted"] = true,
                     ["resetSource"] = s.ResetSource,
                     ["rollbackSource"] = "",
                     ["rollbackReason"] = "",
@@ -323,8 +321,8 @@ public static class VapixCgi
         {
             reply = new XElement("reply", new XAttribute("result", "ok"),
                 s.Apps.Select(a => new XElement("application",
-                    new XAttribute("Name", a.Name), new XAttribute("NiceName", a.NiceName), new XAttribute("Vendor", a.Vendor),
-                    new XAttribute("Version", a.Version), new XAttribute("Status", "Running"),
+                    new XAttribute("Name", a.Name), new XAttribute("NiceName", a.NiceName),
+                    new XAttribute("Version", a.Version),
                     new XAttribute("ConfigurationPage", a.ConfigurationPage))));
         }
         await Http.Text(ctx, reply.ToString(), type: "text/xml");
@@ -350,7 +348,7 @@ public static class VapixCgi
             else
             {
                 s.Apps.RemoveAll(a => a.Name == package.Name);
-                s.Apps.Add(new InstalledApp(package.Name, package.NiceName, package.Vendor, package.Version,
+                s.Apps.Add(new InstalledApp(package.Name, package.NiceName, package.Version,
                     package.SettingsPage is { } page ? $"local/{package.Name}/{page}" : ""));
                 Console.WriteLine($"[{s.Options.Name}] app {package.Name} {package.Version} installed from {file.FileName}");
                 answer = "OK";

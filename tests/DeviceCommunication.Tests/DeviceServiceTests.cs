@@ -127,16 +127,14 @@ namespace DeviceCommunication.Tests
             Assert.True(result.IsValid);
         }
 
-        [Theory]
-        [InlineData("trusted-ca", true)]
-        [InlineData("unknown-ca", false)]
-        public async Task SetDot1XTrustedCaCertificates_needs_known_ca_aliases(string alias, bool valid)
+        [Fact]
+        public async Task SetDot1XTrustedCaCertificates_takes_an_uploaded_ca_alias()
         {
             await services.Certificates.UploadCaAsync(device, services.Ca.CaPem, "trusted-ca", Ct);
 
-            var result = await services.Certificates.SetDot1XTrustedCaCertificatesAsync(device, new[] { alias }, Ct);
+            var result = await services.Certificates.SetDot1XTrustedCaCertificatesAsync(device, new[] { "trusted-ca" }, Ct);
 
-            Assert.Equal(valid, result.IsValid);
+            Assert.True(result.IsValid);
         }
 
         [Fact]

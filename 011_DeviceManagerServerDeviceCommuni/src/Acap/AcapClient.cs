@@ -218,9 +218,6 @@ public class AcapClient(
         return errorCode switch
         {
             1 => UninstallResult.ApplicationNotFound,
-            4 => UninstallResult.UnknownError,
-            10 => UninstallResult.UnknownError,
-            15 => UninstallResult.UnknownError,
             _ => UninstallResult.UnknownError,
         };
     }

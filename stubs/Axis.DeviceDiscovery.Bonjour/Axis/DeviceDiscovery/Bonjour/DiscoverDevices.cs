@@ -11,8 +11,8 @@ public class DiscoverDevices : IDiscoverDevices
 {
     private static readonly DomainName ServiceName = new("_http._tcp.local");
 
-    // Instance name -> the TXT strings last reported for it.
-    private readonly Dictionary<DomainName, string> reported = new();
+    // Instance names already reported.
+    private readonly HashSet<DomainName> reported = new();
 
     public event EventHandler<DeviceInfoEventArgs>? OnDeviceInfo;
 
@@ -70,16 +70,12 @@ public class DiscoverDevices : IDiscoverDevices
                 continue;
             }
 
-            bool isNew;
             lock (reported)
             {
-                var text = string.Join("\n", txt.Strings);
-                isNew = !reported.TryGetValue(txt.Name!, out var last);
-                if (!isNew && last == text)
+                if (!reported.Add(txt.Name!))
                 {
                     continue;
                 }
-                reported[txt.Name!] = text;
             }
 
             var device = new DeviceInfo
@@ -92,7 +88,7 @@ public class DiscoverDevices : IDiscoverDevices
                 HttpPort = ParsePort(properties.GetValueOrDefault("httpport")),
                 HttpsPort = ParsePort(properties.GetValueOrDefault("httpsport")),
             };
-            OnDeviceInfo?.Invoke(this, new DeviceInfoEventArgs(device, isNew));
+            OnDeviceInfo?.Invoke(this, new DeviceInfoEventArgs(device, true));
         }
     }
 
