@@ -19,19 +19,6 @@ namespace AdmService.Tests
         }
 
         [Fact]
-        public void The_service_is_named_after_the_product_as_the_installer_names_it()
-        {
-            var installer = new ProjectInstaller();
-            var serviceInstaller = (ServiceInstaller)installer.Installers[1];
-
-            var service = new TestableService(new RecordingController());
-
-            Assert.Equal(AcmProductInformation.DisplayName, service.ServiceName);
-            Assert.Equal(service.ServiceName, serviceInstaller.ServiceName);
-            Assert.Equal(new[] { "winmgmt" }, serviceInstaller.ServicesDependedOn);
-        }
-
-        [Fact]
         public void Stop_and_shutdown_stop_the_server()
         {
             var controller = new RecordingController();

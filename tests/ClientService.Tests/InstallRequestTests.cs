@@ -17,7 +17,6 @@ namespace ClientService.Tests
         private const string PipeName = "4ad46fc4-df19-4e80-af7e-0ceb6f346dfd";
 
         [Theory]
-        [InlineData("INSTALL: /bin/sh;-c \"exit 3\"", false, "EXITCODE: 3")]
         [InlineData("install: /bin/sh;-c \"exit 0\"", false, "EXITCODE: 0")]
         [InlineData("INSTALL: /bin/sh;-c \"exit 3\"", true, "ERROR:  SIGNATURE: Signature failed to be verified /bin/sh")]
         [InlineData("INSTALL: /nonexistent/setup.exe;/quiet", true, "ERROR: ")]

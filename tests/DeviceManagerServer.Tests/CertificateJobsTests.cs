@@ -196,8 +196,9 @@ public class CertificateJobsTests(ServerFactory factory)
 /// <summary>Reads a job until none of its devices is queued or running (a 207 comes as soon as one failed).</summary>
 public static class JobPoll
 {
-    public static async Task<(HttpStatusCode Status, JsonObject Body)> UntilDoneAsync(HttpClient client, string location, int seconds = 60)
+    public static async Task<(HttpStatusCode Status, JsonObject Body)> UntilDoneAsync(HttpClient client, string location)
     {
+        const int seconds = 60;
         for (var end = DateTime.UtcNow.AddSeconds(seconds); ; await Task.Delay(200))
         {
             var response = await client.GetAsync(location);

@@ -48,17 +48,9 @@ public sealed class DiscoveryTests(ServerFactory factory) : IDisposable
         client.DefaultRequestHeaders.Add(TestAuthHandler.Header, "tester");
         var posted = await client.PostAsJsonAsync("https://localhost/api/jobs/discovery/devices", filters);
         Assert.Equal(HttpStatusCode.Created, posted.StatusCode);
-        for (var i = 0; i < 100; i++)
-        {
-            var job = await client.GetAsync(posted.Headers.Location);
-            if (job.StatusCode == HttpStatusCode.OK)
-            {
-                return (await job.Content.ReadFromJsonAsync<JsonObject>())!["results"]![0]!["result"]!.AsArray();
-            }
-            Assert.Equal(HttpStatusCode.Accepted, job.StatusCode);
-            await Task.Delay(200);
-        }
-        throw new TimeoutException("discovery job did not complete");
+        var (status, job) = await JobPoll.UntilDoneAsync(client, posted.Headers.Location!.ToString());
+        Assert.Equal(HttpStatusCode.OK, status);
+        return job["results"]![0]!["result"]!.AsArray();
     }
 
     [Fact]

@@ -26,7 +26,7 @@ public class ServerJobsTests(ServerFactory factory)
         var db = scope.ServiceProvider.GetRequiredService<AdmDbContext>();
         Assert.Empty(db.Database.GetPendingMigrations());
         Assert.False(db.Database.HasPendingModelChanges());
-        Assert.Equal((1, 1, 0), (db.Dot1XSettings.Count(), db.TlsSettings.Count(), db.Firmwares.Count()));
+        Assert.Equal((1, 1), (db.Dot1XSettings.Count(), db.TlsSettings.Count()));
     }
 
     [Theory]

@@ -58,8 +58,6 @@ namespace DeviceManagerServer.Models.Context
         public virtual DbSet<TlsSetting> TlsSettings { get; set; }
         public virtual DbSet<Dot1XSetting> Dot1XSettings { get; set; }
         public virtual DbSet<DeviceStrictSecurityMode> DeviceStrictSecurityModes { get; set; }
-        public virtual DbSet<Firmware> Firmwares { get; set; }
-        public virtual DbSet<FirmwareHwId> FirmwareHwIds { get; set; }
 
         /// <summary>
         /// This method maps every entity to fixed table and column names. Renaming a property does

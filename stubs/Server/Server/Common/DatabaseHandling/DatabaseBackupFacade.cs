@@ -15,15 +15,13 @@ namespace Server.Common.DatabaseHandling
 
         /// <summary>
         /// Copies the database files that exist among the server defaults' paths into a new dated folder in
-        /// the backup folder (the admin setting, else the default), then keeps only the newest backups, as
-        /// many as the backup count (the admin setting, else the default, within the defaults' limits).
+        /// the backup folder (the admin setting, else the default).
         /// </summary>
         public void BackupDatabases()
         {
             var defaults = SettingsService.Get<IServerDefaultValues>();
             var admin = SettingsService.Get<IServerAdminSettings>();
             var backupRoot = admin.GetBackupDirectory() ?? defaults.DefaultDatabaseBackupDir;
-            var count = Math.Min(Math.Max(admin.GetBackupCount() ?? defaults.DefaultBackupCount, defaults.MinBackupCount), defaults.MaxBackupCount);
 
             var target = Path.Combine(backupRoot, BackupFolderPrefix + DateTime.Now.ToString("yyyyMMdd-HHmmss-fff", CultureInfo.InvariantCulture));
             Directory.CreateDirectory(target);
@@ -32,11 +30,6 @@ namespace Server.Common.DatabaseHandling
             {
                 File.Copy(database, Path.Combine(target, Path.GetFileName(database)));
                 Log.Info("Backed up {0} to {1}", database, target);
-            }
-
-            foreach (var old in new DirectoryInfo(backupRoot).GetDirectories(BackupFolderPrefix + "*").OrderByDescending(d => d.Name).Skip(count))
-            {
-                old.Delete(true);
             }
         }
 
