@@ -218,6 +218,9 @@ public class AcapClient(
         return errorCode switch
         {
             1 => UninstallResult.ApplicationNotFound,
+            4 => UninstallResult.UnknownError,
+            10 => UninstallResult.UnknownError,
+            15 => UninstallResult.UnknownError,
             _ => UninstallResult.UnknownError,
         };
     }
