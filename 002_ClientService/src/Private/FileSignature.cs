@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ClientService.Private
@@ -6,6 +7,62 @@ namespace ClientService.Private
 	internal static class FileSignature
 	{
 		private static readonly string TrustedAxisPublisher = "CN=Contoso Devices Ltd, O=Contoso Devices Ltd, L=Springfield, C=SE";
+
+		private static readonly Guid WintrustActionGenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct WinTrustFileInfo
+		{
+			public uint cbStruct;
+			public IntPtr pcwszFilePath;
+			public IntPtr hFile;
+			public IntPtr pgKnownSubject;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct WinTrustData
+		{
+			public uint cbStruct;
+			public IntPtr pPolicyCallbackData;
+			public IntPtr pSIPClientData;
+			public uint dwUIChoice;
+			public uint fdwRevocationChecks;
+			public uint dwUnionChoice;
+			public IntPtr pFile;
+			public uint dwStateAction;
+			public IntPtr hWVTStateData;
+			public IntPtr pwszURLReference;
+			public uint dwProvFlags;
+			public uint dwUIContext;
+		}
+
+		[DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+		private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, ref WinTrustData pWVTData);
+
+		private static bool IsFileIntegrityValid(string filePath)
+		{
+			var path = Marshal.StringToHGlobalUni(filePath);
+			var pFile = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WinTrustFileInfo)));
+			try
+			{
+				var fileInfo = new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf(typeof(WinTrustFileInfo)), pcwszFilePath = path };
+				Marshal.StructureToPtr(fileInfo, pFile, false);
+				var data = new WinTrustData
+				{
+					cbStruct = (uint)Marshal.SizeOf(typeof(WinTrustData)),
+					dwUIChoice = 2,
+					fdwRevocationChecks = 0,
+					dwUnionChoice = 1,
+					pFile = pFile,
+				};
+				return WinVerifyTrust(IntPtr.Zero, WintrustActionGenericVerifyV2, ref data) == 0;
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(pFile);
+				Marshal.FreeHGlobal(path);
+			}
+		}
 
 		public static bool IsValidSignature(string filePath)
 		{
@@ -20,6 +77,12 @@ namespace ClientService.Private
 			catch (Exception e) when (e.IsNotFatal())
 			{
 				EventLogWriter.Warn("No digital signature found " + e.Message);
+				return false;
+			}
+
+			if (!IsFileIntegrityValid(filePath))
+			{
+				EventLogWriter.Warn("Digital signature does not match file content: " + filePath);
 				return false;
 			}
 
