@@ -60,12 +60,19 @@ namespace DatabaseMaintainerConsole
         await ServiceControlService.StopServiceAsync(axisService, ServiceTimeout);
       }
 
-      MaintenanceResult result = await MaintainDatabaseAsync(product, partialResult);
-      // Only a service that was running beforehand is started again, which leaves a stopped
-      // service stopped.
-      if (wasRunning)
+      MaintenanceResult result;
+      try
       {
-        await ServiceControlService.StartServiceAsync(axisService, ServiceTimeout);
+        result = await MaintainDatabaseAsync(product, partialResult);
+      }
+      finally
+      {
+        // Only a service that was running beforehand is started again, which leaves a stopped
+        // service stopped.
+        if (wasRunning)
+        {
+          await ServiceControlService.StartServiceAsync(axisService, ServiceTimeout);
+        }
       }
 
       switch (result)
@@ -106,7 +113,7 @@ namespace DatabaseMaintainerConsole
 
     /// <summary>
     /// Turns the not-found and connect exceptions into result values, so the service restart in the
-    /// caller still runs. Any other exception passes through and skips the restart.
+    /// caller still runs. Any other exception passes through to the caller.
     /// </summary>
     private async Task<MaintenanceResult> MaintainDatabaseAsync(IAxisProduct product, Axis.Core.Threading.Progress<MaintenanceProgress> partialResult)
     {
