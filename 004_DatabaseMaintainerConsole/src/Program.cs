@@ -20,8 +20,7 @@ namespace DatabaseMaintainerConsole
       AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
       Application.ThreadException += Application_ThreadException;
 
-      // An empty args array passes validation, so args[0] below then throws
-      // IndexOutOfRangeException.
+      // An empty args array fails validation, so args[0] below is always present.
       if (!ValidateCommandLineParameters(args))
       {
         return DatabaseMaintenanceOperations.FailedResult;
@@ -78,7 +77,13 @@ namespace DatabaseMaintainerConsole
         return false;
       }
 
-      // Only rejects more than one argument; the product name is checked later in GetProductType.
+      // Rejects a missing or extra argument; the product name is checked later in GetProductType.
+      if (args.Length == 0)
+      {
+        Log.Fatal("Missing command line parameter, exactly one expected!");
+        return false;
+      }
+
       if (args.Length > 1)
       {
         Log.Fatal("Too many command line parameters, maximal one accepted!");

@@ -11,6 +11,7 @@ namespace DatabaseMaintainerConsole.Tests
     {
         [Theory]
         [InlineData(null)]
+        [InlineData(new object[] { new string[0] })]
         [InlineData(new object[] { new[] { "ADM", "ACS" } })]
         public void Missing_or_surplus_arguments_end_with_the_failed_code(string[] args)
         {
