@@ -41,7 +41,7 @@ namespace DatabaseMaintainerConsole
             service.WaitForStatus(ServiceControllerStatus.Running, timeout);
             Log.Info("The service reporting running state.");
           }
-          catch (System.TimeoutException)
+          catch (System.ServiceProcess.TimeoutException)
           {
             return false;
           }
@@ -63,7 +63,7 @@ namespace DatabaseMaintainerConsole
           Log.Info("The service reporting stopped state.");
           return true;
         }
-        catch (System.TimeoutException)
+        catch (System.ServiceProcess.TimeoutException)
         {
           return false;
         }
@@ -92,7 +92,7 @@ namespace DatabaseMaintainerConsole
           Log.Info("The service reporting running state.");
           return true;
         }
-        catch (System.TimeoutException)
+        catch (System.ServiceProcess.TimeoutException)
         {
           return false;
         }
