@@ -253,7 +253,7 @@ namespace AcsCore.AsfExport
                         // type matching the re-encoded frames instead of the source type.
                         mediaFrame = this.InitializeVideoProcessing(mediaFrame);
                     }
-                    else if (!this.exportAttributes.IsAudioEnabled)
+                    else if (this.exportAttributes != null && !this.exportAttributes.IsAudioEnabled)
                     {
                         // The media type is rebuilt with video only, so the file gets no audio
                         // stream.
@@ -268,7 +268,7 @@ namespace AcsCore.AsfExport
                     this.WriteVideo(mediaFrame);
                     break;
                 case MajorFormat.Audio:
-                    if (!this.exportAttributes.IsAudioEnabled)
+                    if (this.exportAttributes != null && !this.exportAttributes.IsAudioEnabled)
                     {
                         // Audio frames are dropped silently, not rejected, when audio is disabled.
                         return;
@@ -334,8 +334,8 @@ namespace AcsCore.AsfExport
                     throw new MediaException("This stream should have video.");
                 }
 
-                // On failure after this point, frameDecoder can be set while the returned frame is
-                // still the original one.
+                // On failure after this point, the objects created here are released and the
+                // original frame is returned.
                 this.frameDecoder = new FrameDecoder(this.axisMediaTypeService, mediaType);
                 this.frameDecoder.SetToLowCpuUsage();
                 var videoInformation = this.axisMediaTypeService.GetVideoInformation(mediaType);
@@ -352,6 +352,12 @@ namespace AcsCore.AsfExport
             catch (MediaException ex)
             {
                 Log.Warn("Unable to setup transcoding. {0}", ex);
+                this.frameDecoder?.Dispose();
+                this.frameDecoder = null;
+                this.frameProcessor?.Dispose();
+                this.frameProcessor = null;
+                this.frameEncoder?.Dispose();
+                this.frameEncoder = null;
             }
 
             return mediaFrame;
@@ -537,7 +543,7 @@ namespace AcsCore.AsfExport
             {
                 // Every frame is decoded, even frames before the export start, so the decoder
                 // keeps its reference frames.
-                IMediaBuffer frameBuffer = this.frameDecoder.Decode(mediaFrame);
+                IMediaBuffer frameBuffer = this.frameDecoder?.Decode(mediaFrame);
 
                 // Frames before the export start are dropped after decoding, but they still update
                 // lastVideoTime for the timestamp order checks.
@@ -548,18 +554,21 @@ namespace AcsCore.AsfExport
                     return;
                 }
 
-                this.frameProcessor.Process(mediaFrame, frameBuffer);
+                this.frameProcessor?.Process(mediaFrame, frameBuffer);
 
-                IMediaBuffer encodedMediaBuffer = this.frameEncoder.Encode(mediaFrame);
+                IMediaBuffer encodedMediaBuffer = this.frameEncoder?.Encode(mediaFrame);
 
-                IntPtr ptr;
-                uint cbBufferLength;
-                encodedMediaBuffer.GetBufferAndLength(out ptr, out cbBufferLength);
+                if (encodedMediaBuffer != null)
+                {
+                    IntPtr ptr;
+                    uint cbBufferLength;
+                    encodedMediaBuffer.GetBufferAndLength(out ptr, out cbBufferLength);
 
-                // Copies the native encoder buffer into managed memory before it is handed to the
-                // COM writer.
-                encodedFrame = new byte[(int)cbBufferLength];
-                Marshal.Copy(ptr, encodedFrame, 0, (int)cbBufferLength);
+                    // Copies the native encoder buffer into managed memory before it is handed to the
+                    // COM writer.
+                    encodedFrame = new byte[(int)cbBufferLength];
+                    Marshal.Copy(ptr, encodedFrame, 0, (int)cbBufferLength);
+                }
             }
 
             this.lastVideoTime = mediaFrame.StartTime;
@@ -568,7 +577,7 @@ namespace AcsCore.AsfExport
             {
                 // Stream number 1 is video and 2 is audio; the sample time is in 100-ns ticks from
                 // firstFrameTime.
-                this.axisFileWriter.WriteStreamSample((ushort)1, this.GetSampleTime(mediaFrame), 0, this.frameProcessingConfiguration != null ? encodedFrame : mediaFrame.GetData());
+                this.axisFileWriter.WriteStreamSample((ushort)1, this.GetSampleTime(mediaFrame), 0, encodedFrame != null ? encodedFrame : mediaFrame.GetData());
             }
             catch (COMException e)
             {
