@@ -41,9 +41,9 @@ namespace AcsCore.MediaFileFormat
 
 		public void Append(DateTime timestamp, int size)
 		{
-            // The first sample only records its time, because no interval exists yet.
+            // The first sample only records its time and size, because no interval exists yet.
             if (latestSampleTime == DateTime.MinValue)
-                currentDataPerSample = 0;
+                currentDataPerSample = size;
             else if (currentSecondsPerSample == 0)
             {
                 currentSecondsPerSample = GetSecondsSinceLastSample(timestamp);
