@@ -170,19 +170,35 @@ namespace AcsCore.MediaFileFormat.Metadata
 
         private void DisposeManagedResources()
         {
-            if (metadataBinaryWriter != null)
+            recordingStreamProvider.RenewalRequested -= OnRecordingStreamProviderOnRenewalRequested;
+
+            lock (syncRoot)
             {
-                metadataBinaryWriter.Dispose();
-                metadataBinaryWriter = null;
+                state = State.Stopped;
+
+                if (metadataBinaryWriter != null)
+                {
+                    metadataBinaryWriter.Dispose();
+                    metadataBinaryWriter = null;
+                }
             }
         }
 
         /// <summary>
-        /// Runs on the provider's thread without taking syncRoot, so it can overlap Write or Stop.
+        /// Runs on the provider's thread and takes syncRoot, so it does not overlap Write or Stop.
         /// </summary>
         private void OnRecordingStreamProviderOnRenewalRequested(object sender, EventArgs e)
         {
-            BreakFiles();
+            lock (syncRoot)
+            {
+                if (state != State.Started)
+                {
+                    log.Debug("Ignoring renewal because state is {0}", state);
+                    return;
+                }
+
+                BreakFiles();
+            }
         }
 
         private void StartFileWriter()
