@@ -128,6 +128,27 @@ namespace AcsCore.Tests
         }
 
         [Fact]
+        public void Reader_ReadsAgainAfterEndStreamingWithNoStopTime()
+        {
+            using (var recording = new Recording())
+            {
+                recording.Record(Recording.Frames(10));
+                var reader = new MultipleFileReader(recording, Recording.MediaTypes, Recording.Handler, null, null);
+                using (new Disposing(reader.Dispose))
+                {
+                    for (var run = 0; run < 2; run++)
+                    {
+                        reader.SetTimeInterval(Recording.T0, null);
+                        reader.Start();
+                        Assert.Equal(Recording.MediaType(), reader.Read());
+                        Assert.Equal(Recording.Frames(1).First(), reader.Read());
+                        reader.EndStreaming();
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void FileReader_ReadsForwardThenBackFromTheSamePlace()
         {
             using (var recording = new Recording())

@@ -399,12 +399,12 @@ namespace AcsCore.MediaFileFormat
 				var frame = fileFormatReader.Read();
 				// One discontinuity marker at the start of the continued file is skipped so the
 				// join looks seamless.
-				if (frame.MajorFormat == MajorFormat.Discontinuity)
+				if (frame != null && frame.MajorFormat == MajorFormat.Discontinuity)
 				{
 					frame = fileFormatReader.Read();
 				}
 
-				return frame;
+				return frame ?? MediaFrame.CreateEndOfStreamFrame(EndOfStreamDescription.RemoteStreamEnded);
 			}
 			catch (EndOfStreamException e)
 			{
@@ -427,10 +427,10 @@ namespace AcsCore.MediaFileFormat
 			{
 				CloseFileReaders();
 				state = State.Stopped;
-				// After this a new SetTimeInterval is needed. A null stop time there would keep
-				// MinValue, and every frame would fall past the stop time.
+				// After this a new SetTimeInterval is needed. A null stop time there keeps the
+				// open-ended default stop time.
 				currentStartTime = DateTime.MinValue;
-				currentStopTime = DateTime.MinValue;
+				currentStopTime = DateTime.MaxValue.ToUniversalTime();
 			}
 		}
 
