@@ -270,6 +270,15 @@ namespace AcsCore.MediaFileFormat
         private void DisposeManagedResources()
         {
             log.Debug("Disposing");
+            recordingStreamProvider.RenewalRequested -= OnRecordingStreamProviderOnRenewalRequested;
+            lock (syncRoot)
+            {
+                if (state == State.Started)
+                {
+                    state = State.Stopped;
+                    StopFileWriters();
+                }
+            }
             if (mediaBinaryWriter != null)
             {
                 try
@@ -308,7 +317,16 @@ namespace AcsCore.MediaFileFormat
 
         private void OnRecordingStreamProviderOnRenewalRequested(object sender, EventArgs e)
         {
-            BreakFiles();
+            lock (syncRoot)
+            {
+                if (state != State.Started)
+                {
+                    log.Debug("Ignoring renewal because state is {0}", state);
+                    return;
+                }
+
+                BreakFiles();
+            }
         }
 
         private void CloseIndexBinaryWriter()
@@ -510,14 +528,20 @@ namespace AcsCore.MediaFileFormat
             {
                 recordingStreamProvider.ResetStreams();
                 var tempFileFormatWriter = fileFormatWriter;
-                fileFormatWriter.Stop();
-                fileFormatWriter.FileWritingStarted -= FileWritingStartedHandler;
-                fileFormatWriter.FileWritingStopped -= FileWritingStoppedHandler;
-                fileFormatWriter.FrameWritingBegin -= FrameWritingBeginHandler;
-                fileFormatWriter.FrameWritingEnd -= FrameWritingEndHandler;
-                fileFormatWriter = null;
-                CloseMediaBinaryWriter();
-                CloseIndexBinaryWriter();
+                try
+                {
+                    fileFormatWriter.Stop();
+                }
+                finally
+                {
+                    fileFormatWriter.FileWritingStarted -= FileWritingStartedHandler;
+                    fileFormatWriter.FileWritingStopped -= FileWritingStoppedHandler;
+                    fileFormatWriter.FrameWritingBegin -= FrameWritingBeginHandler;
+                    fileFormatWriter.FrameWritingEnd -= FrameWritingEndHandler;
+                    fileFormatWriter = null;
+                    CloseMediaBinaryWriter();
+                    CloseIndexBinaryWriter();
+                }
                 FileClosed(this, new FileClosedEventArgs(tempFileFormatWriter.FileWriterId));
             }
         }
