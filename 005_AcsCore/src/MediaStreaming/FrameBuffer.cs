@@ -213,6 +213,11 @@ namespace AcsCore.MediaStreaming
                     {
                         return position;
                     }
+
+                    if (position == positionOfFirstMediaFrame)
+                    {
+                        break;
+                    }
                 }
             }
 
