@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
@@ -104,18 +105,24 @@ namespace AcsCore.MediaStreaming
             }
 
             byte[] encryptedMediaData = null;
+            var plainMediaData = new MemoryStream();
 
-            // The span may arrive in several chunks; each callback overwrites encryptedMediaData,
-            // so only the last chunk's ciphertext is kept.
+            // The span may arrive in several chunks; all chunks are collected and the whole
+            // payload is encrypted at once.
             mediaItem.Data.ToByteArraySpan()
                 .WriteTo((data, index, length) =>
                 {
-                    encryptedMediaData = aesEncryptionService.Encrypt(
+                    plainMediaData.Write(
                         data as byte[] ?? data.ToArray(),
                         (int)index,
-                        (int)length,
-                        encryptionKey);
+                        (int)length);
                 });
+
+            encryptedMediaData = aesEncryptionService.Encrypt(
+                plainMediaData.ToArray(),
+                0,
+                (int)plainMediaData.Length,
+                encryptionKey);
 
             // A new frame is built instead of changing the original, keeping format, sync point,
             // preroll and start time but carrying the encrypted bytes.
