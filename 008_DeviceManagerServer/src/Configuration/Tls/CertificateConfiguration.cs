@@ -109,7 +109,7 @@ public static class CertificateConfiguration
     }
 
     /// <summary>
-    /// Returns the first matching certificate, which need not be the newest.
+    /// Returns the matching certificate with the latest expiry date.
     /// </summary>
     private static X509Certificate2? GetTrustedCertificate()
     {
@@ -120,7 +120,7 @@ public static class CertificateConfiguration
 
         store.Close();
 
-        return certificateCollection.FirstOrDefault();
+        return certificateCollection.OrderByDescending(c => c.NotAfter).FirstOrDefault();
     }
 
     private static void SaveCertificateToTrustedStore(X509Certificate2 cert)
