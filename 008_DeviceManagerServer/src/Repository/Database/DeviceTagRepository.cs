@@ -136,9 +136,9 @@ public class DeviceTagRepository : IDeviceTagRepository
 
         var saveCount = await this._dbContext.SaveChangesAsync();
 
-        // False when nothing changed, such as the same name and device set, even though the tag
-        // exists.
-        return saveCount > 0;
+        // True whenever the tag exists, even when nothing changed, such as the same name and
+        // device set.
+        return saveCount >= 0;
     }
 
     public async Task<bool> DeleteAsync(int tagId)
