@@ -30,8 +30,8 @@ public class FirmwareInfoRepository(AdmDbContext dbContext) : IFirmwareInfoRepos
         catch (DbUpdateException)
         {
             // A failed save is reported as null only when a row with this key already exists; any
-            // other failure is rethrown. A null FirmwareId is checked as 0.
-            if (Exists(item.FirmwareId ?? 0))
+            // other failure is rethrown.
+            if (Exists(item.FirmwareInfoId))
             {
                 return null;
             }

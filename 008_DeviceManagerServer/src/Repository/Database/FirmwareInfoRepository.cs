@@ -29,7 +29,7 @@ public class FirmwareInfoRepository : IFirmwareInfoRepository
 
     public async Task<FirmwareInfo> AddAsync (FirmwareInfo item)
     {
-        // A failed insert returns null when a record with this FirmwareId already exists; any
+        // A failed insert returns null when a record with this FirmwareInfoId already exists; any
         // other failure is rethrown.
         _context.Firmwareinfos.Add (item);
         try
@@ -38,8 +38,7 @@ public class FirmwareInfoRepository : IFirmwareInfoRepository
         }
         catch (DbUpdateException)
         {
-            // A null FirmwareId becomes 0 here, so the existence check then looks for id 0.
-            if (Exists (item.FirmwareId.GetValueOrDefault ()))
+            if (Exists (item.FirmwareInfoId))
                 return null;
             else
                 throw;
