@@ -67,6 +67,7 @@ public class JobLastRunRepository : IJobLastRunRepository
     private async Task<bool> ExistsAsync (string key)
     {
         return (await _context.JobLastRuns
+            .AsNoTracking ()
             .FirstOrDefaultAsync (k => k.Key == key))
             != null;
     }
