@@ -69,8 +69,7 @@ public class KeyValueRepository : IKeyValueRepository
 
     private async Task<bool> ExistsAsync (string key)
     {
-        return (await _context.KeyValues
-            .FirstOrDefaultAsync (k => k.Key == key))
-            != null;
+        return await _context.KeyValues
+            .AnyAsync (k => k.Key == key);
     }
 }
