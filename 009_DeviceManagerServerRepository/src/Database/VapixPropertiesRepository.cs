@@ -33,6 +33,7 @@ public class VapixPropertiesRepository(AdmDbContext dbContext) : IVapixPropertie
             // yields null.
             if (Exists(item.DeviceId))
             {
+                _context.Entry(item).State = EntityState.Detached;
                 return null;
             }
             else
