@@ -22,6 +22,7 @@ public class SymmetricStringEncryption : IStringEncryption
     /// instance's configured location applies to all.
     /// </summary>
     private static readonly MemoryCache Cache = new(new MemoryCacheOptions());
+    private static readonly object KeyFileLock = new();
     private static string folderPath = string.Empty;
     private static string KeyFilePath => Path.Combine(folderPath, "keyDB");
 
@@ -49,17 +50,20 @@ public class SymmetricStringEncryption : IStringEncryption
         {
             // The first encryption with no key file generates and persists a new key; if that file
             // is lost, earlier ciphertext can no longer be decrypted.
-            if (File.Exists(KeyFilePath) == true)
+            lock (KeyFileLock)
             {
-                keyBase64 = ReadKeyFromFile();
-            }
-            else
-            {
-                aes.GenerateKey();
-                keyBase64 = Convert.ToBase64String(aes.Key);
+                if (File.Exists(KeyFilePath) == true)
+                {
+                    keyBase64 = ReadKeyFromFile();
+                }
+                else
+                {
+                    aes.GenerateKey();
+                    keyBase64 = Convert.ToBase64String(aes.Key);
 
-                EnsureDirectoryExists(folderPath);
-                SaveKeyToFile(keyBase64);
+                    EnsureDirectoryExists(folderPath);
+                    SaveKeyToFile(keyBase64);
+                }
             }
 
             aes.Key = Convert.FromBase64String(keyBase64);
