@@ -97,10 +97,9 @@ public class NetworkPropertiesClient : INetworkPropertiesClient
     private static NetworkProperties GetIpv4NetworkProperties(Ipv4 ipv4Config)
     {
         var defaultRouter = ipv4Config.DefaultRouter ?? string.Empty;
-        // Only the first static configuration is read; a present but empty list would throw out of
-        // range.
-        var staticConfigIpv4Address = ipv4Config.StaticAddressConfigurations?[0].Address ?? string.Empty;
-        var staticConfigIpv4PrefixLength = ipv4Config.StaticAddressConfigurations?[0].PrefixLength ?? 0;
+        // Only the first static configuration is read; a missing or empty list gives empty values.
+        var staticConfigIpv4Address = ipv4Config.StaticAddressConfigurations?.FirstOrDefault()?.Address ?? string.Empty;
+        var staticConfigIpv4PrefixLength = ipv4Config.StaticAddressConfigurations?.FirstOrDefault()?.PrefixLength ?? 0;
         var ipv4StaticDefaultRouter = ipv4Config.StaticDefaultRouter ?? string.Empty;
         var configMode = ipv4Config.ConfigurationMode;
 
@@ -130,8 +129,8 @@ public class NetworkPropertiesClient : INetworkPropertiesClient
     private static NetworkProperties GetIpv6NetworkProperties(Ipv6 ipv6Config)
     {
         var defaultRouter = ipv6Config.DefaultRouter;
-        var staticConfigIpv6Address = ipv6Config.StaticAddressConfigurations?[0].Address ?? string.Empty;
-        var staticConfigIpv6PrefixLength = ipv6Config.StaticAddressConfigurations?[0].PrefixLength ?? 0;
+        var staticConfigIpv6Address = ipv6Config.StaticAddressConfigurations?.FirstOrDefault()?.Address ?? string.Empty;
+        var staticConfigIpv6PrefixLength = ipv6Config.StaticAddressConfigurations?.FirstOrDefault()?.PrefixLength ?? 0;
         var ipv6StaticDefaultRouter = ipv6Config.StaticDefaultRouter;
         // A null mode becomes empty, so it matches only an address with an empty origin and DHCP
         // reads as false.
