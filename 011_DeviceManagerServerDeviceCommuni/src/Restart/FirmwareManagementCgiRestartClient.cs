@@ -62,8 +62,17 @@ public class FirmwareManagementCgiRestartClient : IRestartClient
             {
                 // The device's own numeric error code is cast straight to an HTTP status, so the
                 // device must use HTTP-style numbers for the mapping to hold.
-                throw new DeviceCommunicationException(
-                    new DeviceCommunicationErrorCode((HttpStatusCode)responseContent.Error.Code));
+                DeviceCommunicationErrorCode errorCode;
+                try
+                {
+                    errorCode = new DeviceCommunicationErrorCode((HttpStatusCode)responseContent.Error.Code);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    errorCode = new DeviceCommunicationErrorCode(HttpStatusCode.BadRequest);
+                }
+
+                throw new DeviceCommunicationException(errorCode);
             }
         }
         catch (JsonException)
