@@ -71,8 +71,8 @@ public class ParamCgiClient(IHttpClientFactory httpClientFactory) : IParamCgiCli
         // Key and value are both URL-encoded so '&' or '=' inside them cannot split or shift a
         // pair.
         content.AddRange(parameters.Select(x => $"{WebUtility.UrlEncode(x.Key)}={WebUtility.UrlEncode(x.Value)}"));
-        // Pairs are joined with '&' into one form-style body sent as UTF-8 text.
-        var content2 = new StringContent(string.Join($"&", content), System.Text.Encoding.UTF8);
+        // Pairs are joined with '&' into one form body sent as UTF-8.
+        var content2 = new StringContent(string.Join($"&", content), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
 
         var response = await httpClient.PostAsync(uri, content2, ct);
         if (!response.IsSuccessStatusCode)

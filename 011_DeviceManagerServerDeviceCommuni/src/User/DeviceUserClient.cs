@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
@@ -46,7 +47,7 @@ public class DeviceUserClient : IDeviceUserClient
         query.Add("pwd", credential.Password);
         query.Add("grp", "root");
         query.Add("sgrp", "admin:operator:viewer:ptz");
-        var content = new StringContent(query.ToString() ?? "");
+        var content = new StringContent(query.ToString() ?? "", Encoding.UTF8, "application/x-www-form-urlencoded");
 
         var response = await httpClient.PostAsync(uriBuilder.Uri, content, ct);
 
