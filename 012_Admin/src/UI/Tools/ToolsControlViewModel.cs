@@ -245,15 +245,21 @@ namespace Admin.UI.Tools
 
             try
             {
-                // Only the top folder is scanned and subfolders are ignored. An access or IO error
-                // on a single file is not caught here and ends the loop with the files removed so
-                // far.
+                // Only the top folder is scanned and subfolders are ignored. A file that cannot be
+                // removed because of an access or IO error is logged and skipped.
                 foreach (var file in System.IO.Directory.GetFiles(GetFirmwareFileDirectory()))
                 {
                     if (DateTime.Compare(System.IO.File.GetLastWriteTime(file), deleteFirmwareDate) < 0)
                     {
-                        System.IO.File.Delete(file);
-                        filesRemoved++;
+                        try
+                        {
+                            System.IO.File.Delete(file);
+                            filesRemoved++;
+                        }
+                        catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
+                        {
+                            Axis.Core.Logging.Log.Debug("Could not remove FW file: {0}", file);
+                        }
                     }
                 }
                 // The count goes directly in front of the resource text, so that text must bring
