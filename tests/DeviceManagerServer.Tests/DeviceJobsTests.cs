@@ -101,6 +101,15 @@ public class DeviceJobsTests(ServerFactory factory, StandInDevices devices) : IC
         Assert.StartsWith("2025-06-01T12:00", ResultOf(read.Body, b.ToString())["result"]!["dateTime"]!.GetValue<string>());
         Assert.Equal(DateTimeOffset.Parse("2025-06-01T10:00Z"), ResultOf(read.Body, a.ToString())["result"]!["dateTime"]!.GetValue<DateTimeOffset>(), TimeSpan.FromMinutes(1));
 
+        // A zone whose daylight-saving rules changed: the device gets the rule in force, so 20 March is summer time.
+        TimeZoneInfo.TransitionTime Sunday(int month, int week) => TimeZoneInfo.TransitionTime.CreateFloatingDateRule(new DateTime(1, 1, 1, 2, 0, 0), month, week, DayOfWeek.Sunday);
+        var changedRules = TimeZoneInfo.CreateCustomTimeZone("Test-5", TimeSpan.FromHours(-5), "Test-5", "Test-5", "Test-4", [
+            TimeZoneInfo.AdjustmentRule.CreateAdjustmentRule(new DateTime(1990, 1, 1), new DateTime(2006, 12, 31), TimeSpan.FromHours(1), Sunday(4, 1), Sunday(10, 5)),
+            TimeZoneInfo.AdjustmentRule.CreateAdjustmentRule(new DateTime(2007, 1, 1), DateTime.MaxValue.Date, TimeSpan.FromHours(1), Sunday(3, 2), Sunday(11, 1))]);
+        await RunAsync("api/jobs/devices/date-time", new { deviceIds = new[] { a }, dateTime = new DateTime(2025, 3, 20, 12, 0, 0, DateTimeKind.Utc), timeZoneInfo = changedRules.ToSerializedString() });
+        read = await RunAsync("api/jobs/devices/date-time/settings", new { deviceIds = new[] { a } });
+        Assert.StartsWith("2025-03-20T08:00", ResultOf(read.Body, a.ToString())["result"]!["dateTime"]!.GetValue<string>());
+
         var ntp = await RunAsync("api/jobs/devices/date-time/ntp-date-time", new { deviceIds = new[] { a, b }, ntpServerAddress = "ntp.test", timeZoneInfo = zone });
         Assert.Equal(HttpStatusCode.OK, ntp.Status);
         read = await RunAsync("api/jobs/devices/date-time/settings", new { deviceIds = new[] { a, b } });

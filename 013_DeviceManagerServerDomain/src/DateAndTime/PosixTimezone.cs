@@ -31,7 +31,7 @@ public class PosixTimezone
 
             // POSIX offsets count west of UTC as positive, so UTC+01:00 becomes -01:00:00.
             var offset = timeZoneInfo != null ? -timeZoneInfo.BaseUtcOffset : TimeSpan.Zero;
-            var secondKey =   ParseSecondKey(timeZoneInfo?.Id ?? "");
+            var secondKey = GetActiveDstRules(timeZoneInfo).Any() ? ParseSecondKey(timeZoneInfo?.Id ?? "") : string.Empty;
             var dst = GetDstOffset(timeZoneInfo);
             var dstDates = ConvertToPosixDstString(timeZoneInfo);
             // TimeSpan.ToString yields "hh:mm:ss", for example "-01:00:00", inserted as is between
@@ -55,7 +55,8 @@ public class PosixTimezone
             return string.Empty;
         }
 
-        // Only the first adjustment rule is used, even when a zone has several historical rules.
+        // Only the latest adjustment rule is used, and only while it has not ended, even when a zone
+        // has several historical rules.
         var firstRule = rules.First();
 
         // Negated like the base offset: base +01:00 with a 01:00 delta gives -02:00:00.
@@ -86,7 +87,8 @@ public class PosixTimezone
 
     private static IList<TimeZoneInfo.AdjustmentRule> GetActiveDstRules(TimeZoneInfo? timeZoneInfo)
     {
-        return timeZoneInfo?.GetAdjustmentRules() ?? [];
+        var today = DateTime.Today;
+        return timeZoneInfo?.GetAdjustmentRules().TakeLast(1).Where(rule => rule.DateEnd >= today).ToList() ?? [];
     }
 
     private static string ConvertToTzFormat(TimeZoneInfo.TransitionTime transition)
