@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 
 namespace DeviceManagerServer.Domain.DeviceDiscover
@@ -45,11 +46,10 @@ namespace DeviceManagerServer.Domain.DeviceDiscover
 				return false;
 			}
 
-			// A missing bound defaults to the IPv4 extremes, so mixing IPv6 with these defaults
-			// compares arrays of different length.
-			byte[] lower = IpAddressLowerBracket?.GetAddressBytes() ?? IPAddress.Parse("0.0.0.0").GetAddressBytes(),
-				   upper = IpAddressUpperBracket?.GetAddressBytes() ?? IPAddress.Parse("255.255.255.255").GetAddressBytes(),
-				   ip = foundIp.GetAddressBytes();
+			// A missing bound defaults to the extremes for the length of the found address.
+			byte[] ip = foundIp.GetAddressBytes(),
+				   lower = IpAddressLowerBracket?.GetAddressBytes() ?? new byte[ip.Length],
+				   upper = IpAddressUpperBracket?.GetAddressBytes() ?? Enumerable.Repeat((byte)255, ip.Length).ToArray();
 
 
 			for (int i = 0; i < ip.Length; i++)
