@@ -2,6 +2,7 @@ using AcmSetupActions.Properties;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Text;
 
 namespace AcmSetupActions
 {
@@ -30,7 +31,7 @@ namespace AcmSetupActions
             // file.
             var tempFilePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-            File.WriteAllText(tempFilePath, taskConfiguration);
+            File.WriteAllText(tempFilePath, taskConfiguration, Encoding.Unicode);
 
             // /F replaces an existing task with the same name. Quotes are removed from the name so
             // it stays one quoted argument.

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using ProgramTests;
 using Xunit;
@@ -77,6 +78,8 @@ namespace AcmSetupActions.Tests
             Assert.Equal(1, run.ExitCode);
             var taskFile = Regex.Match(run.Output, "/CREATE /TN \"TrayTask\" /XML \"([^\"]+)\"").Groups[1].Value;
             var task = File.ReadAllText(taskFile);
+            // The task XML declares UTF-16, so the file is written in it.
+            Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(taskFile).Take(2));
             File.Delete(taskFile);
             Assert.Contains($"<Command>{program}</Command>", task);
             Assert.Contains("<Arguments></Arguments>", task);
