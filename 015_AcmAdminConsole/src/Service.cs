@@ -112,7 +112,13 @@ namespace AcmAdminConsole
             {
                 // Unlike the Device Manager Server, this does not wait for the Running state, so
                 // Start returns once the start request is accepted.
-                AcmService.Start();
+                var service = AcmService;
+                if (service == null)
+                {
+                    Log.Warn("The main service could not be found.");
+                    return false;
+                }
+                service.Start();
                 return true;
             }
             catch (InvalidOperationException ex)
@@ -129,7 +135,13 @@ namespace AcmAdminConsole
 
         private static bool StopAcmService()
         {
-            return StopServiceIfRunning(AcmService);
+            var service = AcmService;
+            if (service == null)
+            {
+                Log.Warn("The main service could not be found.");
+                return false;
+            }
+            return StopServiceIfRunning(service);
         }
 
         private static bool StopDeviceManagerServer()
