@@ -108,10 +108,9 @@ public abstract class CertificateHandler : ICertificateHandler
                                                                                X509KeyUsageFlags.DigitalSignature,
             critical: false));
 
-        // The subject key identifier is computed from the CA public key rather than from the key
-        // in the request.
+        // The subject key identifier is computed from the public key in the request.
         certificateRequest.CertificateExtensions.Add(
-            new X509SubjectKeyIdentifierExtension(ca.PublicKey, critical: false));
+            new X509SubjectKeyIdentifierExtension(certificateRequest.PublicKey, critical: false));
 
         certificateRequest.CertificateExtensions.Add(GenerateAlternateNameExtension(subjectAlternateName));
 
@@ -153,7 +152,7 @@ public abstract class CertificateHandler : ICertificateHandler
         certificateRequest.CertificateExtensions.Add(GenerateAlternateNameExtension(subjectAlternateName));
 
         certificateRequest.CertificateExtensions.Add(
-            new X509SubjectKeyIdentifierExtension(ca.PublicKey, critical: false));
+            new X509SubjectKeyIdentifierExtension(certificateRequest.PublicKey, critical: false));
 
         var generator = GetSignatureGenerator(ca);
 
