@@ -18,9 +18,9 @@ public class EccCertificateHandler : CertificateHandler
     protected override CertificateRequest GetCertificateRequest(X500DistinguishedName distinguishedName,
         X509Certificate2 unsignedCertificate)
     {
-        // The subject name comes from unsignedCertificate.IssuerName, and the distinguishedName
-        // argument is not used. Throws if the certificate holds no ECDSA key.
-        return new CertificateRequest(unsignedCertificate.IssuerName,
+        // The subject name comes from the distinguishedName argument.
+        // Throws if the certificate holds no ECDSA key.
+        return new CertificateRequest(distinguishedName,
             unsignedCertificate.GetECDsaPublicKey() ?? throw new InvalidOperationException(),
             HashAlgorithmName.SHA256);
     }
