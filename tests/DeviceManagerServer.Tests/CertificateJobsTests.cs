@@ -61,6 +61,7 @@ public class CertificateJobsTests(ServerFactory factory)
         Assert.Contains("PRIVATE KEY", await Export("pem", true));
         Assert.DoesNotContain("PRIVATE KEY", await Export("pem", false));
         Assert.True(X509CertificateLoader.LoadPkcs12Collection(Convert.FromBase64String(await Export("pfx", true)), "")[0].HasPrivateKey);
+        Assert.False(X509CertificateLoader.LoadPkcs12Collection(Convert.FromBase64String(await Export("pfx", false)), "")[0].HasPrivateKey);
         Assert.Equal(thumbprint, X509CertificateLoader.LoadCertificate(Convert.FromBase64String(await Export("der", false))).Thumbprint);
         Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync($"api/certificates/{thumbprint}?format=p7b&withPrivateKey=false")).StatusCode);
         await DeleteAsync(thumbprint);

@@ -36,10 +36,10 @@ public class PfxCertificateAuthorityFormatHandler : ICertificateAuthorityFormatH
         var collection = new X509Certificate2Collection();
         foreach (var certificate in certificateContainer.Certificates)
         {
-            collection.Add(certificate);
+            collection.Add(withPrivateKey ? certificate : X509CertificateLoader.LoadCertificate(certificate.RawData));
         }
 
-        // Exported with an empty password, and private keys present are included whether or not
+        // Exported with an empty password, and private keys present are included only when
         // withPrivateKey is set.
         var encodedDerBytes = collection.ExportPkcs12(Pkcs12ExportPbeParameters.Default, string.Empty);
         var base64 = Convert.ToBase64String(encodedDerBytes, Base64FormattingOptions.None);
