@@ -90,9 +90,9 @@ public class FirmwareInfoRepository(AdmDbContext dbContext) : IFirmwareInfoRepos
     {
         // Runs straight against the database without loading or tracking entities; tracked copies
         // are not updated.
-        int x = await dbContext.Firmwareinfos.Where(item => item.FirmwareInfoId == id).ExecuteDeleteAsync();
+        int deletedCount = await dbContext.Firmwareinfos.Where(item => item.FirmwareInfoId == id).ExecuteDeleteAsync();
 
-        return x > 0;
+        return deletedCount > 0;
     }
 
     private bool Exists(int id)

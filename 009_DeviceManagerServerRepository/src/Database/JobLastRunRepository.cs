@@ -27,8 +27,8 @@ public class JobLastRunRepository(AdmDbContext dbContext) : IJobLastRunRepositor
         }
 
         dbContext.JobLastRuns.Add(item);
-        int x = await dbContext.SaveChangesAsync();
-        return x == 1 ? item : null;
+        int savedCount = await dbContext.SaveChangesAsync();
+        return savedCount == 1 ? item : null;
     }
 
     public async Task<bool> UpdateAsync(JobLastRun item)
@@ -40,15 +40,15 @@ public class JobLastRunRepository(AdmDbContext dbContext) : IJobLastRunRepositor
 
         // Update marks the whole entity modified, so every column is overwritten from item.
         dbContext.JobLastRuns.Update(item);
-        int x = await dbContext.SaveChangesAsync();
-        return x == 1;
+        int savedCount = await dbContext.SaveChangesAsync();
+        return savedCount == 1;
     }
 
     public async Task<bool> DeleteAsync(string key)
     {
         // Deletes directly in the database; returns false when no row matched the key.
-        int x = await dbContext.JobLastRuns.Where(item => item.Key == key).ExecuteDeleteAsync();
-        return x > 0;
+        int deletedCount = await dbContext.JobLastRuns.Where(item => item.Key == key).ExecuteDeleteAsync();
+        return deletedCount > 0;
     }
 
     private async Task<bool> ExistsAsync(string key)

@@ -86,8 +86,8 @@ public class KeyValueRepository(IDbContextFactory<AdmDbContext> dbContextFactory
     public async Task<bool> DeleteAsync(string key)
     {
         await using var dbContext = await dbContextFactory.CreateDbContextAsync();
-        var x = await dbContext.KeyValues.Where(item => item.Key == key).ExecuteDeleteAsync();
-        return x > 0;
+        var deletedCount = await dbContext.KeyValues.Where(item => item.Key == key).ExecuteDeleteAsync();
+        return deletedCount > 0;
     }
 
     public bool Delete(string key)
@@ -95,8 +95,8 @@ public class KeyValueRepository(IDbContextFactory<AdmDbContext> dbContextFactory
         using var dbContext = dbContextFactory.CreateDbContext();
         // ExecuteDelete runs immediately without SaveChanges; the count is the number of rows
         // removed.
-        int x = dbContext.KeyValues.Where(item => item.Key == key).ExecuteDelete();
-        return x > 0;
+        int deletedCount = dbContext.KeyValues.Where(item => item.Key == key).ExecuteDelete();
+        return deletedCount > 0;
     }
 
     private static async Task<bool> ExistsAsync(string key, AdmDbContext dbContext)

@@ -78,9 +78,9 @@ public class NetworkSettingsRepository(AdmDbContext dbContext) : INetworkSetting
 
     public async Task<bool> DeleteAsync(int id)
     {
-        int x = await dbContext.DeviceNetworksettings.Where(item => item.DeviceId == id).ExecuteDeleteAsync();
+        int deletedCount = await dbContext.DeviceNetworksettings.Where(item => item.DeviceId == id).ExecuteDeleteAsync();
 
-        return x > 0;
+        return deletedCount > 0;
     }
 
     /// <summary>

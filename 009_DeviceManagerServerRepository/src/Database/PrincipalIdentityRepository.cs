@@ -43,8 +43,8 @@ public class PrincipalIdentityRepository(AdmDbContext dbContext) : IPrincipalIde
     public async Task<bool> DeleteAsync(int id)
     {
         // Removes rows directly in the database; a tracked copy in this context is left as it was.
-        int x = await dbContext.Principalidentities.Where(item => item.PrincipalIdentityId == id).ExecuteDeleteAsync();
-        return x > 0;
+        int deletedCount = await dbContext.Principalidentities.Where(item => item.PrincipalIdentityId == id).ExecuteDeleteAsync();
+        return deletedCount > 0;
     }
 
     private bool Exists(int id)

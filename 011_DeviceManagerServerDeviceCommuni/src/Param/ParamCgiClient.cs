@@ -72,9 +72,9 @@ public class ParamCgiClient(IHttpClientFactory httpClientFactory) : IParamCgiCli
         // pair.
         content.AddRange(parameters.Select(x => $"{WebUtility.UrlEncode(x.Key)}={WebUtility.UrlEncode(x.Value)}"));
         // Pairs are joined with '&' into one form body sent as UTF-8.
-        var content2 = new StringContent(string.Join($"&", content), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+        var body = new StringContent(string.Join("&", content), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
 
-        var response = await httpClient.PostAsync(uri, content2, ct);
+        var response = await httpClient.PostAsync(uri, body, ct);
         if (!response.IsSuccessStatusCode)
         {
             DeviceCommunicationErrorCode errorCode;
