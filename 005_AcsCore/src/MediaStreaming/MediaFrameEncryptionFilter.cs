@@ -104,7 +104,6 @@ namespace AcsCore.MediaStreaming
                 return;
             }
 
-            byte[] encryptedMediaData = null;
             var plainMediaData = new MemoryStream();
 
             // The span may arrive in several chunks; all chunks are collected and the whole
@@ -118,7 +117,7 @@ namespace AcsCore.MediaStreaming
                         (int)length);
                 });
 
-            encryptedMediaData = aesEncryptionService.Encrypt(
+            var encryptedMediaData = aesEncryptionService.Encrypt(
                 plainMediaData.ToArray(),
                 0,
                 (int)plainMediaData.Length,

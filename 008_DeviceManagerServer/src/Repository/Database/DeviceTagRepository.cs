@@ -134,11 +134,11 @@ public class DeviceTagRepository : IDeviceTagRepository
             existingTag.Devices.Add(device);
         }
 
-        var saveCount = await this._dbContext.SaveChangesAsync();
+        await this._dbContext.SaveChangesAsync();
 
         // True whenever the tag exists, even when nothing changed, such as the same name and
         // device set.
-        return saveCount >= 0;
+        return true;
     }
 
     public async Task<bool> DeleteAsync(int tagId)
