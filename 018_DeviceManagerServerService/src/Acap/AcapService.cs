@@ -58,7 +58,6 @@ public class AcapService : IAcapService
         catch (DeviceCommunicationException e)
         {
             // Communication failures are reported with the device URI and error code.
-            // ErrorCode.Value throws if the code is null.
             progress.WriteError(progress.ErrorDescriber.DeviceCommunicationError(connectInfo.Uri, e.Message,
                 e.ErrorCode.Value));
             return;

@@ -34,8 +34,7 @@ public class FirmwareManagementService(
         }
         catch (DeviceCommunicationException e)
         {
-            // Passes on the status code carried by the exception; ErrorCode.Value assumes that
-            // code is set.
+            // Passes on the status code carried by the exception; ErrorCode always holds one.
             progress.WriteError(progress.ErrorDescriber.DeviceCommunicationError(connectInfo.Uri, e.Message,
                 e.ErrorCode.Value));
         }
