@@ -32,11 +32,11 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
     private readonly Lock jobStoreLock = new();
 
     /// <summary>
-    /// Counts queued containers so DequeueAsync waits instead of polling; the ceiling is 10000
-    /// pending releases.
+    /// Counts queued containers so DequeueAsync waits instead of polling; it has no ceiling of its
+    /// own, so every queued container gets its release.
     /// </summary>
     private readonly SemaphoreSlim
-        semaphoreSlim = new(0, 10000);
+        semaphoreSlim = new(0);
 
     /// <summary>
     /// Static, so cached results outlive a single service instance; each entry has Size 1, so at
@@ -93,7 +93,7 @@ public class JobService(ILogger<JobService> logger) : IJobService, IDisposable
         catch (SemaphoreFullException)
         {
             // Ignore SemaphoreFullException, as it indicates the release count exceeds the maximum allowed value of
-            // 10000. May happen if the queue is filled rapidly and the consumer(s) are busy.
+            // int.MaxValue pending releases.
             // NOSONAR - Suppress warning about swallowing SemaphoreFullException
         }
 
