@@ -4,6 +4,8 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json.Nodes;
+using DeviceManagerServer.Service.Job;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace DeviceManagerServer.Tests;
@@ -141,6 +143,42 @@ public class DeviceJobsTests(ServerFactory factory, StandInDevices devices) : IC
             var job = await RunAsync("api/jobs/devices/firmware/status", new { deviceIds = ids });
             Assert.Equal(ids.Select(id => id.ToString()), job.Body["Results"]!.AsArray().Select(r => r!["Identifier"]!.GetValue<string>()).Order());
         }
+    }
+
+    [Fact]
+    public async Task Queue_OfMoreContainersThanTenThousand_IsStillDequeued()
+    {
+        using var jobs = new JobService(NullLogger<JobService>.Instance);
+        jobs.QueueJob(Enumerable.Range(0, 10001).Select(i => new JobSpecification((_, _) => ValueTask.CompletedTask, i.ToString())));
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+        Assert.Equal("0", (await jobs.DequeueAsync(timeout.Token)).Identifier);
+    }
+
+    [Fact]
+    public async Task DateTime_OfADeviceAnsweringWithAnError_IsADeviceCommunicationError()
+    {
+        using var listener = new System.Net.Sockets.TcpListener(IPAddress.Parse("127.0.0.38"), 0);
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                using var socket = await listener.AcceptSocketAsync();
+                await socket.ReceiveAsync(new byte[8192]);
+                await socket.SendAsync("HTTP/1.1 500 Internal Server Error\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"u8.ToArray());
+            }
+        });
+        var added = await client.PostAsJsonAsync("api/devices", new
+        {
+            macaddress = "ACCC8E00FFF8", address = "127.0.0.38", httpPort = ((IPEndPoint)listener.LocalEndpoint).Port, securityMode = 1,
+            deviceUsername = "root", devicePassword = "secret", firmwareVersion = "12.11.0",
+        });
+        var id = (await added.Content.ReadFromJsonAsync<JsonObject>())!["deviceId"]!.GetValue<int>();
+
+        var job = await RunAsync("api/jobs/devices/date-time/settings", new { deviceIds = new[] { id } });
+
+        Assert.True(job.Body["Results"]![0]!["Problems"]!["DeviceCommunicationError"] != null, job.Body.ToJsonString());
+        await client.DeleteAsync($"api/devices/{id}");
     }
 
     [Fact]

@@ -52,12 +52,11 @@ public class DateTimeService : IDateTimeService
             firmwareVersion = null;
         }
 
-        // The client is created outside the try below, so exceptions from the factory, including
-        // communication errors, reach the caller instead of the progress.
-        var client = await dateTimeDeviceClientFactory.CreateAsync(connectInfo, firmwareVersion, ct);
-
         try
         {
+            // The client is created inside the try, so a communication error from the factory's
+            // checks is written to the progress like one from the update.
+            var client = await dateTimeDeviceClientFactory.CreateAsync(connectInfo, firmwareVersion, ct);
             await client.UpdateSettingsAsync(dateTime, timeZoneInfo, connectInfo, ct);
         }
         catch (DeviceCommunicationException e)
@@ -101,10 +100,9 @@ public class DateTimeService : IDateTimeService
             firmwareVersion = null;
         }
 
-        var client = await dateTimeDeviceClientFactory.CreateAsync(connectInfo, firmwareVersion, ct);
-
         try
         {
+            var client = await dateTimeDeviceClientFactory.CreateAsync(connectInfo, firmwareVersion, ct);
             await client.UpdateSettingsAsync(ntpServerAddress, timeZoneInfo, connectInfo, ct);
         }
         catch (DeviceCommunicationException e)
@@ -145,10 +143,9 @@ public class DateTimeService : IDateTimeService
             firmwareVersion = null;
         }
 
-        var client = await dateTimeDeviceClientFactory.CreateAsync(connectInfo, firmwareVersion, ct);
-
         try
         {
+            var client = await dateTimeDeviceClientFactory.CreateAsync(connectInfo, firmwareVersion, ct);
             var deviceDateTimeSettings = await client.GetDeviceDateTimeAsync(connectInfo, ct);
             // The result is written inside the try, so a communication failure produces an error
             // and never a partial result.
