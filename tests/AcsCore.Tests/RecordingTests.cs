@@ -201,6 +201,27 @@ namespace AcsCore.Tests
         }
 
         [Fact]
+        public void MediaReader_ReadsAVersion0FrameAfterItsVersionField()
+        {
+            var file = new MemoryStream();
+            var writer = new BinaryWriter(file);
+            var time = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            writer.Write(0u); // file version
+            writer.Write(0u); // frame version
+            writer.Write((uint)MajorFormat.Video);
+            writer.Write(true);
+            writer.Write(time.ToBinary());
+            writer.Write(3);
+            writer.Write(new byte[] { 7, 8, 9 });
+            file.Position = 0;
+
+            var frame = new MediaFormatReader(Recording.Handler, new BinaryReader(file)).GetFrame();
+
+            Assert.Equal((MajorFormat.Video, true, time), (frame.MajorFormat, frame.IsSyncPoint, frame.Time));
+            Assert.Equal(new byte[] { 7, 8, 9 }, frame.Data);
+        }
+
+        [Fact]
         public void IndexGenerator_RebuildsTheIndexTheWriterWrote()
         {
             using (var recording = new Recording())

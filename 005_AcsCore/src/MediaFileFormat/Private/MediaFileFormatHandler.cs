@@ -134,10 +134,10 @@ namespace AcsCore.MediaFileFormat.Private
          StoredMediaFrame storedMediaFrame;
          try
          {
-            majorFormat = (MajorFormat)reader.ReadUInt32();
-            // Version 0 has an extra 4 byte field after the major format; it is read and discarded
-            // to keep the stream aligned.
+            // Version 0 frames begin with a 4 byte version field before the major format; it is
+            // read and discarded to keep the stream aligned.
             reader.ReadUInt32();
+            majorFormat = (MajorFormat)reader.ReadUInt32();
             isSyncPoint = reader.ReadBoolean();
             time = DateTime.FromBinary(reader.ReadInt64());
             dataLength = reader.ReadInt32();
