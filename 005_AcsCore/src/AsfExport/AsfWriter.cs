@@ -277,6 +277,7 @@ namespace AcsCore.AsfExport
                     this.WriteAudio(mediaFrame);
                     break;
                 case MajorFormat.MetaData:
+                case MajorFormat.CompositeMetaData:
                 case MajorFormat.Text:
                 // These formats are accepted but nothing of them is written to the file.
                 case MajorFormat.UserData:
@@ -737,8 +738,7 @@ namespace AcsCore.AsfExport
 
         private static bool IsContentFrame(MediaFrame mediaFrame)
         {
-            // CompositeMetaData can set the start time even though its frames are then thrown out
-            // as an unexpected format.
+            // CompositeMetaData can set the start time, though nothing of it is written to the file.
             return mediaFrame.MajorFormat == MajorFormat.Video || mediaFrame.MajorFormat == MajorFormat.Audio || mediaFrame.MajorFormat == MajorFormat.CompositeMetaData;
         }
 
